@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using ZenmeNia;
+using CCLabel;
+
+public class MakeupClearColliderTag : MonoBehaviour
+{
+    /// <summary>
+    /// This field hides Component.tag, so the clear tool compares this enum field, not the Unity
+    /// tag string.
+    /// </summary>
+    public MakeupClearTag tag;
+}
