@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.TabTale.Scripts;
 using TabTale;
 using ZenmeNia;
 using ZenmeNia.Localization;
 using Game.DIY;
-using Game.DIY.Control;
 using Game.DIY.Request;
 using Game.DIY.Video;
 

@@ -1,7 +1,5 @@
 using ZenmeNia;
 using Game.DIY;
-using strange.extensions.injector;
-using strange.extensions.mediation;
 
 /// <summary>
 /// Module container for the FTUE feature; it adds no bindings of its own.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ZenmeNia;
 using Game;
-using Gameplay;
 
 public class GameCoinStoreButton : TallenorUINormalButton {
     

@@ -1,6 +1,6 @@
 using Game;
+using ZenmeNia;
 using strange.extensions.command.impl;
-using strange.extensions.context.impl;
 using strange.extensions.signal.impl;
 using TabTale;
 using TabTale.Ads;

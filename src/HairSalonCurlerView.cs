@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using ZenmeNia;
-using DragonBones;
 
 /// <summary>
 /// Curler tool: dropping it on one of three hair zones plays that zone's curl animation; after all

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using strange.extensions.injector;
 using strange.extensions.signal.impl;
 using ZenmeNia;
 using System;

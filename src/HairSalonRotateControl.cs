@@ -1,8 +1,5 @@
 using ZenmeNia;
 using Game;
-using strange.extensions.context.api;
-using strange.extensions.injector.api;
-using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using TabTale;
 using UnityEngine;

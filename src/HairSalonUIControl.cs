@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using strange.extensions.signal.impl;
 using Game;
 using TabTale;
-using DG.Tweening;
 
 /// <summary>
 /// Hair salon screen: switches between hairstyle, hand-painted colour and auto-dye tabs, offers one
@@ -300,7 +299,7 @@ public class HairSalonUIControl : GameView
                     itemButton.Bubble = true;
                     itemButton.bubbleAction = OnBubbleAction;
                     // Video-locked styles are never offered as a bubble.
-                    if (itemButton.m_ButtonStateControl.m_LabelState == RoleItemInfo.STATE.VIDEO)
+                    if (itemButton.m_ButtonStateControl.m_LabelState == TallenorLockableStateControl.LabelState.Video)
                     {
                         Destroy(itemButton.gameObject);
                     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ZenmeNia;
-using CCLabel;
 
 public class MakeupClearColliderTag : MonoBehaviour
 {

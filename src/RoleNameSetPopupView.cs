@@ -1,4 +1,5 @@
 using Game;
+using ZenmeNia;
 using Game.GLD;
 using strange.extensions.signal.impl;
 using TabTale;

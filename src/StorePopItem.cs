@@ -1,4 +1,3 @@
-using DG.Tweening;
 using TabTale;
 using UnityEngine;
 using UnityEngine.EventSystems;

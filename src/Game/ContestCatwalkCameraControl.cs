@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenmeNia;
 using System;
 using UnityEngine.UI;
-using UnitySDK;
 using TabTale;
 
 namespace Game

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using ZenmeNia;
-using InstaFilters;
 using strange.extensions.signal.impl;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 using UI = UnityEngine.UI;
-using GameResources;
-using Exposure;
 using LitJson;
 using Game.GLD;
 

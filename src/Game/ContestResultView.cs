@@ -1,5 +1,4 @@
 using ZenmeNia;
-using Welrilio;
 using Game.GLD;
 using System;
 using System.Collections;
@@ -321,8 +320,8 @@ namespace Game
 			}
 			yield return new WaitForSeconds(0.5f);
 			int count2 = 0;
-			// The number of coin items depends on difficulty: Easy gives 3, Normal 4 and VIP 5.
-			if (contestData.currentSelectStageInfo.type == ContestStageType.Easy)
+			// The number of coin items depends on difficulty: Free gives 3, Normal 4 and VIP 5.
+			if (contestData.currentSelectStageInfo.type == ContestStageType.Free)
 				count2 = 3;
 			else if (contestData.currentSelectStageInfo.type == ContestStageType.Normal)
 				count2 = 4;

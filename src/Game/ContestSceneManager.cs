@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ZenmeNia;
 using System;
 using System.IO;
-using PathologicalGames;
 using Game.GLD;
 
 namespace Game
@@ -72,7 +71,7 @@ namespace Game
                 m_SceneInitFinishSignal.Dispatch(false);
                 contestData.signalPhotoFactoryCreatePhoto.Dispatch(2, ContestPhotoFactoryType.Random, string.Empty);
             }
-            contestData.InFirstGuide = GuideData.GetGuideEnable("guide_map_contest");
+            contestData.InFirstGuide = gameRecordStateModel.GetGuideEnable("guide_map_contest");
             // A direct result skips theme selection. The VIP result is shown from
             // OnCreatePhotoHandler after the factory photos are ready.
             if (!ContestData.InDirectResult)
@@ -93,7 +92,7 @@ namespace Game
         {
             base.PlayStart();
 
-            GlobalData.BackToSceneID = TallenorSceneID.None;
+            gameGlobalData.BackToSceneID = TallenorSceneID.None;
         }
 
         protected override void AddListeners()
@@ -214,7 +213,7 @@ namespace Game
             // shown here returns early, and its close handler then leads on to EnterNextScene.
             if (!gameRecordStateModel.IsGameShowedRateUs)
             {
-                if (m_ResultData_manager.Place == GLDPlace.First)
+                if (m_ResultData_manager.Place == GLDVotePlace.First)
                 {
                     gameRecordStateModel.IsGameShowedRateUs = true;
                     if (!contestData.isShowedRateUS)
@@ -519,7 +518,7 @@ namespace Game
 
             if (contestData.InFirstGuide)
             {
-                GuideData.SetGuideFinished("guide_map_contest");
+                gameRecordStateModel.SetGuideFinished("guide_map_contest");
             }
 
             SetTimeOnComplete();
@@ -550,7 +549,7 @@ namespace Game
 
         private void OnChangeToVipResult()
         {
-            GlobalData.isShowedMapVIPAside = false;
+            gameGlobalData.isShowedMapVIPAside = false;
             // The stored VIP photo replaces the player photo, and the stored stickers and filter
             // are restored, so the result step shows the earlier entry. isNeedResult is saved as
             // false so the result is only shown once.

@@ -1,4 +1,5 @@
 using strange.extensions.signal.impl;
+using ZenmeNia;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -67,13 +67,13 @@ namespace Game
 		{
 			base.initCharacter();
 
-			int count = GlobalData.MainRoleNames.Count;
+			int count = gameGlobalData.MainRoleNames.Count;
 			m_Roles = new TallenorRoleEntity[count];
 
 			for (int i = 0; i < count; i++)
 			{
-				Pair<GameRoleID, string> rolePair = GlobalData.MainRoleNames[i];
-				m_Roles[i] = roleControl.GetOrCreateMainRole(GlobalData.GetRoleConfigID(rolePair.First),
+				Pair<GameRoleID, string> rolePair = gameGlobalData.MainRoleNames[i];
+				m_Roles[i] = roleControl.GetOrCreateMainRole(gameGlobalData.GetRoleConfigID(rolePair.First),
 														 rolePair.Second,
                                                          true);
 ResetRoleTransform(m_Roles[i]);
@@ -136,10 +136,10 @@ protected virtual void AddSceneLock()
 	// m_SceneLock holds the Flurry lock state at load time. OnPopupClose compares against it so
 	// that OnUnLock runs once, when a later popup close finds the scene unlocked. Whether the lock
 	// popup is shown depends on the separate IsSceneLock check.
-	m_SceneLock = GlobalData.IsFlurrySceneLocked(GlobalData.CurSceneID);
-	if(GlobalData.IsSceneLock(GlobalData.CurSceneID, Game.DIY.DIYSceneType.None))
+	m_SceneLock = gameGlobalData.IsFlurrySceneLocked(gameGlobalData.CurSceneID);
+	if(gameGlobalData.IsSceneLock(gameGlobalData.CurSceneID, Game.DIY.DIYSceneType.None))
 	{
-		TallenorMainController.ShowSceneLockPopup(GlobalData.GetSceneStoreID(GlobalData.CurSceneID), null);
+		TallenorMainController.ShowSceneLockPopup(gameGlobalData.GetSceneStoreID(gameGlobalData.CurSceneID), null);
 	}
 }
 
@@ -150,7 +150,7 @@ if (key == "MiniStore" || key == "MainStore" || key == "SceneLock")
 {
     // Only store and scene-lock popups can unlock the scene. Clearing m_SceneLock before calling
     // OnUnLock keeps OnUnLock from running a second time.
-    if (m_SceneLock && !GlobalData.IsFlurrySceneLocked(GlobalData.CurSceneID))
+    if (m_SceneLock && !gameGlobalData.IsFlurrySceneLocked(gameGlobalData.CurSceneID))
     {
         m_SceneLock = false;
         OnUnLock();

@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenmeNia;
 using Game;
 using System;
-using Gameplay.Maze;
 using Game.GLD;
 
 namespace Game

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZenmeNia;
 using UnityEngine.UI;
 using System.Collections;
 using TabTale;

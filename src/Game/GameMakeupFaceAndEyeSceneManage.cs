@@ -5,8 +5,6 @@ using ZenmeNia;
 using TabTale;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using Tabtale.TTPlugins;
-using strange.extensions.mediation.impl;
 using UnityEngine.UI;
 using Game.GLD;
 

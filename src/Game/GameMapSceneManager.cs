@@ -156,7 +156,7 @@ public class GameMapSceneManager : GameGenericSceneBase
     {
         // Touch stays off for the whole intro sequence and is turned back on after the final
         // camera move.
-        MainController.Instance.TouchEnable = false;
+        TallenorMainController.Instance.TouchEnable = false;
         m_CurRole.Animation.SetAnimatorController("intro_map_animator");
         uiControl.gameObject.SetActive(false);
 
@@ -186,7 +186,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         LeanTween.move(m_CameraFollow.gameObject, new Vector3(-0.995f, 1.298f, 1.903f), 1f).setEaseInSine();
         LeanTween.rotateLocal(m_CameraFollow.gameObject, new Vector3(0f, -177.6f, 0f), 1f).setEaseInSine();
         yield return new WaitForSeconds(1);
-        MainController.Instance.TouchEnable = true;
+        TallenorMainController.Instance.TouchEnable = true;
         // The session-start signal goes out at most once per run, guarded by the global
         // gameplay-started flag.
         if (!gameRecordStateModel.IsIntroFinished && !TallenorGlobalData.m_GamePlayIsStarted)
@@ -265,7 +265,7 @@ public class GameMapSceneManager : GameGenericSceneBase
             if (!gameRecordStateModel.IsRegisterNotifications)
             {
                 gameRecordStateModel.IsRegisterNotifications = true;
-                MainController.PluginManager.RegisterNotifications();
+                TallenorMainController.PluginManager.RegisterNotifications();
             }
             return;
         }
@@ -302,7 +302,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         //如果是新用户，弹起那个改名字界面。
         if (gldControl.LeaderboardUnit.ShouldShowRanking)
         {
-            MainController.ShowPopup("RankPopup", IModalMaskType.NonMasked);
+            TallenorMainController.ShowPopup("RankPopup", IModalMaskType.NonMasked);
         }
         else
         {
@@ -334,29 +334,29 @@ public class GameMapSceneManager : GameGenericSceneBase
         {
             case "Dressup":
                 roleControl.CurRole.Animation.Play("standby_motionless");
-                MainController.EnterScene(Game.TallenorSceneID.DressupDesigner);
+                TallenorMainController.EnterScene(Game.TallenorSceneID.DressupDesigner);
                 break;
             case "Contest":
                 roleControl.CurRole.Animation.Play("standby_motionless");
-                MainController.EnterScene(Game.TallenorSceneID.Contest);
+                TallenorMainController.EnterScene(Game.TallenorSceneID.Contest);
                 break;
             case "Hairsalon":
                 roleControl.CurRole.Animation.Play("standby_motionless");
-                MainController.EnterScene(Game.TallenorSceneID.Hairsalon);
+                TallenorMainController.EnterScene(Game.TallenorSceneID.Hairsalon);
                 break;
             case "Makeup":
                 roleControl.CurRole.Animation.Play("standby_motionless");
-                MainController.EnterScene(Game.TallenorSceneID.Makeup);
+                TallenorMainController.EnterScene(Game.TallenorSceneID.Makeup);
                 break;
             case "DIY":
                 roleControl.CurRole.Animation.Play("standby_motionless");
-                MainController.EnterScene(Game.TallenorSceneID.DIY);
+                TallenorMainController.EnterScene(Game.TallenorSceneID.DIY);
                 break;
             case "Rank":
                 RankPopupControl.Create();
                 break;
             case "Profile":
-                MainController.ShowPopup("ProfilePopup", IModalMaskType.NonMasked);
+                TallenorMainController.ShowPopup("ProfilePopup", IModalMaskType.NonMasked);
                 break;
             default:
                 base.OnButtonClickWithButtonName(button, pButtonName);
@@ -376,7 +376,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         switch (buttonID)
         {
             case TallenorUIButtonID.Map_Btn_Store:
-                MainController.Instance.ShowMainStorePopup(button.transform.position, TallenorStoreID.None);
+                TallenorMainController.Instance.ShowMainStorePopup(button.transform.position, TallenorStoreID.None);
                 break;
         }
     }
@@ -619,7 +619,7 @@ public class GameMapSceneManager : GameGenericSceneBase
 
         // goto game
         DIYConfigData.CurrSceneType = DIYSceneType.Top;
-        MainController.EnterScene(Game.TallenorSceneID.DIY);
+        TallenorMainController.EnterScene(Game.TallenorSceneID.DIY);
     }
 
     IEnumerator ShowGuideDiyClip()
@@ -642,7 +642,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         focusUIParent.SetActive(false);
         handTipParent.SetActive(false);
 
-        MainController.EnterScene(Game.TallenorSceneID.DressupDesigner);
+        TallenorMainController.EnterScene(Game.TallenorSceneID.DressupDesigner);
     }
 
     IEnumerator ShowGuidePhoto()
@@ -659,7 +659,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         focusUIParent.SetActive(false);
         handTipParent.SetActive(false);
 
-        MainController.EnterScene(Game.TallenorSceneID.Contest);
+        TallenorMainController.EnterScene(Game.TallenorSceneID.Contest);
     }
 
     IEnumerator ShowGuideOrder()
@@ -718,7 +718,7 @@ public class GameMapSceneManager : GameGenericSceneBase
         {
             Debug.LogError("完");
             StartCoroutine(TallenorWait.WaitForTime(0.2f, () => {
-                MainController.ShowPopup("Panel_RateUSPop", IModalMaskType.NonMasked);
+                TallenorMainController.ShowPopup("Panel_RateUSPop", IModalMaskType.NonMasked);
                 Debug.LogError("完成了一次订单，已弹出 rate us");
             }));
             gameRecordStateModel.IsGameShowedRateUs = true;

@@ -4,7 +4,6 @@ using GooglePlayPublishing.OBB;
 using System.Collections;
 using TabTale;
 using ZenmeNia.Localization;
-using DG.Tweening;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;

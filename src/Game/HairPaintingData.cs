@@ -1,7 +1,6 @@
 using ZenmeNia;
 using UnityEngine;
 using System;
-using DG.Tweening;
 
 namespace Game
 {

@@ -5,8 +5,6 @@ using strange.extensions.command.impl;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DG.Tweening;
-using LateDOTween;
 
 namespace Game
 {

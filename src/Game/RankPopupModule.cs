@@ -1,4 +1,5 @@
 using strange.extensions.signal.impl;
+using ZenmeNia;
 
 namespace Game
 {

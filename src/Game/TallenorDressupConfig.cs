@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZenmeNia;
 using strange.extensions.signal.impl;
-using UI;
 using UnityEngine;
 
 namespace Game
@@ -195,6 +194,22 @@ namespace Game
     /// </summary>
     public enum TallenorSceneID
     {
+        None = 0,
+        Intro,
+        Map,
+        DIY,
+        Makeup,
+        MakeupFace,
+        MakeupEyes,
+        Hairsalon,
+        Contest,
+        NailSalon,
+        PersonalStylist,
         DressupDesigner = 5000,
+        DressupDesigner2,
+        DressupCasual,
+        DressupParty,
+        DressupSummer,
+        DressupUrban,
     }
 }

@@ -1,7 +1,6 @@
 using ZenmeNia;
 using Game.DIY.Customized;
 using Game.GLD;
-using strange.extensions.mediation.impl;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

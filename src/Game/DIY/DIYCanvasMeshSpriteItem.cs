@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZenmeNia;
 using Game.DIY.Customized;
 
 namespace Game.DIY

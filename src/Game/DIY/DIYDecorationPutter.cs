@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ZenmeNia;
 using UnityEngine;
 using TabTale;
-using TabTale.POPS;
 using Game.DIY.Video;
 
 namespace Game.DIY

@@ -136,12 +136,12 @@ namespace Game.DIY
 
             HideHighlightEffect();
             Draggable.OnDraggableBegin(PatternData, eventData.position);
-            // Tutorial steps for picking an item and a pattern are marked as done without clearing
-            // the guide.
+            // Dragging an item completes the tutorial steps for picking an item and a pattern, so
+            // their hints are hidden.
             if(!gameRecordStateModel.IsFTUEFinished)
             {
-                ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.SelectItem, isClearGuide: false);
-                ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.SelectPattern, isClearGuide: false);
+                ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.SelectItem, false);
+                ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.SelectPattern, false);
 
                 if(ScrollRect != null)
                 {

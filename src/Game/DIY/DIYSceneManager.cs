@@ -776,9 +776,9 @@ namespace Game.DIY {
 		}
 
 		protected override void AddSceneLock() {
-			m_SceneLock = GlobalData.IsFlurrySceneLocked(GlobalData.CurSceneID);
-			if (GlobalData.IsSceneLock(GlobalData.CurSceneID, ConfigData.CurrSceneType)) {
-				TallenorMainController.ShowSceneLockPopup(GlobalData.GetSceneStoreID(GlobalData.CurSceneID));
+			m_SceneLock = gameGlobalData.IsFlurrySceneLocked(gameGlobalData.CurSceneID);
+			if (gameGlobalData.IsSceneLock(gameGlobalData.CurSceneID, ConfigData.CurrSceneType)) {
+				TallenorMainController.ShowSceneLockPopup(gameGlobalData.GetSceneStoreID(gameGlobalData.CurSceneID));
 			}
 		}
 	}

@@ -313,7 +313,7 @@ namespace Game.DIY
             
             if(!gameRecordStateModel.IsFTUEFinished)
             {
-                ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.SelectItem);
+                ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.SelectItem, false);
             }
         }
 
@@ -335,7 +335,7 @@ namespace Game.DIY
 
             Editable.OnEditableScaleAndRotate(scale, angle);
 
-            ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.ScaleItem);
+            ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.ScaleItem, false);
 
             isScaleDraged = true;
         }
@@ -346,14 +346,14 @@ namespace Game.DIY
             {
                 this.Hide();
                 
-                ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.ScaleItem);
+                ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.ScaleItem, false);
             }
 
             // isScaleDraged is never reset here, so once scaling happened every later release
             // dispatches this guide cue.
             if(isScaleDraged)
             {
-                ftueGuideSignal.Dispatch(guideId: Game.DIY.FTUE.FTUEID.SelectItem, isClearGuide: true);
+                ftueGuideSignal.Dispatch(Game.DIY.FTUE.FTUEID.SelectItem, false);
             }
 
             Editable.OnEditableEnd(delete);

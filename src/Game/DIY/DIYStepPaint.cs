@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ZenmeNia;
 using System;
-using ObjCAL;
 using strange.extensions.signal.impl;
 using TabTale;
 

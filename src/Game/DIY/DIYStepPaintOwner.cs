@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZenmeNia;
-using ObjCAL;
 
 namespace Game.DIY
 {

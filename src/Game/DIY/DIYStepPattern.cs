@@ -1,5 +1,4 @@
 using ZenmeNia;
-using ObjCAL;
 using System.Collections.Generic;
 using UnityEngine;
 

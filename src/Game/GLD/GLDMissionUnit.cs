@@ -203,7 +203,7 @@ namespace Game.GLD
                     styleItemDatas = new List<DIYItemData>(styleItemValueCollection.Count);
                     foreach (var itemData in styleItemValueCollection)
                     {
-                        if (itemData.LockType != DIYUnlockType.Free)
+                        if (itemData.LockType != TallenorLockType.Non)
                         {
                             continue;
                         }
@@ -433,7 +433,7 @@ namespace Game.GLD
                 stepDatas = new List<T>(allStepDatas.Count);
                 foreach (var singleStepData in allStepDatas)
                 {
-                    if (singleStepData.LockType != DIYUnlockType.Free)
+                    if (singleStepData.LockType != TallenorLockType.Non)
                     {
                         continue;
                     }

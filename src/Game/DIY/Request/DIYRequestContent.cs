@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using TabTale;
 using ZenmeNia;
 using Game.DIY;
-using Game.DIY.Configs;
-using Game.DIY.Control;
 using Game.DIY.Customized;
 
 namespace Game.DIY.Request

@@ -1,7 +1,5 @@
-using Game.DIY.Control;
 
 using UnityEngine;
-using Game.DIY.Configs;
 using ZenmeNia;
 
 namespace Game.DIY.Request

@@ -6,7 +6,6 @@ using TabTale;
 using ZenmeNia;
 using Game.DIY;
 using Game.DIY.Request;
-using Assets.TabTale.Scripts;
 
 namespace Game.DIY.Request
 {

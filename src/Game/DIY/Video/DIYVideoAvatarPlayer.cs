@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Game.DIY.Data;
 using ZenmeNia;
 using System.Collections;
 using System;

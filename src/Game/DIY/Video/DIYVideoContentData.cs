@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using ZenmeNia;
-using Game.DIY.Video.Player;
-using Game.DIY.Data;
 
 namespace Game.DIY.Video {
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
-using strange.extensions.injector;
 
 namespace Game.DIY.Video
 {

@@ -3,7 +3,6 @@ using ZenmeNia;
 using TabTale;
 using UnityEngine;
 using Game.DIY.Customized;
-using strange.extensions.injector;
 
 namespace Game.DIY.Video
 {

@@ -1,8 +1,4 @@
 using UnityEngine;
-using strange.extensions.injector.api;
-using strange.extensions.implicitBind.api;
-using strange.extensions.mediation.api;
-using strange.extensions.context.api;
 using ZenmeNia;
 
 namespace Game.DIY.Video

@@ -4,7 +4,6 @@ using TabTale;
 using ZenmeNia;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using strange.extensions.injector.api;
 
 namespace Game.DIY.Video
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZenmeNia;
-using strange.extensions.injector.api;
 using TabTale;
 
 namespace Game.DIY.Video

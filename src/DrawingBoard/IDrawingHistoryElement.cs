@@ -1,0 +1,8 @@
+namespace DrawingBoard
+{
+    public interface IDrawingHistoryElement
+    {
+        void Undo();
+        void Redo();
+    }
+}

@@ -1,0 +1,38 @@
+using Game;
+using ZenmeNia;
+
+/// <summary>
+/// Debug store mode: instead of paying, the tester may mark the product as bought.
+/// </summary>
+public class StoreSkipPopup : TallenorGenericPopupBase
+{
+    private const string PrefabPath = "StoreSkipPopup";
+
+    [Inject]
+    public TallenorStoreControl storeControl { get; set; }
+
+    private TallenorStoreID m_StoreID;
+
+    public static void Create(TallenorStoreID storeId)
+    {
+        StoreSkipPopup popup = TallenorMainController.ShowPopup<StoreSkipPopup>(PrefabPath);
+        popup.m_StoreID = storeId;
+    }
+
+    protected override void OnButtonClickWithButtonName(string buttonName)
+    {
+        if (buttonName == "Skip")
+        {
+            storeControl.OnPurchaseSucceeded(m_StoreID);
+        }
+        CloseBtnClick();
+    }
+
+    protected override void OnButtonClickWithButtonId(TallenorUIButtonID buttonID)
+    {
+        if (buttonID == TallenorUIButtonID.Popup_Close)
+        {
+            CloseBtnClick();
+        }
+    }
+}

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using Game;
+using strange.extensions.signal.impl;
+using TabTale;
+using UnityEngine;
+
+namespace ZenmeNia
+{
+    public enum TallenorLockType
+    {
+        Non,
+        RV,
+        IAP,
+    }
+
+    public enum TallenorMiniStoreOpenType
+    {
+        ItemClickMiniStore,
+    }
+
+    public class TallenorStoreUpdateStateSignal : Signal
+    {
+    }
+
+    public class TallenorDressStateData : IStateData
+    {
+        public List<string> PurchasedItems = new List<string>();
+        public List<TallenorStoreID> PurchasedProducts = new List<TallenorStoreID>();
+
+        public string GetStateName()
+        {
+            return "tallenorDressState";
+        }
+
+        public string ToLogString()
+        {
+            return string.Format("{0}: {1} items, {2} products", GetStateName(), PurchasedItems.Count, PurchasedProducts.Count);
+        }
+
+        public IStateData Clone()
+        {
+            return LitJson.JsonMapper.ToObject<TallenorDressStateData>(LitJson.JsonMapper.ToJson(this));
+        }
+    }
+
+    public class TallenorDressStateModel : StateModel<TallenorDressStateData>
+    {
+        public bool IsItemPurchased(string itemId)
+        {
+            return _data.PurchasedItems.Contains(itemId);
+        }
+
+        public void SetItemPurchased(string itemId)
+        {
+            if (!_data.PurchasedItems.Contains(itemId))
+            {
+                _data.PurchasedItems.Add(itemId);
+                Save();
+            }
+        }
+
+        public bool IsProductPurchased(TallenorStoreID id)
+        {
+            return _data.PurchasedProducts.Contains(id);
+        }
+
+        public void SetProductPurchased(TallenorStoreID id)
+        {
+            if (!_data.PurchasedProducts.Contains(id))
+            {
+                _data.PurchasedProducts.Add(id);
+                Save();
+            }
+        }
+    }
+
+    public class TallenorStoreConfigData
+    {
+        private readonly Dictionary<TallenorStoreID, string> m_ProductIds = new Dictionary<TallenorStoreID, string>();
+
+        protected void AddItem(TallenorStoreID id, string productId)
+        {
+            m_ProductIds[id] = productId;
+        }
+
+        public string GetProductId(TallenorStoreID id)
+        {
+            string productId;
+            return m_ProductIds.TryGetValue(id, out productId) ? productId : string.Empty;
+        }
+    }
+
+    public class TallenorStoreControl
+    {
+        [Inject]
+        public TallenorDressStateModel dressStateModel { get; set; }
+
+        [Inject]
+        public TallenorStoreUpdateStateSignal storeUpdateStateSignal { get; set; }
+
+        [Inject]
+        public TallenorStoreConfigData storeConfigData { get; set; }
+
+        public bool IsPurchased(TallenorStoreID id)
+        {
+            if (id == TallenorStoreID.None)
+            {
+                return false;
+            }
+            return dressStateModel.IsProductPurchased(id) || dressStateModel.IsProductPurchased(TallenorStoreID.FullVersion);
+        }
+
+        public void Purchase(TallenorStoreID id)
+        {
+            string productId = storeConfigData != null ? storeConfigData.GetProductId(id) : id.ToString();
+            Debug.Log("TallenorStoreControl: no billing service answered for " + productId + "; not paid");
+        }
+
+        public void OnPurchaseSucceeded(TallenorStoreID id)
+        {
+            dressStateModel.SetProductPurchased(id);
+            storeUpdateStateSignal.Dispatch();
+        }
+    }
+
+    public class TallenorLockableItemData
+    {
+        public string itemId;
+        public TallenorStoreID storeProductId;
+        public int price;
+        public TallenorLockType lockType;
+        public string flurryKey;
+    }
+
+    public class TallenorLockableStateControl : GameView
+    {
+        public enum LabelState
+        {
+            Free,
+            Video,
+            IAP,
+            Unlocked,
+        }
+
+        [Inject]
+        public TallenorStoreControl storeControl { get; set; }
+
+        [Inject]
+        public TallenorStoreUpdateStateSignal storeUpdateStateSignal { get; set; }
+
+        public LabelState m_LabelState;
+        public Action OnReleased;
+
+        protected TallenorLockableItemData m_ItemData;
+        protected TallenorDressStateModel m_DressStateModel;
+
+        public virtual bool IsPurchased
+        {
+            get
+            {
+                if (m_ItemData == null || m_ItemData.lockType == TallenorLockType.Non)
+                {
+                    return true;
+                }
+                if (m_DressStateModel != null && m_DressStateModel.IsItemPurchased(m_ItemData.itemId))
+                {
+                    return true;
+                }
+                return storeControl != null && storeControl.IsPurchased(m_ItemData.storeProductId);
+            }
+        }
+
+        public virtual void InitState(TallenorLockableItemData data, TallenorDressStateModel model)
+        {
+            m_ItemData = data;
+            m_DressStateModel = model;
+            UpdateState();
+        }
+
+        public virtual void Work()
+        {
+            if (IsPurchased)
+            {
+                Release();
+                return;
+            }
+            switch (m_ItemData.lockType)
+            {
+                case TallenorLockType.RV:
+                    RequestRewardedVideo();
+                    break;
+                case TallenorLockType.IAP:
+                    RequestPurchase();
+                    break;
+            }
+        }
+
+        protected override void AddListeners()
+        {
+            base.AddListeners();
+            if (storeUpdateStateSignal != null)
+            {
+                storeUpdateStateSignal.AddListener(UpdateState);
+            }
+        }
+
+        protected override void RemoveListeners()
+        {
+            if (storeUpdateStateSignal != null)
+            {
+                storeUpdateStateSignal.RemoveListener(UpdateState);
+            }
+            base.RemoveListeners();
+        }
+
+        protected virtual void RequestRewardedVideo()
+        {
+            Debug.Log("TallenorLockableStateControl: no rewarded video ready for " + m_ItemData.itemId);
+        }
+
+        protected virtual void RequestPurchase()
+        {
+            TallenorMainController.Instance.ShowMiniStorePopup(m_ItemData.storeProductId, TallenorMiniStoreOpenType.ItemClickMiniStore);
+        }
+
+        protected virtual void Release()
+        {
+            if (OnReleased != null)
+            {
+                OnReleased();
+            }
+        }
+
+        protected virtual void UpdateState()
+        {
+            if (m_ItemData == null || m_ItemData.lockType == TallenorLockType.Non)
+            {
+                m_LabelState = LabelState.Free;
+            }
+            else if (IsPurchased)
+            {
+                m_LabelState = LabelState.Unlocked;
+            }
+            else
+            {
+                m_LabelState = m_ItemData.lockType == TallenorLockType.RV ? LabelState.Video : LabelState.IAP;
+            }
+        }
+    }
+}

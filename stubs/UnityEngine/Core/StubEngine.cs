@@ -1,0 +1,676 @@
+// Driver of the engine stand-in: frame loop, messages, lifecycle, coroutines, destroy, scenes (engine stand-in, stubs/UnityEngine).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static partial class StubEngine
+    {
+        const BindingFlags kAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const int W_Frame = 1, W_Time = 2, W_EndOfFrame = 3, W_Coroutine = 4, W_Op = 5;
+
+        sealed class Invocation
+        {
+            public MonoBehaviour Owner;
+            public string Method;
+            public double Time;
+            public float Repeat;
+            public bool Cancelled;
+        }
+
+        sealed class SceneOp
+        {
+            public int Index;
+            public LoadSceneMode Mode;
+            public bool Unload;
+            public AsyncOperation Op;
+        }
+
+        static string s_PersistentDataPath;
+        static string s_ResourcesPath;
+        static readonly List<GameObject> s_Roots = new List<GameObject>();
+        static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+        static readonly List<Invocation> s_Invokes = new List<Invocation>();
+        static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<KeyValuePair<string, Type[]>> s_Scenes = new List<KeyValuePair<string, Type[]>>();
+        static readonly List<SceneOp> s_SceneOps = new List<SceneOp>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
+        static bool s_InEndOfFrame, s_QuitSent;
+        internal static Scene s_ActiveScene;
+
+        public static string PersistentDataPath
+        {
+            get
+            {
+                if (s_PersistentDataPath == null) s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "UnityStandIn", "persistent");
+                Directory.CreateDirectory(s_PersistentDataPath);
+                return s_PersistentDataPath;
+            }
+            set => s_PersistentDataPath = value;
+        }
+
+        public static string ResourcesPath
+        {
+            get => s_ResourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources");
+            set => s_ResourcesPath = value;
+        }
+
+        public static List<string> Errors { get; } = new List<string>();
+        public static Action<string> LogSink { get; set; } = Console.WriteLine;
+        public static bool QuitRequested { get; set; }
+
+        public static void AddScene(string name, params Type[] rootComponents)
+        {
+            s_Scenes.Add(new KeyValuePair<string, Type[]>(name, rootComponents));
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++) Frame();
+        }
+
+        public static void Frame()
+        {
+            Time.Advance();
+            bool any = true;
+            while (any)
+            {
+                any = false;
+                foreach (Component c in LiveComponents())
+                {
+                    if (c.m_Started || !c.m_Awoken || !IsLive(c)) continue;
+                    c.m_Started = true;
+                    any = true;
+                    Send(c, "Start");
+                }
+            }
+            SendAll("Update");
+            RunInvokes();
+            RunCoroutines(false);
+            SendAll("LateUpdate");
+            s_InEndOfFrame = true;
+            RunCoroutines(true);
+            s_InEndOfFrame = false;
+            if (QuitRequested && !s_QuitSent)
+            {
+                s_QuitSent = true;
+                SendAll("OnApplicationQuit");
+            }
+            RunDestroys();
+            RunSceneOps();
+        }
+
+        public static void Reset()
+        {
+            foreach (GameObject root in s_Roots.ToArray()) MarkDestroyed(root);
+            s_Roots.Clear();
+            s_Coroutines.Clear();
+            s_Invokes.Clear();
+            s_PendingDestroy.Clear();
+            s_SceneOps.Clear();
+            s_Scenes.Clear();
+            s_ActiveScene = default(Scene);
+            s_QuitSent = false;
+            QuitRequested = false;
+            Errors.Clear();
+            Time.ResetClock();
+            Resources.ClearCache();
+            PlayerPrefs.Unload();
+        }
+
+        static void MarkDestroyed(GameObject go)
+        {
+            foreach (Transform c in go.m_Transform.m_Children) MarkDestroyed(c.m_GameObject);
+            foreach (Component c in go.m_Components) c.m_Destroyed = true;
+            go.m_Destroyed = true;
+        }
+
+        // ---- hierarchy ----
+
+        internal static void AddRoot(GameObject go)
+        {
+            go.m_Scene = s_ActiveScene;
+            s_Roots.Add(go);
+        }
+
+        internal static List<GameObject> Roots() => s_Roots;
+
+        internal static List<Transform> RootTransforms(Transform t)
+        {
+            var list = new List<Transform>();
+            foreach (GameObject go in s_Roots) list.Add(go.m_Transform);
+            return list;
+        }
+
+        internal static IEnumerable<GameObject> AllSceneObjects(bool includeInactive)
+        {
+            var stack = new Stack<GameObject>();
+            for (int i = s_Roots.Count - 1; i >= 0; i--) stack.Push(s_Roots[i]);
+            while (stack.Count > 0)
+            {
+                GameObject go = stack.Pop();
+                if (go.m_Destroyed || (!includeInactive && !go.m_ActiveSelf)) continue;
+                yield return go;
+                List<Transform> children = go.m_Transform.m_Children;
+                for (int i = children.Count - 1; i >= 0; i--) stack.Push(children[i].m_GameObject);
+            }
+        }
+
+        static void RemoveRef<T>(List<T> list, T item) where T : class
+        {
+            int i = list.FindIndex(x => ReferenceEquals(x, item));
+            if (i >= 0) list.RemoveAt(i);
+        }
+
+        internal static void Reparent(Transform t, Transform parent, int index)
+        {
+            GameObject go = t.m_GameObject;
+            bool was = go.activeInHierarchy;
+            bool wasRoot = t.m_Parent is null;
+            if (wasRoot) RemoveRef(s_Roots, go);
+            else RemoveRef(t.m_Parent.m_Children, t);
+            t.m_Parent = parent;
+            if (parent is null)
+            {
+                if (!go.m_IsAsset)
+                {
+                    if (!wasRoot) go.m_Scene = s_ActiveScene;
+                    s_Roots.Insert(index < 0 || index > s_Roots.Count ? s_Roots.Count : index, go);
+                }
+            }
+            else
+            {
+                List<Transform> siblings = parent.m_Children;
+                siblings.Insert(index < 0 || index > siblings.Count ? siblings.Count : index, t);
+            }
+            ActivityChanged(go, was);
+        }
+
+        // ---- lifecycle ----
+
+        static bool IsEnabled(Component c) => !(c is Behaviour b) || b.m_Enabled;
+
+        static bool IsLive(Component c) => !c.m_Destroyed && !(c.m_GameObject is null) && c.m_GameObject.activeInHierarchy && IsEnabled(c);
+
+        static List<Component> LiveComponents()
+        {
+            var list = new List<Component>();
+            foreach (GameObject go in AllSceneObjects(false))
+                foreach (Component c in go.m_Components)
+                    if (IsEnabled(c)) list.Add(c);
+            return list;
+        }
+
+        static void SendAll(string message)
+        {
+            foreach (Component c in LiveComponents())
+                if ((c.m_Started || message == "OnApplicationQuit") && IsLive(c) && FindMessage(c.GetType(), message) != null) Send(c, message);
+        }
+
+        internal static void ActivityChanged(GameObject go, bool was)
+        {
+            bool now = go.activeInHierarchy;
+            if (!was && now) Activate(go);
+            else if (was && !now) Deactivate(go);
+        }
+
+        static void Activate(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (!go.activeInHierarchy) return;
+                if (c.m_Destroyed || !ReferenceEquals(c.m_GameObject, go)) continue;
+                if (!c.m_Awoken)
+                {
+                    c.m_Awoken = true;
+                    Send(c, "Awake");
+                }
+                if (!c.m_EnableSent && !c.m_Destroyed && IsEnabled(c) && go.activeInHierarchy)
+                {
+                    c.m_EnableSent = true;
+                    Send(c, "OnEnable");
+                }
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                if (!go.activeInHierarchy) return;
+                if (child.m_GameObject.m_ActiveSelf && ReferenceEquals(child.m_Parent, go.m_Transform)) Activate(child.m_GameObject);
+            }
+        }
+
+        static void Deactivate(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c is MonoBehaviour mb) StopCoroutine(mb, null, null, true);
+                if (!c.m_EnableSent) continue;
+                c.m_EnableSent = false;
+                Send(c, "OnDisable");
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray()) Deactivate(child.m_GameObject);
+        }
+
+        internal static void EnabledChanged(Behaviour b)
+        {
+            if (b.m_Destroyed || b.m_GameObject is null || !b.m_Awoken || !b.m_GameObject.activeInHierarchy) return;
+            if (b.m_Enabled && !b.m_EnableSent)
+            {
+                b.m_EnableSent = true;
+                Send(b, "OnEnable");
+            }
+            else if (!b.m_Enabled && b.m_EnableSent)
+            {
+                b.m_EnableSent = false;
+                Send(b, "OnDisable");
+            }
+        }
+
+        internal static Component AddComponent(GameObject go, Type type, bool messages)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return go.m_Transform;
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.m_GameObject = go;
+            go.m_Components.Add(c);
+            if (messages && go.activeInHierarchy)
+            {
+                c.m_Awoken = true;
+                Send(c, "Awake");
+                if (!c.m_Destroyed && !c.m_EnableSent && IsEnabled(c) && go.activeInHierarchy)
+                {
+                    c.m_EnableSent = true;
+                    Send(c, "OnEnable");
+                }
+            }
+            return c;
+        }
+
+        // ---- messages ----
+
+        internal static MethodInfo FindMessage(Type type, string name) => FindMessage(type, name, name == "OnApplicationPause" ? 1 : 0);
+
+        static MethodInfo FindMessage(Type type, string name, int argc)
+        {
+            if (s_Messages.TryGetValue((type, name, argc), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(kAll))
+                    if (m.Name == name && !m.IsGenericMethodDefinition && !m.IsAbstract && m.GetParameters().Length == argc) { found = m; break; }
+                if (found != null) break;
+            }
+            s_Messages[(type, name, argc)] = found;
+            return found;
+        }
+
+        internal static void SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
+        {
+            bool received = false;
+            if (go.activeInHierarchy)
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                    MethodInfo m = (hasValue ? FindMessage(c.GetType(), name, 1) : null) ?? FindMessage(c.GetType(), name, 0);
+                    if (m == null) continue;
+                    received = true;
+                    try
+                    {
+                        m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException ?? e);
+                    }
+                }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + name + " has no receiver!");
+        }
+
+        internal static void Send(object target, string name, params object[] args)
+        {
+            MethodInfo m = FindMessage(target.GetType(), name);
+            if (m == null) return;
+            try
+            {
+                object result = m.Invoke(target, args.Length == 0 ? null : args);
+                if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+            }
+        }
+
+        // ---- coroutines ----
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                Debug.LogError("routine is null");
+                return null;
+            }
+            if (owner.m_GameObject is null || !owner.m_GameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
+            co.m_Stack.Push(routine);
+            s_Coroutines.Add(co);
+            Step(co);
+            return co;
+        }
+
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine, bool all)
+        {
+            foreach (Coroutine c in s_Coroutines)
+                if (ReferenceEquals(c.m_Owner, owner) && (all || (!(co is null) && ReferenceEquals(c, co)) || (routine != null && ReferenceEquals(c.m_Routine, routine))))
+                    c.m_Done = true;
+        }
+
+        static void Step(Coroutine co)
+        {
+            co.m_Wait = 0;
+            while (!co.m_Done)
+            {
+                IEnumerator top = co.m_Stack.Peek();
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    co.m_Done = true;
+                    Debug.LogException(e);
+                    return;
+                }
+                if (co.m_Done) return;
+                if (!more)
+                {
+                    co.m_Stack.Pop();
+                    if (co.m_Stack.Count > 0) continue;
+                    Finish(co);
+                    return;
+                }
+                object y = top.Current;
+                if (y is IEnumerator nested)
+                {
+                    co.m_Stack.Push(nested);
+                    continue;
+                }
+                if (y is WaitForSeconds ws)
+                {
+                    co.m_Wait = W_Time;
+                    co.m_ResumeTime = Time.time + ws.m_Seconds;
+                    co.m_ResumeFrame = Time.frameCount + 1;
+                }
+                else if (y is WaitForEndOfFrame)
+                {
+                    co.m_Wait = W_EndOfFrame;
+                    co.m_ResumeFrame = s_InEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
+                }
+                else if (y is Coroutine other && !other.m_Done)
+                {
+                    co.m_Wait = W_Coroutine;
+                    co.m_WaitFor = other;
+                }
+                else if (y is AsyncOperation op && !op.isDone)
+                {
+                    co.m_Wait = W_Op;
+                    co.m_Op = op;
+                }
+                else
+                {
+                    co.m_Wait = W_Frame;
+                    co.m_ResumeFrame = Time.frameCount + 1;
+                }
+                return;
+            }
+        }
+
+        static void Finish(Coroutine co)
+        {
+            co.m_Done = true;
+            foreach (Coroutine waiter in s_Coroutines.ToArray())
+            {
+                if (waiter.m_Done || waiter.m_Wait != W_Coroutine || !ReferenceEquals(waiter.m_WaitFor, co)) continue;
+                waiter.m_WaitFor = null;
+                if (OwnerRunning(waiter)) Step(waiter);
+            }
+        }
+
+        static bool OwnerRunning(Coroutine co)
+        {
+            MonoBehaviour mb = co.m_Owner;
+            return !mb.m_Destroyed && !(mb.m_GameObject is null) && mb.m_GameObject.activeInHierarchy;
+        }
+
+        static void RunCoroutines(bool endOfFrame)
+        {
+            int frame = Time.frameCount;
+            foreach (Coroutine co in s_Coroutines.ToArray())
+            {
+                if (co.m_Done) continue;
+                if (!OwnerRunning(co))
+                {
+                    co.m_Done = true;
+                    continue;
+                }
+                bool ready;
+                if (endOfFrame) ready = co.m_Wait == W_EndOfFrame && frame >= co.m_ResumeFrame;
+                else if (co.m_Wait == W_Frame) ready = frame >= co.m_ResumeFrame;
+                else if (co.m_Wait == W_Time) ready = frame >= co.m_ResumeFrame && Time.time + 1e-4f >= co.m_ResumeTime;
+                else if (co.m_Wait == W_Op) ready = co.m_Op.isDone;
+                else ready = false;
+                if (ready) Step(co);
+            }
+            s_Coroutines.RemoveAll(c => c.m_Done);
+        }
+
+        // ---- invoke ----
+
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            s_Invokes.Add(new Invocation { Owner = owner, Method = method, Time = Time.s_Time + time, Repeat = repeat });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        {
+            foreach (Invocation i in s_Invokes)
+                if (ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method)) i.Cancelled = true;
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            foreach (Invocation i in s_Invokes)
+                if (!i.Cancelled && ReferenceEquals(i.Owner, owner) && i.Method == method) return true;
+            return false;
+        }
+
+        static void RunInvokes()
+        {
+            foreach (Invocation i in s_Invokes.ToArray())
+            {
+                if (i.Cancelled || i.Owner.m_Destroyed) { i.Cancelled = true; continue; }
+                if (Time.s_Time + 1e-4 < i.Time) continue;
+                if (i.Repeat > 0f) i.Time += i.Repeat;
+                else i.Cancelled = true;
+                Send(i.Owner, i.Method);
+            }
+            s_Invokes.RemoveAll(i => i.Cancelled);
+        }
+
+        // ---- destroy ----
+
+        internal static void ScheduleDestroy(Object obj, float t)
+        {
+            if (obj is null || obj.m_Destroyed) return;
+            s_PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t));
+        }
+
+        static void RunDestroys()
+        {
+            bool any = true;
+            while (any)
+            {
+                any = false;
+                foreach (KeyValuePair<Object, double> p in s_PendingDestroy.ToArray())
+                {
+                    if (!p.Key.m_Destroyed && Time.s_Time + 1e-4 < p.Value) continue;
+                    s_PendingDestroy.Remove(p);
+                    if (p.Key.m_Destroyed) continue;
+                    any = true;
+                    DestroyNow(p.Key);
+                }
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj is null || obj.m_Destroyed) return;
+            if (obj is GameObject go)
+            {
+                if (go.activeInHierarchy) Deactivate(go);
+                SendDestroy(go);
+                Transform t = go.m_Transform;
+                if (t.m_Parent is null) RemoveRef(s_Roots, go);
+                else RemoveRef(t.m_Parent.m_Children, t);
+                MarkDestroyed(go);
+            }
+            else if (obj is Transform)
+            {
+                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+            }
+            else if (obj is Component c)
+            {
+                if (c is MonoBehaviour mb) StopCoroutine(mb, null, null, true);
+                if (c.m_EnableSent)
+                {
+                    c.m_EnableSent = false;
+                    Send(c, "OnDisable");
+                }
+                if (c.m_Awoken) Send(c, "OnDestroy");
+                if (!(c.m_GameObject is null)) RemoveRef(c.m_GameObject.m_Components, c);
+                c.m_Destroyed = true;
+            }
+            else obj.m_Destroyed = true;
+        }
+
+        static void SendDestroy(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c is MonoBehaviour mb) StopCoroutine(mb, null, null, true);
+                if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnDestroy");
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray()) SendDestroy(child.m_GameObject);
+        }
+
+        // ---- scenes ----
+
+        internal static int SceneIndex(string name) => s_Scenes.FindIndex(s => s.Key == name || Path.GetFileNameWithoutExtension(s.Key) == name);
+
+        internal static AsyncOperation RequestScene(int index, LoadSceneMode mode, bool unload, string label)
+        {
+            var op = new AsyncOperation();
+            if (index < 0 || index >= s_Scenes.Count)
+            {
+                Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                return op;
+            }
+            op.m_IsDone = false;
+            s_SceneOps.Add(new SceneOp { Index = index, Mode = mode, Unload = unload, Op = op });
+            return op;
+        }
+
+        static void RunSceneOps()
+        {
+            SceneOp[] ops = s_SceneOps.ToArray();
+            s_SceneOps.Clear();
+            foreach (SceneOp op in ops)
+            {
+                if (op.Unload) UnloadScene(op.Index);
+                else LoadScene(op.Index, op.Mode);
+                op.Op.m_IsDone = true;
+            }
+        }
+
+        static void UnloadScene(int index)
+        {
+            foreach (GameObject root in s_Roots.ToArray())
+                if (!root.m_DontDestroy && root.m_Scene.IsValid() && root.m_Scene.buildIndex == index) DestroyNow(root);
+        }
+
+        static void LoadScene(int index, LoadSceneMode mode)
+        {
+            var scene = new Scene(s_Scenes[index].Key, index);
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (GameObject root in s_Roots.ToArray())
+                    if (!root.m_DontDestroy) DestroyNow(root);
+                s_ActiveScene = scene;
+            }
+            var created = new List<GameObject>();
+            foreach (Type type in s_Scenes[index].Value)
+            {
+                var go = new GameObject(type.Name, false) { m_Scene = scene };
+                s_Roots.Add(go);
+                Component c = AddComponent(go, type, false);
+                Wire(c, new HashSet<Type> { type });
+                created.Add(go);
+            }
+            foreach (GameObject go in created)
+                if (!go.m_Destroyed && go.activeInHierarchy) Activate(go);
+        }
+
+        // ---- wiring ----
+
+        static readonly Dictionary<Type, List<FieldInfo>> s_SerializedFields = new Dictionary<Type, List<FieldInfo>>();
+
+        internal static bool IsCoreType(Type t) => t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(ScriptableObject);
+
+        internal static List<FieldInfo> SerializedFields(Type type)
+        {
+            if (s_SerializedFields.TryGetValue(type, out List<FieldInfo> list)) return list;
+            list = new List<FieldInfo>();
+            for (Type t = type; t != null && !IsCoreType(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(kAll))
+                    if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                        list.Add(f);
+            s_SerializedFields[type] = list;
+            return list;
+        }
+
+        internal static void Wire(Component c, HashSet<Type> path)
+        {
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                Type ft = f.FieldType;
+                if (!(f.GetValue(c) is null)) continue;
+                if (ft == typeof(GameObject)) f.SetValue(c, NewChild(c, f.Name).m_GameObject);
+                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, NewChild(c, f.Name));
+                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && !path.Contains(ft)
+                         && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    Component comp = AddComponent(NewChild(c, f.Name).m_GameObject, ft, false);
+                    f.SetValue(c, comp);
+                    path.Add(ft);
+                    Wire(comp, path);
+                    path.Remove(ft);
+                }
+            }
+        }
+
+        static Transform NewChild(Component owner, string name)
+        {
+            var go = new GameObject(name, false);
+            go.m_Transform.m_Parent = owner.transform;
+            owner.transform.m_Children.Add(go.m_Transform);
+            return go.m_Transform;
+        }
+    }
+}

@@ -1,0 +1,122 @@
+// Driver of the engine stand-in (not Unity API): a finger tapping or dragging an object and the device back key, dispatched as Unity's touch input module does (stubs/UnityEngine/UI).
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public static class StubInput
+    {
+        private const int DragSteps = 5;
+
+        public static void Tap(GameObject go)
+        {
+            if (go == null) return;
+            Vector2 pos = ScreenPositionOf(go);
+            Input.StubQueuePointer(pos, TouchPhase.Began);
+            Input.StubQueuePointer(pos, TouchPhase.Ended);
+            var ev = Press(go, pos);
+            Release(go, ev);
+        }
+
+        public static void Drag(GameObject go, Vector2 delta)
+        {
+            if (go == null) return;
+            Vector2 pos = ScreenPositionOf(go);
+            Input.StubQueuePointer(pos, TouchPhase.Began);
+            var ev = Press(go, pos);
+            Vector2 step = delta / DragSteps;
+            for (int i = 0; i < DragSteps; i++)
+            {
+                pos += step;
+                Input.StubQueuePointer(pos, TouchPhase.Moved);
+                Input.StubSetMousePosition(pos);
+                ev.position = pos;
+                ev.delta = step;
+                if (ev.pointerDrag == null) continue;
+                if (!ev.dragging)
+                {
+                    ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.beginDragHandler);
+                    ev.dragging = true;
+                }
+                if (ev.pointerPress != ev.pointerDrag)
+                {
+                    ExecuteEvents.Execute(ev.pointerPress, ev, ExecuteEvents.pointerUpHandler);
+                    ev.eligibleForClick = false;
+                    ev.pointerPress = null;
+                    ev.rawPointerPress = null;
+                }
+                ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.dragHandler);
+            }
+            Input.StubQueuePointer(pos, TouchPhase.Ended);
+            ev.delta = Vector2.zero;
+            Release(go, ev);
+        }
+
+        public static void Back()
+        {
+            Input.StubPressKey(KeyCode.Escape);
+        }
+
+        private static Vector2 ScreenPositionOf(GameObject go)
+        {
+            return RectTransformUtility.WorldToScreenPoint(PointerEventData.EventCameraOf(go), go.transform.position);
+        }
+
+        private static PointerEventData Press(GameObject go, Vector2 pos)
+        {
+            Input.StubSetMousePosition(pos);
+            var ev = new PointerEventData(EventSystem.current)
+            {
+                pointerId = 0,
+                button = PointerEventData.InputButton.Left,
+                position = pos,
+                pressPosition = pos,
+                delta = Vector2.zero,
+                eligibleForClick = true,
+                clickCount = 1,
+                clickTime = Time.time,
+            };
+            var hit = new RaycastResult { gameObject = go, worldPosition = go.transform.position, screenPosition = pos };
+            ev.pointerCurrentRaycast = hit;
+            ev.pointerPressRaycast = hit;
+            ev.pointerEnter = go;
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                ev.hovered.Add(t.gameObject);
+                ExecuteEvents.Execute(t.gameObject, ev, ExecuteEvents.pointerEnterHandler);
+            }
+
+            var es = EventSystem.current;
+            if (ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, ev);
+            var pressed = ExecuteEvents.ExecuteHierarchy(go, ev, ExecuteEvents.pointerDownHandler);
+            if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            ev.pointerPress = pressed;
+            ev.rawPointerPress = go;
+            ev.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            if (ev.pointerDrag != null) ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.initializePotentialDrag);
+            return ev;
+        }
+
+        private static void Release(GameObject go, PointerEventData ev)
+        {
+            ExecuteEvents.Execute(ev.pointerPress, ev, ExecuteEvents.pointerUpHandler);
+            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            if (ev.pointerPress != null && ev.pointerPress == clickHandler && ev.eligibleForClick)
+            {
+                ExecuteEvents.Execute(ev.pointerPress, ev, ExecuteEvents.pointerClickHandler);
+            }
+            else if (ev.pointerDrag != null && ev.dragging)
+            {
+                ExecuteEvents.ExecuteHierarchy(go, ev, ExecuteEvents.dropHandler);
+            }
+            ev.eligibleForClick = false;
+            ev.pointerPress = null;
+            ev.rawPointerPress = null;
+            if (ev.pointerDrag != null && ev.dragging) ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.endDragHandler);
+            ev.dragging = false;
+            ev.pointerDrag = null;
+            foreach (var h in new List<GameObject>(ev.hovered)) ExecuteEvents.Execute(h, ev, ExecuteEvents.pointerExitHandler);
+            ev.hovered.Clear();
+            ev.pointerEnter = null;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game in the engine stand-in, on a save folder of its own; Restart keeps the folder.
+/// </summary>
+public sealed class TestGame : IDisposable
+{
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    public TestGame()
+    {
+        Directory.CreateDirectory(DataPath);
+        Restart();
+    }
+
+    public void Restart()
+    {
+        StubEngine.Reset();
+        StubEngine.PersistentDataPath = DataPath;
+        strange.extensions.context.impl.Context.firstContext = null;
+    }
+
+    // The program's own start: scene 0, then frames until the scene named is loaded.
+    public void StartTo(string sceneName, int maxFrames = 600)
+    {
+        Program.RegisterScenes();
+        SceneManager.LoadScene(0);
+        for (int i = 0; i < maxFrames && SceneManager.GetActiveScene().name != sceneName; i++)
+        {
+            StubEngine.Frame();
+        }
+        Xunit.Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+    }
+
+    public string[] Exceptions
+    {
+        get { return StubEngine.Errors.Where(e => e.Contains("Exception")).ToArray(); }
+    }
+
+    public void Dispose()
+    {
+        StubEngine.Reset();
+        try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+}
