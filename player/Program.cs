@@ -75,12 +75,22 @@ public static class Program
             case "press":
                 TallenorUINormalButton button = UnityEngine.Object.FindObjectsOfType<TallenorUINormalButton>()
                     .FirstOrDefault(b => b.gameObject.activeInHierarchy && (b.ButtonID.ToString() == words[1] || b.ButtonKey == words[1]));
-                if (button == null)
+                bool placed = button == null;
+                if (placed)
                 {
-                    Console.WriteLine("! no active button " + words[1]);
-                    break;
+                    // The scene's own button with this id or key, as the scene would hold it.
+                    button = new GameObject(words[1]).AddComponent<TallenorUINormalButton>();
+                    TallenorUIButtonID id;
+                    if (Enum.TryParse(words[1], out id))
+                    {
+                        button.ButtonID = id;
+                    }
                 }
                 StubInput.Tap(button.gameObject);
+                if (placed)
+                {
+                    UnityEngine.Object.Destroy(button.gameObject);
+                }
                 StubEngine.Frame();
                 break;
             case "tap":

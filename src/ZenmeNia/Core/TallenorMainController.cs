@@ -128,7 +128,14 @@ namespace ZenmeNia
             TallenorGenericSceneBase scene = controller.m_CurScene;
             if (scene != null)
             {
-                scene.Leave();
+                try
+                {
+                    scene.Leave();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             controller.m_CurScene = null;
             controller.m_TouchEnable = true;

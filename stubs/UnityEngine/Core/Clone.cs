@@ -56,7 +56,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<object, Object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var go = new GameObject(src.m_Name, false) { m_ActiveSelf = src.m_ActiveSelf, layer = src.layer, tag = src.tag };
+            var go = new GameObject(src.m_Name, false) { m_ActiveSelf = src.m_ActiveSelf, m_Placeholder = src.m_Placeholder, layer = src.layer, tag = src.tag };
             RectTransform s = src.m_Transform, d = go.m_Transform;
             d.m_LocalPosition = s.m_LocalPosition;
             d.m_LocalRotation = s.m_LocalRotation;

@@ -17,6 +17,7 @@ namespace UnityEngine
         internal RectTransform m_Transform;
         internal bool m_ActiveSelf = true;
         internal bool m_IsAsset;
+        internal bool m_Placeholder;
         internal bool m_DontDestroy;
         internal Scene m_Scene;
 
@@ -130,7 +131,19 @@ namespace UnityEngine
         {
             var list = new List<T>();
             CollectInChildren(list, includeInactive, true);
+            if (list.Count == 0 && IsPlaceholder) return (T)(object)StubEngine.PlaceholderChild(this, typeof(T));
             return list.Count > 0 ? list[0] : default(T);
+        }
+
+        // A placeholder prefab (and its clones) carries any component the caller asks of its children.
+        bool IsPlaceholder
+        {
+            get
+            {
+                for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
+                    if (t.m_GameObject.m_Placeholder) return true;
+                return false;
+            }
         }
 
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);

@@ -78,7 +78,7 @@ namespace UnityEngine
         static GameObject Prefab(string path)
         {
             if (s_Prefabs.TryGetValue(path, out GameObject go) && !go.m_Destroyed) return go;
-            go = new GameObject(LastSegment(path), false) { m_IsAsset = true };
+            go = new GameObject(LastSegment(path), false) { m_IsAsset = true, m_Placeholder = true };
             s_Prefabs[path] = go;
             return go;
         }

@@ -665,6 +665,17 @@ namespace UnityEngine
             }
         }
 
+        internal static Component PlaceholderChild(GameObject owner, Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters
+                || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                return null;
+            Transform child = NewChild(owner.m_Transform, type.Name);
+            Component c = AddComponent(child.m_GameObject, type, !owner.m_IsAsset);
+            Wire(c, new HashSet<Type> { type });
+            return c;
+        }
+
         static Transform NewChild(Component owner, string name)
         {
             var go = new GameObject(name, false);
