@@ -106,6 +106,8 @@ public static class Program
                 StubEngine.Frame();
                 break;
             case "quit":
+                Application.Quit();
+                StubEngine.Frame();
                 return false;
             default:
                 Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH DX DY, back, quit");

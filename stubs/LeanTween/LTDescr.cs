@@ -184,17 +184,17 @@ public class LTDescr
             case Kind.Scale: from = tr.localScale; break;
             case Kind.ScaleX: from.x = tr.localScale.x; break;
             case Kind.Size: Vector2 s = ((RectTransform)tr).sizeDelta; from = new Vector3(s.x, s.y, 0f); break;
-            case Kind.Alpha: var g = go.GetComponent<Graphic>(); from.x = g != null ? g.color.a : 1f; break;
-            case Kind.AlphaCanvas: from.x = go.GetComponent<CanvasGroup>().alpha; break;
+            case Kind.Alpha: var g = go.Find<Graphic>(); from.x = g != null ? g.color.a : 1f; break;
+            case Kind.AlphaCanvas: from.x = go.Find<CanvasGroup>().alpha; break;
         }
     }
 
     Color GetColor()
     {
-        var r = go.GetComponent<Renderer>();
+        var r = go.Find<Renderer>();
         if (r != null)
             return r.material.color;
-        var g = go.GetComponent<Graphic>();
+        var g = go.Find<Graphic>();
         return g != null ? g.color : UnityEngine.Color.white;
     }
 
@@ -221,7 +221,7 @@ public class LTDescr
             case Kind.RotateAround: tr.rotation = Quaternion.AngleAxis(v.x, axis.normalized) * origRotation; break;
             case Kind.Size: ((RectTransform)tr).sizeDelta = new Vector2(v.x, v.y); break;
             case Kind.Alpha:
-                var g = go.GetComponent<Graphic>();
+                var g = go.Find<Graphic>();
                 if (g != null)
                 {
                     var c = g.color;
@@ -229,7 +229,7 @@ public class LTDescr
                     g.color = c;
                 }
                 break;
-            case Kind.AlphaCanvas: go.GetComponent<CanvasGroup>().alpha = v.x; break;
+            case Kind.AlphaCanvas: go.Find<CanvasGroup>().alpha = v.x; break;
             case Kind.Color: SetColor(e); break;
             case Kind.Value:
                 onUpdateFloat?.Invoke(v.x);
@@ -242,13 +242,13 @@ public class LTDescr
     {
         var c = new Color(fromColor.r + (toColor.r - fromColor.r) * e, fromColor.g + (toColor.g - fromColor.g) * e,
             fromColor.b + (toColor.b - fromColor.b) * e, fromColor.a + (toColor.a - fromColor.a) * e);
-        var r = go.GetComponent<Renderer>();
+        var r = go.Find<Renderer>();
         if (r != null)
         {
             r.material.color = c;
             return;
         }
-        var g = go.GetComponent<Graphic>();
+        var g = go.Find<Graphic>();
         if (g != null)
             g.color = c;
     }

@@ -83,14 +83,29 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type componentType) => StubEngine.AddComponent(this, componentType, true);
 
+        // An object that stands for authored content (scene root, wired child, placeholder prefab) carries any
+        // component the caller asks of it; the stand-in's own lookups use Find.
         public T GetComponent<T>()
+        {
+            T found = Find<T>();
+            if (found == null && m_Placeholder) found = (T)(object)StubEngine.PlaceholderComponent(this, typeof(T));
+            return found;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            Component found = Find(type);
+            return found is null && m_Placeholder ? StubEngine.PlaceholderComponent(this, type) : found;
+        }
+
+        internal T Find<T>()
         {
             foreach (Component c in m_Components)
                 if (c is T t) return t;
             return default(T);
         }
 
-        public Component GetComponent(Type type)
+        internal Component Find(Type type)
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c)) return c;

@@ -93,7 +93,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = Prefab(path);
-                Component c = go.GetComponent(type);
+                Component c = go.Find(type);
                 if (c is null && !type.IsAbstract)
                 {
                     c = StubEngine.AddComponent(go, type, false);

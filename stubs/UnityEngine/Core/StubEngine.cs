@@ -617,7 +617,7 @@ namespace UnityEngine
             var created = new List<GameObject>();
             foreach (Type type in s_Scenes[index].Value)
             {
-                var go = new GameObject(type.Name, false) { m_Scene = scene };
+                var go = new GameObject(type.Name, false) { m_Scene = scene, m_Placeholder = true };
                 s_Roots.Add(go);
                 Component c = AddComponent(go, type, false);
                 Wire(c, new HashSet<Type> { type });
@@ -665,20 +665,26 @@ namespace UnityEngine
             }
         }
 
+        static bool Creatable(Type type) => typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+            && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
         internal static Component PlaceholderChild(GameObject owner, Type type)
         {
-            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters
-                || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
-                return null;
-            Transform child = NewChild(owner.m_Transform, type.Name);
-            Component c = AddComponent(child.m_GameObject, type, !owner.m_IsAsset);
+            if (!Creatable(type)) return null;
+            return PlaceholderComponent(NewChild(owner.m_Transform, type.Name).m_GameObject, type);
+        }
+
+        internal static Component PlaceholderComponent(GameObject go, Type type)
+        {
+            if (!Creatable(type) || go.m_Destroyed) return null;
+            Component c = AddComponent(go, type, !go.m_IsAsset);
             Wire(c, new HashSet<Type> { type });
             return c;
         }
 
         static Transform NewChild(Component owner, string name)
         {
-            var go = new GameObject(name, false);
+            var go = new GameObject(name, false) { m_Placeholder = true };
             go.m_Transform.m_Parent = owner.transform;
             owner.transform.m_Children.Add(go.m_Transform);
             return go.m_Transform;

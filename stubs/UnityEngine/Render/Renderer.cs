@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             get
             {
-                MeshFilter mf = GetComponent<MeshFilter>();
+                MeshFilter mf = gameObject.Find<MeshFilter>();
                 return mf != null && mf.sharedMesh != null ? WorldBounds(mf.sharedMesh.bounds) : base.bounds;
             }
         }

@@ -44,7 +44,7 @@ namespace UnityEngine
                 Canvas root = this;
                 for (var t = transform.parent; t != null; t = t.parent)
                 {
-                    var c = t.GetComponent<Canvas>();
+                    var c = t.gameObject.Find<Canvas>();
                     if (c != null) root = c;
                 }
                 return root;
