@@ -50,16 +50,57 @@ public static class Program
         StubEngine.AddScene("Startup", typeof(GameStartup));
         StubEngine.AddScene("Root", typeof(GameRoot));
         StubEngine.AddScene("Cover", typeof(GameCoverSceneManage));
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule), typeof(GameMapSceneManager));
+        // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
+            new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) }, new[] { typeof(DIYSceneEnterButton), typeof(UnityEngine.UI.Image) } },
+            typeof(Game.DIY.Request.DIYRequestSystem), typeof(Game.DIY.Request.DIYRequestBadge), typeof(GameDummyMapCameraController));
+        StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"_sceneLockButton\":[null],\"_diySceneLockButton\":[null]}");
+        StubEngine.AddSceneData(typeof(SceneEnterButton), "{\"_sceneId\":\"Hairsalon\"}");
+        StubEngine.AddSceneData(typeof(DIYSceneEnterButton), "{\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\"}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Intro), typeof(IntroSceneModule), typeof(IntroSceneManager));
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DIY), typeof(DIYSceneModule), typeof(DIYSceneManager));
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DIY), typeof(DIYSceneModule),
+            new[] { typeof(DIYSceneManager), typeof(DIYStepStyle), typeof(DIYStepCut), typeof(DIYStepPattern), typeof(DIYStepPatternCustom), typeof(DIYStepSticker), typeof(DIYStepPaint), typeof(DIYStepDecoration) },
+            typeof(CameraCutscene.CutsceneControl),
+            typeof(Game.DIY.Video.DIYVideoRecorder), typeof(Game.DIY.Request.DIYRequestReminder));
+        // The DIY scene's dress places (Rough, Final) and camera points (Style .. Decoration) for each scene type it offers.
+        string diyPoints = "\"_items\":[{\"_itemType\":0},{\"_itemType\":1}],\"_cameraPointsTrans\":[{\"_point\":0},{\"_point\":1},{\"_point\":2},{\"_point\":3},{\"_point\":4},{\"_point\":5},{\"_point\":6}]";
+        StubEngine.AddSceneData(typeof(DIYSceneTargetGroup), "{\"_sceneSceneTargets\":[{\"_sceneType\":2," + diyPoints + "},{\"_sceneType\":3," + diyPoints + "}]}");
+        StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
+        // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
+        StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Hairsalon), typeof(HairsalonSceneModule), typeof(HairsalonSceneManager));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager));
+        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result.
+        StubEngine.AddPrefab("UIPrefabs/Prefab_SelectTheme", "{\"$children\":[{\"$type\":\"ContestStageItemView\",\"$name\":\"StageFree\",\"type\":0},"
+            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2}]}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Vote", "{\"$type\":\"ContestVoteView\",\"m_ProgressImages\":[{},{},{},{},{}],"
+            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"}}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\"}");
+        StubEngine.AddScene("DIYVideo", typeof(Game.DIY.Video.DIYVideoPlayer), typeof(CameraCutscene.CutsceneControl));
+        // The role picker prefab's selection marks, one a preset model.
+        // The rank popup prefab's rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.
+        StubEngine.AddSceneData(typeof(RankPopupControl), "{\"grid\":{\"$children\":["
+            + string.Join(",", Enumerable.Range(0, 7).Select(i => "{\"$type\":\"RankItemControl\",\"$name\":\"row" + i + "\",\"$children\":[{\"$type\":\"GameUINormalButton\",\"$name\":\"Video\",\"$children\":[{\"$type\":\"Transform\",\"$name\":\"tip\"}]}]}")) + "]}}");
+        StubEngine.AddSceneData(typeof(RoleSelectPopupControl), "{\"selectSprites\":[null,null,null,null],\"nameSelectSprites\":[null,null,null,null]}");
+        // The drawing board prefab: its picture to the right of the tools (tiled line, background colour, tiled stamp), brush sizes and
+        // its Ok, Clean, Undo and Redo buttons.
+        StubEngine.AddSceneData(typeof(DrawingBoard.DrawingManager), "{\"_contentArea\":{\"$position\":[400,0]},"
+            + "\"_toolGrid\":{\"$children\":["
+            + "{\"$type\":\"DrawingLineTool\",\"$name\":\"Line\",\"DrawerPrefab\":{\"$type\":\"DrawingTileDrawer\",\"_tileDrawerPrefab\":{\"$type\":\"DrawingLineDrawer\"}}},"
+            + "{\"$type\":\"DrawingColorTool\",\"$name\":\"Color\",\"DrawerPrefab\":{\"$type\":\"DrawingAreaDrawer\",\"_useThickness\":false}},"
+            + "{\"$type\":\"DrawingStampTool\",\"$name\":\"Stamp\",\"StampSpriteAssetPaths\":[\"diy/drawing_board/stamp_0\",\"diy/drawing_board/stamp_1\"],"
+            + "\"ContentPrefab\":{\"_indicatorImages\":[{},{},{}]},\"DrawerPrefab\":{\"$type\":\"DrawingTileDrawer\",\"_tileDrawerPrefab\":{\"$type\":\"DrawingStampDrawer\"}}}]},"
+            + "\"_sizeParent\":{\"$children\":[{\"$type\":\"DrawingThicknessSize\",\"$name\":\"Size1\",\"Size\":1},{\"$type\":\"DrawingThicknessSize\",\"$name\":\"Size2\",\"Size\":2},{\"$type\":\"DrawingThicknessSize\",\"$name\":\"Size3\",\"Size\":3}]},"
+            + "\"_buttonParent\":{\"$children\":[{\"$type\":\"DrawingButton\",\"$name\":\"Ok\",\"_buttonId\":\"Ok\"},{\"$type\":\"DrawingButton\",\"$name\":\"Clean\",\"_buttonId\":\"Clean\"},"
+            + "{\"$type\":\"DrawingButton\",\"$name\":\"Undo\",\"_buttonId\":\"Undo\"},{\"$type\":\"DrawingButton\",\"$name\":\"Redo\",\"_buttonId\":\"Redo\"}]}}");
+        // Its drawer and line prefabs: the board hands each drawer its content area and tool; a line finds its renderer when it starts.
+        StubEngine.AddSceneData(typeof(DrawingBoard.DrawingDrawer), "{\"_contentArea\":null,\"_tool\":null,\"_toolContent\":null,\"_thicknessSize\":null}");
+        StubEngine.AddSceneData(typeof(DrawingLine), "{\"lineRenderer\":null}");
     }
 
-    static bool Run(string[] words)
+    public static bool Run(string[] words)
     {
         switch (words[0])
         {
@@ -80,6 +121,17 @@ public static class Program
                 {
                     // The scene's own button with this id or key, as the scene would hold it.
                     button = new GameObject(words[1]).AddComponent<TallenorUINormalButton>();
+                    // While a popup is open the finger reaches only its buttons, so the button is the newest popup's.
+                    TallenorGenericPopupBase popup = UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+                    if (popup != null)
+                    {
+                        button.transform.SetParent(popup.transform, false);
+                        // A popup that hooks its buttons when it wakes would have hooked this one with its prefab's.
+                        if (popup is DIYPopupBase)
+                        {
+                            button.OnClickEvent += b => popup.SendMessage("OnButtonClick", b);
+                        }
+                    }
                     TallenorUIButtonID id;
                     if (Enum.TryParse(words[1], out id))
                     {
@@ -98,8 +150,22 @@ public static class Program
                 StubEngine.Frame();
                 break;
             case "drag":
-                StubInput.Drag(Find(words[1]), new Vector2(float.Parse(words[2]), float.Parse(words[3])));
-                StubEngine.Frame();
+                GameObject dragged = Find(words[1]);
+                Vector2 delta = new Vector2(float.Parse(words[2]), float.Parse(words[3]));
+                StubInput.Drag(dragged, delta);
+                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame.
+                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance).ToArray();
+                Vector2 position = RectTransformUtility.WorldToScreenPoint(null, dragged.transform.position);
+                for (int step = 0; step <= 5; step++)
+                {
+                    Vector2 move = step < 5 ? delta / 5 : Vector2.zero;
+                    position += move;
+                    foreach (DragRecognizer recognizer in recognizers)
+                    {
+                        recognizer.RaiseDrag(position, move, step == 0 ? ContinuousGesturePhase.Started : step < 5 ? ContinuousGesturePhase.Updated : ContinuousGesturePhase.Ended);
+                    }
+                    StubEngine.Frame();
+                }
                 break;
             case "back":
                 StubInput.Back();
@@ -140,7 +206,7 @@ public static class Program
             return;
         }
         string components = string.Join(", ", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
-        UnityEngine.UI.Text text = t.GetComponent<UnityEngine.UI.Text>();
+        UnityEngine.UI.Text text = t.GetComponents<UnityEngine.UI.Text>().FirstOrDefault();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (components.Length > 0 ? " [" + components + "]" : "")
             + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
         foreach (Transform child in t)

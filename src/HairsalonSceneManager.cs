@@ -4,7 +4,7 @@ using GLDStatisticsFlagType = Game.GLD.GLDStatisticsFlagType;
 
 /// <summary>
 /// The hair salon scene: puts the player's avatar, with her saved hair, in the salon chair, and
-/// on leaving saves the new hair and counts the hair styling as done when anything changed.
+/// on leaving saves the new hair and counts the hair styling as done when the hair was changed.
 /// </summary>
 public class HairsalonSceneManager : GameGenericSceneBase
 {
@@ -27,7 +27,7 @@ public class HairsalonSceneManager : GameGenericSceneBase
     protected override void PlayEnd()
     {
         base.PlayEnd();
-        if (IsHairStyled)
+        if (m_HairRoleControl.hair_updated)
         {
             MarkStylingSceneCompleted();
         }
@@ -52,17 +52,5 @@ public class HairsalonSceneManager : GameGenericSceneBase
             return;
         }
         base.OnBackButtonClick();
-    }
-
-    /// <summary>
-    /// A new style or colour, or any salon step finished.
-    /// </summary>
-    private bool IsHairStyled
-    {
-        get
-        {
-            return m_HairRoleControl.hair_updated
-                || (HairSalonData.Instance.completeStepList != null && HairSalonData.Instance.completeStepList.Count > 0);
-        }
     }
 }

@@ -136,7 +136,7 @@ public class ProfilePopup : DIYPopupBase
 
 			
 			ChangeName(globalData.curRoleInfos.name);
-
+			countName.text = globalData.roleMode.Country;
 
 			GLDLeaderboardRoleRankData mainRankData = m_GLDControl.LeaderboardUnit.MainRoleRankData;
 
@@ -168,6 +168,7 @@ public class ProfilePopup : DIYPopupBase
 		
 		private void OnPopupClose(string name)
 		{
+			countName.text = globalData.roleMode.Country;
 		}
 
 		/// <summary>

@@ -24,6 +24,17 @@ public sealed class TestGame : IDisposable
         StubEngine.Reset();
         StubEngine.PersistentDataPath = DataPath;
         strange.extensions.context.impl.Context.firstContext = null;
+        // A new process starts without the game's singletons and reads their records from disk again.
+        foreach (Type type in typeof(Game.GameRoot).Assembly.GetTypes())
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            {
+                if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
     }
 
     // The program's own start: scene 0, then frames until the scene named is loaded.

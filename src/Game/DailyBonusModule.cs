@@ -1,12 +1,25 @@
+using Game.GLD;
 using ZenmeNia;
 
 namespace Game
 {
     /// <summary>
     /// The map's daily bonus sub-module. Its timer (GLDTimerID.DailyGift) lives in the GLD
-    /// module, and no daily bonus view exists, so it binds nothing of its own.
+    /// module, and no daily bonus view exists; it binds the notification request to the GLD
+    /// notification command, which schedules the running GLD timers.
     /// </summary>
     public class DailyBonusModule : TallenorModuleBase
     {
+        protected override void InitSignals()
+        {
+            base.InitSignals();
+            BindCommand<RequestGeneralLocalNotificationSignal, GLDNotificationCommand>();
+        }
+
+        protected override void CleanSignals()
+        {
+            Unbind<RequestGeneralLocalNotificationSignal>();
+            base.CleanSignals();
+        }
     }
 }

@@ -34,6 +34,7 @@ namespace Game
         public int CurGameRoleIndex;
         public GameRoleID curGameRoleId;
         public bool IsNameSet;
+        public string country;
         public GameRoleDB selectRoleDB;
 
         public string GetStateName()
@@ -104,6 +105,19 @@ namespace Game
             set
             {
                 _data.IsNameSet = value;
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// The country the player chose in the country popup; the profile shows it.
+        /// </summary>
+        public string Country
+        {
+            get { return _data.country; }
+            set
+            {
+                _data.country = value;
                 Save();
             }
         }

@@ -35,6 +35,7 @@ namespace Game
             binder.Bind<FTUEGuideSignal>().ToSingleton();
             binder.Bind<MakeupClearSignal>().ToSingleton();
             binder.Bind<StoreClickSignal>().ToSingleton();
+            binder.Bind<ZenmeNia.TallenorStoreConfigData>().To<StoreConfigData>().ToSingleton();
             binder.Bind<SaveImageSignal>().ToSingleton();
             binder.Bind<PsdkSessionStartSignal>().ToSingleton();
             binder.Bind<LocationClosedSignal>().ToSingleton();

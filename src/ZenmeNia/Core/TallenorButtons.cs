@@ -402,6 +402,7 @@ namespace ZenmeNia
         public TallenorStoreID StoreID
         {
             get { return m_StoreID; }
+            set { m_StoreID = value; }
         }
 
         protected override void OnClick()

@@ -46,6 +46,7 @@ namespace ZenmeNia
 
         private bool m_TouchEnable = true;
         private Camera m_UICamera;
+        private Camera m_DialogCamera;
         private TallenorFingerControl m_FingerControl;
         private TallenorPluginManager m_PluginManager;
         private TallenorAdsControl m_AdsControl;
@@ -59,6 +60,7 @@ namespace ZenmeNia
                 return;
             }
             s_Instance = this;
+            sceneSwitchControl = null;
             DontDestroyOnLoad(gameObject);
             popManager = new TallenorPopupManager();
             m_PluginManager = new TallenorPluginManager();
@@ -67,6 +69,13 @@ namespace ZenmeNia
             GameObject cameraObject = new GameObject("UICamera");
             cameraObject.transform.SetParent(transform, false);
             m_UICamera = cameraObject.AddComponent<Camera>();
+
+            // The popups' canvas camera: orthographic, a canvas unit a screen pixel.
+            GameObject dialogCameraObject = new GameObject("DialogCanvas Camera");
+            dialogCameraObject.transform.SetParent(transform, false);
+            m_DialogCamera = dialogCameraObject.AddComponent<Camera>();
+            m_DialogCamera.orthographic = true;
+            m_DialogCamera.orthographicSize = Screen.height / 2f;
 
             GameObject fingerObject = new GameObject("FingerControl");
             fingerObject.transform.SetParent(transform, false);
@@ -170,6 +179,8 @@ namespace ZenmeNia
         public static T ShowPopup<T>(string prefabPath) where T : TallenorGenericPopupBase
         {
             T popup = TallenorLoad.Instantiate<T>(Resources.Load<T>(prefabPath).gameObject, null, TallenorLoad.TransStayOption.Local);
+            // Popups show on the dialog canvas.
+            popup.GetComponentInParent<Canvas>().worldCamera = Instance.m_DialogCamera;
             Instance.popManager.Register(popup, TallenorPopupTable.GetKey(prefabPath));
             return popup;
         }
@@ -186,8 +197,9 @@ namespace ZenmeNia
 
         public static void ShowSceneLockPopup(TallenorStoreID storeId, Action onClosed = null)
         {
-            TallenorGenericPopupBase popup = ShowPopup<TallenorGenericPopupBase>("SceneLock");
+            TallenorStorePopup popup = ShowPopup<TallenorStorePopup>("SceneLock");
             popup.ClosedAction = onClosed;
+            popup.StoreID = storeId;
         }
 
         public void ShowMainStorePopup(Vector3 fromWorldPos, TallenorStoreID storeId = TallenorStoreID.None)
@@ -197,7 +209,7 @@ namespace ZenmeNia
 
         public void ShowMiniStorePopup(TallenorStoreID storeId, TallenorMiniStoreOpenType openType)
         {
-            ShowPopup<TallenorGenericPopupBase>("MiniStore");
+            ShowPopup<TallenorStorePopup>("MiniStore").StoreID = storeId;
         }
     }
 
@@ -242,12 +254,9 @@ namespace ZenmeNia
             TallenorMainController.ShowPopup(handle.Name, handle.MaskType);
         }
 
-        public void Add(AppModalHandle handle, bool closeOthers, bool force)
+        // Overriding: shown over the open popups at once (the rename popup opens over the leaderboard, whose rows then show the name).
+        public void Add(AppModalHandle handle, bool isOverriding, bool force)
         {
-            if (closeOthers)
-            {
-                CloseAllModals();
-            }
             Add(handle);
         }
 
@@ -293,6 +302,7 @@ namespace ZenmeNia
             { "Store_Special", new[] { "SpecialOfferControl", "SpecialStore" } },
             { "RankPopup", new[] { "RankPopupControl", "RankPopup" } },
             { "ProfilePopup", new[] { "ProfilePopup", "ProfilePopup" } },
+            { "SelectCountryPopup", new[] { "SelectCountryPopup", "SelectCountryPopup" } },
             { "RoleSelectPopup", new[] { "RoleSelectPopupControl", "RoleSelectPopup" } },
             { "ShapingNamePopup", new[] { "ShapingNamePopup", "ShapingNamePopup" } },
             { "RoleNameSetPopupView", new[] { "RoleNameSetPopupView", "RoleNameSetPopupView" } },
@@ -371,8 +381,13 @@ namespace ZenmeNia
             yield break;
         }
 
+        /// <summary>
+        /// Registers with the device, then asks the bound notification commands to schedule.
+        /// </summary>
         public void RegisterNotifications()
         {
+            TallenorLocalNotification.Register();
+            TallenorRoot.GetInstance<RequestGeneralLocalNotificationSignal>().Dispatch();
         }
     }
 

@@ -270,19 +270,14 @@ namespace ZenmeNia
 
     public class TallenorDressItemLoader : MonoBehaviour
     {
+        // The models come from Resources, loaded at once: the callback runs before this returns.
         public void LoadItemModel(string dressId, Action<GameObject> onLoaded, string modelName)
         {
-            StartCoroutine(Load(dressId, onLoaded, modelName));
-        }
-
-        private IEnumerator Load(string dressId, Action<GameObject> onLoaded, string modelName)
-        {
-            yield return null;
             TallenorDressItemHolder holder = TallenorRoot.GetInstance<TallenorAssetControl>().ConfigHolder.GetItemHolder(dressId);
             if (holder == null)
             {
                 Debug.LogWarning("TallenorDressItemLoader: unknown dress item " + dressId);
-                yield break;
+                return;
             }
             GameObject root = new GameObject(dressId);
             root.transform.SetParent(transform, false);

@@ -124,6 +124,20 @@ namespace ZenmeNia
         }
     }
 
+    /// <summary>
+    /// A store popup opened for one product (the mini store, a scene lock): its buy button sells that product.
+    /// </summary>
+    public class TallenorStorePopup : TallenorGenericPopupBase
+    {
+        [SerializeField]
+        private TallenorStoreItemButton m_BuyButton;
+
+        public TallenorStoreID StoreID
+        {
+            set { m_BuyButton.StoreID = value; }
+        }
+    }
+
     public class TallenorLockableItemData
     {
         public string itemId;

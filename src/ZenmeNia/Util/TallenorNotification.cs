@@ -27,6 +27,13 @@ namespace ZenmeNia
     }
 
     /// <summary>
+    /// Asks the commands bound to it to schedule their local notifications.
+    /// </summary>
+    public class RequestGeneralLocalNotificationSignal : strange.extensions.signal.impl.Signal
+    {
+    }
+
+    /// <summary>
     /// Schedules a local notification for every running timer with a notification key held by the
     /// models injected into the command (any injected member exposing a TimerDic).
     /// </summary>

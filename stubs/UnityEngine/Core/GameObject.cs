@@ -151,7 +151,7 @@ namespace UnityEngine
         }
 
         // A placeholder prefab (and its clones) carries any component the caller asks of its children.
-        bool IsPlaceholder
+        internal bool IsPlaceholder
         {
             get
             {
@@ -184,20 +184,21 @@ namespace UnityEngine
             for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
             {
                 if (!t.m_GameObject.ActiveIgnoringAsset) continue;
-                T found = t.m_GameObject.GetComponent<T>();
+                T found = t.m_GameObject.Find<T>();
                 if (found != null) return found;
             }
-            return default(T);
+            // Authored content carries what a parent holds only when no parent holds it.
+            return ActiveIgnoringAsset ? GetComponent<T>() : default(T);
         }
 
         public Component GetComponentInParent(Type type)
         {
             for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
             {
-                Component found = t.m_GameObject.ActiveIgnoringAsset ? t.m_GameObject.GetComponent(type) : null;
+                Component found = t.m_GameObject.ActiveIgnoringAsset ? t.m_GameObject.Find(type) : null;
                 if (!(found is null)) return found;
             }
-            return null;
+            return ActiveIgnoringAsset ? GetComponent(type) : null;
         }
 
         public static GameObject Find(string name)

@@ -80,6 +80,7 @@ namespace UnityEngine
             if (s_Prefabs.TryGetValue(path, out GameObject go) && !go.m_Destroyed) return go;
             go = new GameObject(LastSegment(path), false) { m_IsAsset = true, m_Placeholder = true };
             s_Prefabs[path] = go;
+            StubEngine.FillPrefab(go, path);
             return go;
         }
 
@@ -98,6 +99,9 @@ namespace UnityEngine
                 {
                     c = StubEngine.AddComponent(go, type, false);
                     StubEngine.Wire(c, new HashSet<Type> { type });
+                    // A model's renderer carries its material slot, blank here.
+                    if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = LastSegment(path) };
+                    if (c is SkinnedMeshRenderer smr) smr.sharedMesh = new Mesh { name = LastSegment(path) };
                 }
                 return c;
             }

@@ -36,7 +36,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
-        static readonly List<KeyValuePair<string, Type[]>> s_Scenes = new List<KeyValuePair<string, Type[]>>();
+        static readonly List<KeyValuePair<string, object[]>> s_Scenes = new List<KeyValuePair<string, object[]>>();
         static readonly List<SceneOp> s_SceneOps = new List<SceneOp>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
         static bool s_InEndOfFrame, s_QuitSent;
@@ -63,9 +63,10 @@ namespace UnityEngine
         public static Action<string> LogSink { get; set; } = Console.WriteLine;
         public static bool QuitRequested { get; set; }
 
-        public static void AddScene(string name, params Type[] rootComponents)
+        // Each root is a component type, or an array: the root's component followed by its child objects, each a component type or such an array.
+        public static void AddScene(string name, params object[] roots)
         {
-            s_Scenes.Add(new KeyValuePair<string, Type[]>(name, rootComponents));
+            s_Scenes.Add(new KeyValuePair<string, object[]>(name, roots));
         }
 
         public static void Frames(int n)
@@ -113,6 +114,8 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             s_SceneOps.Clear();
             s_Scenes.Clear();
+            s_SceneData.Clear();
+            s_PrefabData.Clear();
             s_ActiveScene = default(Scene);
             s_QuitSent = false;
             QuitRequested = false;
@@ -615,16 +618,31 @@ namespace UnityEngine
                 s_ActiveScene = scene;
             }
             var created = new List<GameObject>();
-            foreach (Type type in s_Scenes[index].Value)
+            foreach (object root in s_Scenes[index].Value)
             {
-                var go = new GameObject(type.Name, false) { m_Scene = scene, m_Placeholder = true };
+                object[] spec = root as object[] ?? new[] { root };
+                var go = new GameObject(((Type)spec[0]).Name, false) { m_Scene = scene, m_Placeholder = true };
                 s_Roots.Add(go);
-                Component c = AddComponent(go, type, false);
-                Wire(c, new HashSet<Type> { type });
+                var components = new List<Component>();
+                AddSceneObject(go, spec, components);
+                foreach (Component c in components)
+                    Wire(c, new HashSet<Type> { c.GetType() });
                 created.Add(go);
             }
             foreach (GameObject go in created)
                 if (!go.m_Destroyed && go.activeInHierarchy) Activate(go);
+        }
+
+        // spec: the object's component type, then its children, each a component type or a nested spec of its own.
+        static void AddSceneObject(GameObject go, object[] spec, List<Component> components)
+        {
+            Component c = AddComponent(go, (Type)spec[0], false);
+            components.Add(c);
+            for (int i = 1; i < spec.Length; i++)
+            {
+                object[] child = spec[i] as object[] ?? new[] { spec[i] };
+                AddSceneObject(NewChild(c, ((Type)child[0]).Name).m_GameObject, child, components);
+            }
         }
 
         // ---- wiring ----
@@ -645,14 +663,55 @@ namespace UnityEngine
             return list;
         }
 
-        internal static void Wire(Component c, HashSet<Type> path)
+        static readonly Dictionary<Type, string> s_SceneData = new Dictionary<Type, string>();
+
+        // The values a scene file gives the components of this type (JSON of their serialized fields), set before wiring.
+        public static void AddSceneData(Type componentType, string json)
         {
+            s_SceneData[componentType] = json;
+        }
+
+        static readonly Dictionary<string, string> s_PrefabData = new Dictionary<string, string>();
+
+        // What the prefab at this Resources path holds that no caller asks for, in scene data: its root's "$type" (if any) with
+        // its values, and its "$children".
+        public static void AddPrefab(string path, string json)
+        {
+            s_PrefabData[path] = json;
+        }
+
+        internal static void FillPrefab(GameObject go, string path)
+        {
+            if (!s_PrefabData.TryGetValue(path, out string json)) return;
+            var values = Newtonsoft.Json.Linq.JObject.Parse(json);
+            if (values["$type"] != null) Author(go, ComponentType((string)values["$type"]), values, new HashSet<Type>());
+            else foreach (Newtonsoft.Json.Linq.JObject child in values["$children"])
+                Author(NewChild(go.m_Transform, (string)child["$name"] ?? (string)child["$type"]).m_GameObject, ComponentType((string)child["$type"]), child, new HashSet<Type>());
+        }
+
+        internal static void Wire(Component c, HashSet<Type> path, Newtonsoft.Json.Linq.JObject values = null)
+        {
+            HashSet<string> none = ApplySceneData(c, path, values);
+            WireElements(c, c, path);
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
                 Type ft = f.FieldType;
-                if (!(f.GetValue(c) is null)) continue;
-                if (ft == typeof(GameObject)) f.SetValue(c, NewChild(c, f.Name).m_GameObject);
+                if (!(f.GetValue(c) is null) || none.Contains(f.Name)) continue;
+                if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                // A serialized plain class is never null in Unity: it holds its defaults.
+                else if (ft.IsClass && ft.IsSerializable && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                         && !ft.IsGenericType && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    f.SetValue(c, Activator.CreateInstance(ft, true));
+                // A field naming a prefab refers to an asset, not to an object of the scene.
+                else if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && (ft == typeof(GameObject) || Creatable(ft)))
+                {
+                    var asset = new GameObject(f.Name, false) { m_IsAsset = true, m_Placeholder = true };
+                    f.SetValue(c, ft == typeof(GameObject) ? (object)asset : PlaceholderComponent(asset, ft));
+                }
+                else if (ft == typeof(GameObject)) f.SetValue(c, NewChild(c, f.Name).m_GameObject);
                 else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, NewChild(c, f.Name));
+                else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Component).Assembly && !(OwnWired(c, f) is null)) f.SetValue(c, OwnWired(c, f));
+                else if (typeof(Component).IsAssignableFrom(ft) && path.Contains(ft) && !(Ancestor(c, ft) is null)) f.SetValue(c, Ancestor(c, ft));
                 else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && !path.Contains(ft)
                          && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 {
@@ -665,11 +724,103 @@ namespace UnityEngine
             }
         }
 
+        // The elements of serialized arrays of plain classes get a blank child of the owner for each null reference field.
+        static void WireElements(Component owner, object target, HashSet<Type> path)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type ft = f.FieldType;
+                object v = f.GetValue(target);
+                if (v is Array refs && (ft.GetElementType() == typeof(GameObject) || typeof(Transform).IsAssignableFrom(ft.GetElementType())))
+                {
+                    // Scene data names the array's length; each empty slot is a blank child.
+                    for (int i = 0; i < refs.Length; i++)
+                        if (refs.GetValue(i) is null)
+                            refs.SetValue(ft.GetElementType() == typeof(GameObject) ? (object)NewChild(owner, f.Name).m_GameObject : NewChild(owner, f.Name), i);
+                }
+                else if (v is System.Collections.IList slots && target is Component && SlotType(ft) is Type st)
+                {
+                    // A slot the scene data leaves empty points at the scene's object of that kind below the owner, else at a blank child.
+                    for (int i = 0; i < slots.Count; i++)
+                    {
+                        if (!(slots[i] is null)) continue;
+                        Component c = SceneObjectBelow(owner.m_GameObject, st, slots);
+                        if (c is null && Creatable(st))
+                        {
+                            c = AddComponent(NewChild(owner, f.Name).m_GameObject, st, false);
+                            Wire(c, path);
+                        }
+                        slots[i] = c;
+                    }
+                }
+                else if (v is Array a && ft.GetElementType().IsClass && ft.GetElementType().IsSerializable && !typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                {
+                    foreach (object e in a)
+                        if (e != null) WireElements(owner, e, path);
+                }
+                else if (target is Component || !(v is null)) continue;
+                else if (ft == typeof(GameObject)) f.SetValue(target, NewChild(owner, f.Name).m_GameObject);
+                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(target, NewChild(owner, f.Name));
+                else if (Creatable(ConcreteKind(ft)))
+                {
+                    Component comp = AddComponent(NewChild(owner, f.Name).m_GameObject, ConcreteKind(ft), false);
+                    f.SetValue(target, comp);
+                    Wire(comp, path);
+                }
+            }
+        }
+
+        // The component type held by a serialized array or list of components.
+        static Type SlotType(Type ft)
+        {
+            Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+            return et != null && typeof(Component).IsAssignableFrom(et) && !typeof(Transform).IsAssignableFrom(et) ? et : null;
+        }
+
+        static Component SceneObjectBelow(GameObject go, Type type, System.Collections.IList taken)
+        {
+            foreach (Transform child in go.m_Transform.m_Children)
+            {
+                foreach (Component c in child.m_GameObject.m_Components)
+                    if (type.IsInstanceOfType(c) && !taken.Contains(c)) return c;
+                Component below = SceneObjectBelow(child.m_GameObject, type, taken);
+                if (!(below is null)) return below;
+            }
+            return null;
+        }
+
+        // A field of a type already on the wiring path points back at that owner above, as a prefab's back-reference does.
+        static Component Ancestor(Component c, Type type)
+        {
+            for (Transform t = c.m_GameObject.m_Transform.m_Parent; !(t is null); t = t.m_Parent)
+                if (!(t.m_GameObject.Find(type) is null)) return t.m_GameObject.Find(type);
+            return null;
+        }
+
+        // A game component the object already carries, or already wired under the same field name, is the one the scene's author points at.
+        static Component OwnWired(Component c, FieldInfo f)
+        {
+            Component own = c.m_GameObject.Find(f.FieldType);
+            if (!(own is null) && own != c) return own;
+            foreach (Transform child in c.transform.m_Children)
+                if (child.m_GameObject.name == f.Name && !(child.m_GameObject.Find(f.FieldType) is null)) return child.m_GameObject.Find(f.FieldType);
+            return null;
+        }
+
         static bool Creatable(Type type) => typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
             && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
+        // An abstract engine component is carried by its first concrete kind (a LayoutGroup by a layout group, a Graphic by a picture).
+        static Type ConcreteKind(Type type)
+        {
+            if (type.IsAbstract && type.Assembly == typeof(Component).Assembly)
+                return Array.Find(type.Assembly.GetTypes(), t => type.IsAssignableFrom(t) && Creatable(t)) ?? type;
+            return type;
+        }
+
         internal static Component PlaceholderChild(GameObject owner, Type type)
         {
+            type = ConcreteKind(type);
             if (!Creatable(type)) return null;
             return PlaceholderComponent(NewChild(owner.m_Transform, type.Name).m_GameObject, type);
         }
@@ -677,12 +828,22 @@ namespace UnityEngine
         internal static Component PlaceholderComponent(GameObject go, Type type)
         {
             if (!Creatable(type) || go.m_Destroyed) return null;
-            Component c = AddComponent(go, type, !go.m_IsAsset);
+            Component c = AddComponent(go, type, false);
+            // The object's own components point at each other: a field wired to a blank child of this type now points here.
+            foreach (Component o in go.m_Components.ToArray())
+                foreach (FieldInfo f in SerializedFields(o.GetType()))
+                    if (f.FieldType.IsAssignableFrom(type) && f.GetValue(o) is Component w && w != c && w.m_GameObject.name == f.Name && w.m_GameObject.m_Transform.m_Parent == go.m_Transform)
+                    {
+                        f.SetValue(o, c);
+                        Object.Destroy(w.m_GameObject);
+                    }
             Wire(c, new HashSet<Type> { type });
+            // As in a loaded prefab, the component and the objects wired below it wake once wired.
+            if (!go.m_IsAsset && go.activeInHierarchy) Activate(go);
             return c;
         }
 
-        static Transform NewChild(Component owner, string name)
+        internal static Transform NewChild(Component owner, string name)
         {
             var go = new GameObject(name, false) { m_Placeholder = true };
             go.m_Transform.m_Parent = owner.transform;

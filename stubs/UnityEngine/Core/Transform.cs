@@ -61,6 +61,8 @@ namespace UnityEngine
                 Transform next = null;
                 foreach (Transform c in t.m_Children)
                     if (c.name == part) { next = c; break; }
+                // Authored content (a placeholder prefab or wired object) holds any named child the caller looks for.
+                if (next is null && t.m_GameObject.IsPlaceholder) next = StubEngine.NewChild(t, part);
                 if (next is null) return null;
                 t = next;
             }

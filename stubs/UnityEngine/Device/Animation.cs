@@ -69,7 +69,8 @@ namespace UnityEngine
     }
 
     // Play or a trigger calls OnStateEnter then OnStateExit of the behaviours added with StubAddBehaviour (for that state, or for all when no state is named);
-    // asking GetBehaviours<T> for a type it has none of adds one for all states, as the placeholder prefab would have carried it.
+    // asking GetBehaviours<T> for a type it has none of adds one for all states, as the placeholder prefab would have carried it;
+    // such a made behaviour stands for the one authored on each state, so its public string fields (a state key) read the state's name.
     public class Animator : Behaviour
     {
         private static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
@@ -80,6 +81,7 @@ namespace UnityEngine
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly HashSet<int> m_Triggers = new HashSet<int>();
         private readonly List<KeyValuePair<StateMachineBehaviour, int>> m_Behaviours = new List<KeyValuePair<StateMachineBehaviour, int>>();
+        private readonly List<StateMachineBehaviour> m_Made = new List<StateMachineBehaviour>();
         private AnimatorStateInfo m_State;
         private bool m_HasState;
         private int m_PlayFrame;
@@ -132,6 +134,7 @@ namespace UnityEngine
             {
                 var made = (T)Activator.CreateInstance(typeof(T), true);
                 StubAddBehaviour(made);
+                m_Made.Add(made);
                 list.Add(made);
             }
             return list.ToArray();
@@ -173,6 +176,10 @@ namespace UnityEngine
             var targets = new List<StateMachineBehaviour>();
             foreach (var kv in m_Behaviours)
                 if (kv.Value == 0 || kv.Value == info.m_ShortName || kv.Value == info.m_FullPath) targets.Add(kv.Key);
+            foreach (var b in targets)
+                if (name != null && m_Made.Contains(b))
+                    foreach (var f in b.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+                        if (f.FieldType == typeof(string)) f.SetValue(b, name.Substring(name.LastIndexOf('.') + 1));
             foreach (var b in targets) b.OnStateEnter(this, info, 0);
             foreach (var b in targets) b.OnStateExit(this, info, 0);
         }

@@ -11,7 +11,7 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-        public Animator animator { get { return GetComponent<Animator>(); } }
+        public Animator animator { get { return gameObject.Find<Animator>(); } }
 
         public virtual bool IsInteractable()
         {

@@ -119,7 +119,7 @@ namespace UnityEngine.EventSystems
         internal static Camera EventCameraOf(GameObject go)
         {
             if (go == null) return null;
-            var canvas = go.GetComponentInParent<Canvas>();
+            var canvas = Canvas.FindInParents(go.transform);
             if (canvas == null) return Camera.main;
             return canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
         }

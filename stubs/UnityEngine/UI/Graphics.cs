@@ -36,21 +36,28 @@ namespace UnityEngine
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
         public bool pixelPerfect { get; set; }
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
+        public bool isRootCanvas { get { return FindInParents(transform.parent) == null; } }
         public Canvas rootCanvas
         {
             get
             {
                 Canvas root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                {
-                    var c = t.gameObject.Find<Canvas>();
-                    if (c != null) root = c;
-                }
+                for (var c = FindInParents(transform.parent); c != null; c = FindInParents(c.transform.parent)) root = c;
                 return root;
             }
         }
         public static void ForceUpdateCanvases() { }
+
+        // Looks up without adding: GetComponent on a placeholder object adds the component asked for.
+        internal static Canvas FindInParents(Transform from)
+        {
+            for (var t = from; t != null; t = t.parent)
+            {
+                var c = t.gameObject.Find<Canvas>();
+                if (c != null && t.gameObject.activeInHierarchy) return c;
+            }
+            return null;
+        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -140,7 +147,7 @@ namespace UnityEngine.UI
         }
         public virtual Texture mainTexture { get { return null; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+        public Canvas canvas { get { return Canvas.FindInParents(transform) ?? GetComponentInParent<Canvas>(); } }
         public int depth { get { return -1; } }
 
         public virtual void SetAllDirty() { }

@@ -74,6 +74,7 @@ namespace Game.DIY.Customized {
 			if (string.IsNullOrEmpty(path)) {
 				return;
 			}
+			path = DIYCustomizedData.GetAssetFullPath(path);
 			if (File.Exists(path)) {
 				File.Delete(path);
 			}

@@ -103,7 +103,7 @@ namespace Game.DIY.Video {
             // halfway. A 0.6 second wait uses 0.3.
             float endTime = Mathf.Min(_endTime, waitTime / 2);
             bool ending = false;
-            while (waitTime > 0) {
+            do {
                 yield return new WaitForEndOfFrame();
                 // The loop checks after the frame ends, so the will-end signal always fires once
                 // before PlayEnd, even for short clips.
@@ -113,7 +113,7 @@ namespace Game.DIY.Video {
                 }
                 this.PlayWillEnd();
                 ending = true;
-            }
+            } while (waitTime > 0);
             this.PlayEnd();
         }
 

@@ -1,0 +1,92 @@
+// Scene data that describes authored objects, as a scene or prefab file holds them (engine stand-in, stubs/UnityEngine).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public static partial class StubEngine
+    {
+        static readonly Dictionary<string, Type> s_ComponentTypes = new Dictionary<string, Type>();
+
+        // The scene data of the component's types, base first, then the values given to this one object; returns the
+        // reference fields given null, which stay None rather than wired.
+        static HashSet<string> ApplySceneData(Component c, HashSet<Type> path, JObject values)
+        {
+            var none = new HashSet<string>();
+            var types = new List<Type>();
+            for (Type t = c.GetType(); t != null && !IsCoreType(t); t = t.BaseType) types.Insert(0, t);
+            foreach (Type t in types)
+                if (s_SceneData.TryGetValue(t, out string data)) ApplySceneData(c, JObject.Parse(data), path, none);
+            if (values != null) ApplySceneData(c, values, path, none);
+            return none;
+        }
+
+        // A component reference (or array of them) given an object in scene data is an authored object: a blank child named after
+        // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
+        // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
+        // "$name" (else the type's name); "$parent" names a blank object between the owner and it.
+        static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
+        {
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                JToken v = values[f.Name];
+                if (v != null && v.Type == JTokenType.Null && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) none.Add(f.Name);
+                if (!typeof(Component).IsAssignableFrom(ft) || v == null) continue;
+                if (v is JObject one)
+                    f.SetValue(c, Authored(c, f.Name, ft, one, path));
+                else if (v is JArray many && f.FieldType.IsArray && many.Count > 0 && many.All(e => e is JObject))
+                {
+                    Array items = Array.CreateInstance(ft, many.Count);
+                    for (int i = 0; i < many.Count; i++) items.SetValue(Authored(c, f.Name, ft, (JObject)many[i], path), i);
+                    f.SetValue(c, items);
+                }
+                else continue;
+                values.Remove(f.Name);
+            }
+            if (values.Count > 0) JsonUtility.FromJsonOverwrite(values.ToString(), c);
+        }
+
+        static Component Authored(Component owner, string name, Type fieldType, JObject values, HashSet<Type> path)
+        {
+            GameObject go = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                ? new GameObject(name, false) { m_IsAsset = true, m_Placeholder = true }
+                : NewChild(values["$parent"] == null ? owner : NewChild(owner, (string)values["$parent"]), name).m_GameObject;
+            return Author(go, values["$type"] == null ? fieldType : ComponentType((string)values["$type"]), values, path);
+        }
+
+        static Component Author(GameObject go, Type type, JObject values, HashSet<Type> path)
+        {
+            Component comp = AddComponent(go, type, false);
+            if (values["$children"] is JArray children)
+                foreach (JObject child in children)
+                {
+                    Type childType = ComponentType((string)child["$type"]);
+                    Author(NewChild(comp, (string)child["$name"] ?? childType.Name).m_GameObject, childType, child, path);
+                }
+            if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
+            var own = (JObject)values.DeepClone();
+            own.Remove("$type");
+            own.Remove("$children");
+            own.Remove("$name");
+            own.Remove("$position");
+            own.Remove("$parent");
+            Wire(comp, new HashSet<Type>(path) { type }, own);
+            return comp;
+        }
+
+        static Type ComponentType(string name)
+        {
+            if (s_ComponentTypes.TryGetValue(name, out Type found)) return found;
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (Type t in a.GetTypes())
+                    if ((t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t)) found = t;
+            if (found == null) throw new ArgumentException("scene data names no component type " + name);
+            s_ComponentTypes[name] = found;
+            return found;
+        }
+    }
+}

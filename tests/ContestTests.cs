@@ -1,0 +1,303 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Game;
+using Game.GLD;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using ZenmeNia;
+using Object = UnityEngine.Object;
+
+public class ContestTests
+{
+    // A save whose tutorial is done, then the program's start up to the cover.
+    static void StartFinished(TestGame game)
+    {
+        File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+        game.StartTo("Cover");
+    }
+
+    static GLDControl Gld { get { return TallenorRoot.GetInstance<GLDControl>(); } }
+
+    // A scene button with this key, as the scene would hold it (under a popup, as a child of it).
+    static void Press(string key, Component parent = null)
+    {
+        var b = new GameObject(key).AddComponent<TallenorUINormalButton>();
+        TallenorUIButtonID id;
+        if (Enum.TryParse(key, out id)) b.ButtonID = id;
+        if (parent != null)
+        {
+            b.transform.SetParent(parent.transform, false);
+            parent.SendMessage("InitButton", SendMessageOptions.DontRequireReceiver);
+        }
+        StubInput.Tap(b.gameObject);
+        StubEngine.Frame();
+    }
+
+    // Authored content a prefab holds in a serialized field.
+    static void Author(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    [Fact]
+    public void FreeContestRunsFromStageChoiceToResult()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            StubEngine.Frames(60);
+            var contest = Object.FindObjectOfType<ContestSceneManager>();
+            Program.Run(new[] { "press", "StageFree" });
+            StubEngine.Frames(30);
+            var data = ContestData.Instance;
+            Assert.Equal(ContestStageID.DiyStudio, data.currentSelectStageInfo.stageID);
+            Assert.NotNull(Object.FindObjectOfType<ContestBonusPanel>());
+
+            Press("btnBounsReady");
+            Assert.Equal(ContestStep.Catwalk, data.currentStep);
+            Assert.NotNull(contest.transform.Find("SceneParent/content_diystudio"));
+
+            Press("btnVoteNext");
+            StubEngine.Frames(2);
+            Assert.Equal(ContestStep.Result, data.currentStep);
+            var result = contest.transform.Find("m_SceneUIPreant").GetChild(0).GetComponent<ContestResultView>();
+            Author(result, "_countDown", new[] { Sprite.Create(null, new Rect(), Vector2.zero), null, null });
+            StubEngine.Frames(120);
+
+            // A first contest is always second place; its likes go to the main role and the state is saved.
+            Assert.Equal(GLDVotePlace.Second, contest.m_ResultData_manager.Place);
+            Assert.InRange(contest.m_ResultData_manager.Likes, 54, 66);
+            Assert.Equal(contest.m_ResultData_manager.Likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+            Assert.Equal(1, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.FinishContest));
+            Assert.False(new GameRecordStateModel().GetGuideEnable("guide_map_contest"));
+            Assert.Equal(contest.m_ResultData_manager.Likes, new GLDStateModel().LeaderboardStateData.RankDatas.Single(r => r.RoleId == "player").Likes);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void FinishedNormalContestSavesNewNormalStage()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            StubEngine.Frames(60);
+            var data = ContestData.Instance;
+            int vip = (int)data.contestSaveData.vipStageID;
+            var contest = Object.FindObjectOfType<ContestSceneManager>();
+            Program.Run(new[] { "press", "StageNormal" });
+            Assert.Equal(ContestStageID.DiyStudio_2, data.currentSelectStageInfo.stageID);
+            Press("btnVoteNext");
+            StubEngine.Frames(2);
+            var saved = LitJson.JsonMapper.ToObject<ContestSaveData>(new GameRecordStateModel().GetString(ContestData.KEY_CONTEST_STAGE_SAVE_INFO), false);
+            Assert.Equal(ContestStageType.Normal, data.getStageInfoByID(saved.normalStageID).type);
+            Assert.Equal(vip, (int)saved.vipStageID);
+        }
+    }
+
+    [Fact]
+    public void CommitCountsContestOnceAndWinsOnlyForFirst()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var vote = Gld.VoteUnit;
+            Gld.StatisticsUnit.CompleteFlag(GLDStatisticsFlagType.DressUp);
+            Gld.StatisticsUnit.CompleteFlag(GLDStatisticsFlagType.UseRV);
+            var first = vote.CurrResultData;
+            Assert.Same(first, vote.CurrResultData);
+            vote.CommitContestResult();
+            vote.CommitContestResult();
+            Assert.Equal(1, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.FinishContest));
+            Assert.Equal(0, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.WinContest));
+            Assert.False(Gld.StatisticsUnit.IsFlagTouched(GLDStatisticsFlagType.AllStyling | GLDStatisticsFlagType.AllVoteCondition));
+            Assert.Equal(first.Likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+
+            // Later contests draw their place; a first place counts a win and raises the base likes.
+            GLDVoteResultData win = null;
+            for (int i = 0; i < 200 && win == null; i++)
+            {
+                var r = vote.CurrResultData;
+                if (r.Place == GLDVotePlace.First) win = r;
+                vote.CommitContestResult();
+            }
+            Assert.NotNull(win);
+            Assert.True(Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.WinContest) >= 1);
+            Assert.Equal(100 + 10 * Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.WinContest), Gld.LikeUnit.GenerateContestBaseLikes(GLDVotePlace.First));
+        }
+    }
+
+    [Fact]
+    public void LeaderboardMovesMainRoleByLikesAndAIGainAfterTimeAway()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var board = Gld.LeaderboardUnit;
+            Assert.Equal(7, board.MainRoleRankData.Ranking);
+            board.CommitMainRoleLikes(540, true);
+            // A tie passes the role above: 540 equals ai_03, so the main role is third.
+            Assert.Equal(3, board.MainRoleRankData.Ranking);
+            Assert.Equal(7, board.MainRoleRankData.LastRanking);
+            Assert.True(board.ShouldShowRanking);
+            Assert.Equal(Enumerable.Range(1, 7), board.RoleRankDatas.Select(r => r.Ranking));
+            Assert.Equal(board.RoleRankDatas.Select(r => r.Likes).OrderByDescending(l => l), board.RoleRankDatas.Select(r => r.Likes));
+
+            // Two days away: the AI rivals gain likes at the next start, and the ranking stays sorted.
+            int aiBefore = board.RoleRankDatas.Where(r => r.RoleId != board.MainRoleId).Sum(r => r.Likes);
+            TallenorRoot.GetInstance<GLDStateModel>().LastActiveTime = DateTime.Now.AddDays(-2);
+            TallenorRoot.GetInstance<GLDStateModel>().SaveState();
+            game.Restart();
+            StartFinished(game);
+            board = Gld.LeaderboardUnit;
+            Assert.True(board.RoleRankDatas.Where(r => r.RoleId != board.MainRoleId).Sum(r => r.Likes) > aiBefore);
+            Assert.Equal(540, board.MainRoleRankData.Likes);
+            Assert.Equal(board.RoleRankDatas.Select(r => r.Likes).OrderByDescending(l => l), board.RoleRankDatas.Select(r => r.Likes));
+            Assert.Equal(Enumerable.Range(1, 7), board.RoleRankDatas.Select(r => r.Ranking));
+        }
+    }
+
+    [Fact]
+    public void RenameFromRankPopupSavesNameAndRowShowsIt()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var popup = RankPopupControl.Create();
+            var grid = popup.transform.Find("grid");
+            var rows = Enumerable.Range(0, 7).Select(i => grid.Find("row" + i + "/Video/tip").parent.parent.GetComponent<RankItemControl>()).ToArray();
+            StubEngine.Frames(60);
+            var main = rows.Single(r => r.isMainData);
+            Assert.Equal("YOU", main.transform.Find("rolename").GetComponent<Text>().text);
+            Assert.Equal("7", main.transform.Find("ItemText").GetComponent<Text>().text);
+
+            StubInput.Tap(main.GetComponentsInChildren<TallenorUINormalButton>().Single(b => b.ButtonKey == "rank_set_name").gameObject);
+            StubEngine.Frames(30);
+            var rename = Object.FindObjectOfType<ShapingNamePopup>();
+            rename.transform.Find("m_InputField").GetComponent<InputField>().text = "Nia";
+            Press("Popup_Save", rename);
+            StubEngine.Frames(30);
+
+            var global = TallenorRoot.GetInstance<GameGlobalData>();
+            Assert.Equal("Nia", global.curRoleInfos.name);
+            Assert.True(global.roleMode.IsNameSet);
+            Assert.Equal("Nia", main.transform.Find("rolename").GetComponent<Text>().text);
+            Assert.Null(Object.FindObjectOfType<ShapingNamePopup>());
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    // The step the scene manager shows now (the one before it goes at the end of the frame).
+    static T Step<T>(ContestSceneManager contest) where T : Component
+    {
+        var ui = contest.transform.Find("m_SceneUIPreant");
+        return ui.GetChild(ui.childCount - 1).GetComponent<T>();
+    }
+
+    [Fact]
+    public void VoteRoundsGiveLikesForEachWonPickAndEndAfterFive()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            StubEngine.Frames(60);
+            var contest = Object.FindObjectOfType<ContestSceneManager>();
+            var data = ContestData.Instance;
+            data.currentSelectStageInfo = data.getStageInfoByID(ContestStageID.DiyStudio);
+            for (int i = 0; i < 10; i++) data.votePhotoTextureList.Add(new Texture2D(4, 4));
+            // The preview popup's close leads to the vote.
+            TallenorRoot.GetInstance<TallenorPopupClosedSignal>().Dispatch("PanelPreview");
+            var vote = Step<ContestVoteView>(contest);
+            Sprite full = Sprite.Create(null, new Rect(), Vector2.zero), empty = Sprite.Create(null, new Rect(), Vector2.zero);
+            Author(vote, "m_SpriteHeartFull", full);
+            Author(vote, "m_SpriteHeartEmpty", empty);
+            var hearts = (Image[])typeof(ContestVoteView).GetField("m_ProgressImages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vote);
+
+            int wins = 0;
+            for (int round = 0; round < 6; round++)
+            {
+                StubEngine.Frames(90);
+                int likes = Gld.LeaderboardUnit.MainRoleRankData.Likes;
+                string pick = round % 2 == 0 ? "btnVoteLeft" : "btnVoteRight";
+                Press(pick);
+                var score = vote.transform.Find(pick == "btnVoteLeft" ? "LeftScore/txtLeftScore" : "RightScore/txtRightScore").GetComponent<Text>();
+                StubEngine.Frames(40);
+                if (round == 5)
+                {
+                    // A sixth pick counts no more.
+                    Assert.Equal(likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+                    break;
+                }
+                bool won = hearts[round].sprite == full;
+                Assert.True(won || hearts[round].sprite == empty);
+                // A won pick has the larger share of the votes and gives likes to the main role.
+                Assert.Equal(won, int.Parse(score.text.TrimEnd('%')) > 50);
+                Assert.Equal(won, Gld.LeaderboardUnit.MainRoleRankData.Likes > likes);
+                if (won) wins++;
+            }
+            // Each round but the last uses up its two photos.
+            Assert.Equal(2, data.votePhotoTextureList.Count);
+            Assert.Equal(wins > 0, Gld.LeaderboardUnit.MainRoleRankData.Likes > 0);
+            Press("btnVoteNext");
+            StubEngine.Frames(2);
+            Assert.Equal(ContestStep.Result, data.currentStep);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    // A rising positive runway item, tapped once it is above the height given (or never), reports its timing.
+    static ContestCatwalkEffectType TapItem(Transform parent, float tapAboveY, bool positive = true)
+    {
+        var item = TallenorLoad.Instantiate<ContestCatwalkItemView>("UIPrefabs/ContestCatwalkItem", parent);
+        Author(item, "PositiveImages", new Sprite[1]);
+        Author(item, "PassiveImages", new Sprite[1]);
+        Author(item, "EffectImages", new Sprite[4]);
+        item.SetData(Vector3.zero, positive, parent.gameObject, false, false);
+        var effect = ContestCatwalkEffectType.None;
+        System.Action<ContestCatwalkEffectType> listen = e => effect = e;
+        ContestData.Instance.signalCatwalkEffect.AddListener(listen);
+        StubEngine.Frames(2);
+        for (int i = 0; i < 90 && item != null && effect == ContestCatwalkEffectType.None; i++)
+        {
+            if (item.transform.localPosition.y > tapAboveY)
+            {
+                StubInput.Tap(item.gameObject);
+                tapAboveY = float.MaxValue;
+            }
+            StubEngine.Frame();
+        }
+        ContestData.Instance.signalCatwalkEffect.RemoveListener(listen);
+        return effect;
+    }
+
+    [Fact]
+    public void CatwalkTapTimingRatesByHeightBelowPeakAndLetPassIsMiss()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            StubEngine.Frames(60);
+            var parent = Object.FindObjectOfType<ContestSceneManager>().transform.Find("SceneParent");
+            // The item rises from -450 to its peak at 0: within 100 of the peak is Perfect, within 200 Cool, lower Good.
+            Assert.Equal(ContestCatwalkEffectType.Good, TapItem(parent, -440));
+            Assert.Equal(ContestCatwalkEffectType.Cool, TapItem(parent, -200));
+            Assert.Equal(ContestCatwalkEffectType.Perfect, TapItem(parent, -100));
+            Assert.Equal(ContestCatwalkEffectType.Miss, TapItem(parent, float.MaxValue));
+
+            // A negative item tapped makes the role play the loser pose and rates nothing.
+            bool loser = false;
+            ContestData.Instance.signalRolePlayLoser.AddListener(() => loser = true);
+            Assert.Equal(ContestCatwalkEffectType.None, TapItem(parent, -440, false));
+            Assert.True(loser);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+}

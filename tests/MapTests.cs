@@ -1,0 +1,311 @@
+using System;
+using System.IO;
+using System.Linq;
+using Game;
+using Game.DIY;
+using Game.GLD;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ZenmeNia;
+
+public class MapTests
+{
+    // A save whose intro and tutorial are at the given point.
+    static void Save(bool ftueFinished, int step)
+    {
+        var record = new GameRecordStateModel();
+        record.IsIntroFinished = step > 0;
+        record.GameFlowStep = step;
+        record.IsFTUEFinished = ftueFinished;
+    }
+
+    static void Until(Func<bool> done, int maxFrames = 600)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            StubEngine.Frame();
+        }
+        Assert.True(done(), SceneManager.GetActiveScene().name + " " + string.Join("\n", StubEngine.Errors.Take(20)));
+    }
+
+    static void EnterMap(TestGame game)
+    {
+        game.StartTo("Cover");
+        TallenorMainController.EnterScene(TallenorSceneID.Map);
+        Until(() => SceneManager.GetActiveScene().name == "Map");
+    }
+
+    // A finger on the scene's button with this id or key, as the player's press does.
+    static void Press(string key)
+    {
+        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
+        TallenorUIButtonID id;
+        if (Enum.TryParse(key, out id))
+        {
+            button.ButtonID = id;
+        }
+        StubInput.Tap(button.gameObject);
+        UnityEngine.Object.Destroy(button.gameObject);
+        StubEngine.Frames(200);
+    }
+
+    // The map guide's focus button, which the guide waits on.
+    static void TapMapGuide()
+    {
+        Button focus = UnityEngine.Object.FindObjectOfType<GameMapSceneManager>().focusUIParent.GetComponentInChildren<Button>();
+        StubInput.Tap(focus.gameObject);
+        StubEngine.Frames(200);
+    }
+
+    static GameRecordStateModel Record { get { return TallenorRoot.GetInstance<GameRecordStateModel>(); } }
+
+    static GLDTimerUnit Timers { get { return TallenorRoot.GetInstance<GLDControl>().TimerUnit; } }
+
+    [Fact]
+    public void EnteringTheMapSavesAvatarsShowsTheRankAndOpensScenes()
+    {
+        using (var game = new TestGame())
+        {
+            Save(true, 5);
+            EnterMap(game);
+            StubEngine.Frames(200);
+
+            foreach (string name in new[] { "characterAvatarImageBig", "characterAvatarImage", "characterAvatarImageSamll" })
+            {
+                Assert.True(File.Exists(new GameGlobalData().GetTexturePersistentDataPath(name)), name);
+            }
+            GLDLeaderboardUnit board = TallenorRoot.GetInstance<GLDControl>().LeaderboardUnit;
+            Text rank = UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "m_rankingText");
+            Assert.Equal(board.MainRoleRankData.Ranking + "/" + board.RankRoleTotalCount, rank.text);
+
+            Press("Dressup");
+            Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
+            StubInput.Back();
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void MapButtonsWaitForTheRequestSystemStartup()
+    {
+        using (var game = new TestGame())
+        {
+            Save(true, 5);
+            EnterMap(game);
+            Press("Rank");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
+
+            StubEngine.Frames(200);
+            Press("Rank");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
+        }
+    }
+
+    [Fact]
+    public void TutorialWalksFromANewSaveToFinished()
+    {
+        using (var game = new TestGame())
+        {
+            game.StartTo("Cover");
+            // Step 0: the intro's guide sends the player to the DIY top.
+            DIYConfigData.Instance.CurrSceneType = DIYSceneType.Top;
+            TallenorMainController.EnterScene(TallenorSceneID.DIY);
+            Until(() => SceneManager.GetActiveScene().name == "DIY");
+            // The DIY is left as the player leaves it: a style, then Next through every step.
+            StubEngine.Frames(200);
+            StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
+            for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
+            {
+                Program.Run(new[] { "press", "DIY_StepNext" });
+                StubEngine.Frames(90);
+            }
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+            Assert.True(Record.IsIntroFinished);
+
+            // Step 1 becomes 2 once the request system has started and the new video's popup is closed;
+            // the dress-up guide waits on its button.
+            StubEngine.Frames(200);
+            Program.Run(new[] { "press", "DIY_VideoPopupClose" });
+            StubEngine.Frames(200);
+            Assert.Equal(2, Record.GameFlowStep);
+            TapMapGuide();
+            Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
+            Press("Common_Complete");
+            Assert.Equal(3, Record.GameFlowStep);
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+
+            StubEngine.Frames(200);
+            TapMapGuide();
+            Assert.Equal("Contest", SceneManager.GetActiveScene().name);
+
+            game.Restart();
+            Assert.Equal(3, new GameRecordStateModel().GameFlowStep);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void OrderStepMakesOneRequestAndEnteringDIYFinishesTheTutorial()
+    {
+        using (var game = new TestGame())
+        {
+            Save(false, 4);
+            EnterMap(game);
+            StubEngine.Frames(200);
+            Assert.Single(Game.DIY.Request.DIYRequestData.Instance.ContentDatas);
+
+            Press("DIY");
+            Assert.Equal("DIY", SceneManager.GetActiveScene().name);
+            Assert.True(Record.IsFTUEFinished);
+            Assert.Equal(5, Record.GameFlowStep);
+        }
+    }
+
+    [Fact]
+    public void DailyGiftTimerIsReachedAfterADayAcrossARestart()
+    {
+        using (var game = new TestGame())
+        {
+            game.StartTo("Cover");
+            Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
+            Assert.True(Timers.StartTimer(GLDTimerID.DailyGift));
+
+            game.Restart();
+            game.StartTo("Cover");
+            Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
+
+            // The device clock moves a day: the saved target is now a day behind it.
+            TallenorTimerData timer = TallenorRoot.GetInstance<GLDStateModel>().TimerDic[GLDTimerID.DailyGift.ToString()];
+            timer.TargetTicks -= TimeSpan.FromDays(1).Ticks;
+            TallenorRoot.GetInstance<GLDStateModel>().SaveState();
+
+            game.Restart();
+            game.StartTo("Cover");
+            Assert.True(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
+            Assert.Single(StubEngine.Errors, e => e.Contains("OnTimerTargetReached: DailyGift"));
+
+            // Sent once per run until the timer starts again.
+            int sent = 0;
+            TallenorRoot.GetInstance<GLDTimerTargetReachedSignal>().AddListener(id => sent++);
+            Timers.TimerTick();
+            Assert.Equal(0, sent);
+            Timers.FinishTimer(GLDTimerID.DailyGift);
+            Timers.StartTimer(GLDTimerID.DailyGift);
+            Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
+            Assert.Equal(1, Timers.GetTimerFinishCount(GLDTimerID.DailyGift));
+        }
+    }
+
+    [Fact]
+    public void NotificationsAreRegisteredOnceAfterTheTutorialForTheRunningTimers()
+    {
+        using (var game = new TestGame())
+        {
+            Save(false, 4);
+            game.StartTo("Cover");
+            Timers.StartTimer(GLDTimerID.DailyGift);
+            TallenorLocalNotification.Scheduled.Clear();
+            TallenorMainController.EnterScene(TallenorSceneID.Map);
+            StubEngine.Frames(300);
+            Assert.Empty(TallenorLocalNotification.Scheduled);
+
+            Record.IsFTUEFinished = true;
+            Press("Dressup");
+            StubInput.Back();
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+            StubEngine.Frames(200);
+            var scheduled = Assert.Single(TallenorLocalNotification.Scheduled);
+            Assert.Equal(Timers.GetTimerData(GLDTimerID.DailyGift).TargetTime, scheduled.Key);
+            Assert.NotEqual("txt_notification_daily_gift", scheduled.Value);
+            Assert.True(Record.IsRegisterNotifications);
+
+            Press("Dressup");
+            StubInput.Back();
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+            StubEngine.Frames(200);
+            Assert.Single(TallenorLocalNotification.Scheduled);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+    [Fact]
+    public void LockedEntriesAreGreyedAndTurnWhiteWhenTheirSceneIsBoughtOnTheMap()
+    {
+        using (var game = new TestGame())
+        {
+            Save(true, 5);
+            EnterMap(game);
+            StubEngine.Frames(200);
+            Image salon = UnityEngine.Object.FindObjectsOfType<SceneEnterButton>().First(b => !(b is DIYSceneEnterButton)).GetComponentInChildren<Image>();
+            Image dress = UnityEngine.Object.FindObjectOfType<DIYSceneEnterButton>().GetComponentInChildren<Image>();
+            Assert.Equal(150f / 255f, salon.color.r, 3);
+            Assert.Equal(150f / 255f, dress.color.r, 3);
+
+            // Buying one product while on the Map un-greys only the entry it unlocks.
+            var store = TallenorRoot.GetInstance<TallenorStoreControl>();
+            store.OnPurchaseSucceeded(TallenorStoreID.HairSalon);
+            Assert.Equal(1f, salon.color.r, 3);
+            Assert.Equal(150f / 255f, dress.color.r, 3);
+            store.OnPurchaseSucceeded(TallenorStoreID.DressDIY);
+            Assert.Equal(1f, dress.color.r, 3);
+
+            // Bought entries are no longer greyed on the next visit.
+            Press("Dressup");
+            StubInput.Back();
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+            StubEngine.Frames(5);
+            Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<DIYSceneEnterButton>().GetComponentInChildren<Image>().color.r, 3);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DraggingOnTheMapTurnsTheCameraWhichEasesBackOnRelease()
+    {
+        using (var game = new TestGame())
+        {
+            Save(true, 5);
+            EnterMap(game);
+            StubEngine.Frames(200);
+            Transform pivot = UnityEngine.Object.FindObjectOfType<GameDummyMapCameraController>().GetComponentInChildren<GameDummyMapCameraControl>().transform.Find("m_Pivot");
+            Assert.Equal(0f, pivot.localEulerAngles.y, 2);
+
+            Program.Run(new[] { "drag", "GameMapSceneManager", "300", "0" });
+            Assert.InRange(pivot.localEulerAngles.y, 5f, 60f);
+            StubEngine.Frames(300);
+            Assert.True(pivot.localEulerAngles.y < 0.1f || pivot.localEulerAngles.y > 359.9f, pivot.localEulerAngles.ToString());
+            Assert.Empty(game.Exceptions);
+        }
+    }
+    [Fact]
+    public void BuyButtonOfALockPopupReachesTheStoreWhichAnswersUnpaidSoTheLockStays()
+    {
+        using (var game = new TestGame())
+        {
+            Save(true, 5);
+            EnterMap(game);
+            StubEngine.Frames(200);
+            Press("Hairsalon");
+            Assert.NotNull(GameObject.Find("SceneLock"));
+
+            var log = new System.Collections.Generic.List<string>();
+            Action<string> sink = StubEngine.LogSink;
+            StubEngine.LogSink = log.Add;
+            try
+            {
+                Program.Run(new[] { "press", "m_BuyButton" });
+            }
+            finally
+            {
+                StubEngine.LogSink = sink;
+            }
+            Assert.Contains(log, l => l.Contains("com.lanberex.diyfashion.hairsalon") && l.Contains("not paid"));
+            Assert.NotNull(GameObject.Find("SceneLock"));
+            Assert.True(TallenorRoot.GetInstance<GameGlobalData>().IsSceneLock(TallenorSceneID.Hairsalon, DIYSceneType.None));
+            Assert.Empty(game.Exceptions);
+        }
+    }
+}

@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Game;
+using Game.DIY;
+using Game.DIY.Request;
+using Game.DIY.Video;
+using Game.GLD;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using ZenmeNia;
+
+public class OrderVideoTests
+{
+    // The saved requests and videos are read once a run; a new run on a new save reads them afresh.
+    static TestGame NewGame()
+    {
+        typeof(DIYRequestData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(DIYVideoRecordData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        var game = new TestGame();
+        File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+        return game;
+    }
+
+    static void Press(string key)
+    {
+        var b = new GameObject(key).AddComponent<TallenorUINormalButton>();
+        TallenorUIButtonID id;
+        if (Enum.TryParse(key, out id)) b.ButtonID = id;
+        StubInput.Tap(b.gameObject);
+        UnityEngine.Object.Destroy(b.gameObject);
+        StubEngine.Frame();
+    }
+
+    static void FramesTo(string scene)
+    {
+        for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != scene; i++) StubEngine.Frame();
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        StubEngine.Frames(60);
+    }
+
+    static void ToMap(TestGame game)
+    {
+        game.StartTo("Cover");
+        Press("btnCoverPageStart");
+        FramesTo("Map");
+    }
+
+    // Exceptions raised in the order and video code (the DIY steps and the rank popup are other jobs').
+    static string[] OwnExceptions(TestGame game)
+    {
+        return game.Exceptions.Where(e => e.Contains("Game.DIY.Request") || e.Contains("Game.DIY.Video") || e.Contains("DIYRequest")).ToArray();
+    }
+
+    static T Get<T>() { return TallenorRoot.GetInstance<T>(); }
+
+    // The DIY as its steps do it: the dress is set, the order's steps are used and recorded, then the DIY is left by its last step.
+    static void DoDIY(DIYRequestContentData order)
+    {
+        var dm = UnityEngine.Object.FindObjectOfType<DIYSceneManager>();
+        dm.DressItemData = dm.SceneConfigData.GetItemData(dm.SceneConfigData.ItemDatas.Keys.First());
+        Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
+        Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
+        if (order != null)
+        {
+            foreach (var step in order.StepDatas)
+            {
+                Get<DIYRequestUseContentStepSignal>().Dispatch(step.StepType, string.IsNullOrEmpty(step.FuzzyId) ? step.ContentId : step.FuzzyId);
+            }
+        }
+        Get<DIYVideoEndStepRecordSignal>().Dispatch();
+        Get<DIYVideoCaptureRecordCoverSignal>().Dispatch(UnityEngine.Object.FindObjectOfType<DIYCameraControl>());
+        typeof(DIYSceneManager).GetMethod("EnterNextScene", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dm, null);
+        FramesTo("Map");
+    }
+
+    [Fact]
+    public void OrderComesOnTheMapIsDoneInDIYAndIsResultedOnTheMap()
+    {
+        using (var game = NewGame())
+        {
+            ToMap(game);
+            StubEngine.Frames(11 * 30);
+            var order = DIYRequestData.Instance.ContentDatas.Single();
+            Assert.True(File.Exists(Path.Combine(game.DataPath, "diy", "diy_request_data.json")));
+            Assert.Equal("1", UnityEngine.Object.FindObjectOfType<DIYRequestBadge>().GetComponentsInChildren<UnityEngine.UI.Text>().First().text);
+
+            Press("Map_Btn_Order");
+            StubEngine.Frames(60);
+            Assert.Same(order, UnityEngine.Object.FindObjectOfType<DIYRequestContentPanel>().ContentData);
+            Press("DIY_Request_Content_Go");
+            FramesTo("DIY");
+            Assert.Same(order, DIYRequestData.Instance.CurrContentData);
+            Assert.Equal(order.SceneType, DIYConfigData.Instance.CurrSceneType);
+
+            DoDIY(order);
+            Assert.All(order.StepDatas, s => Assert.True(s.IsFinished));
+            StubEngine.Frames(10 * 30);
+
+            Assert.Empty(DIYRequestData.Instance.ContentDatas);
+            Assert.True(Get<GLDControl>().StatisticsUnit.IsFlagCompleted(GLDStatisticsFlagType.CompleteRequest));
+            var video = DIYVideoRecordData.Instance.VideoDatas.Single();
+            Assert.Contains(video.CommentDatas, c => c.FollowerId == order.FollowerId && c.Level == DIYVideoUICommentLevel.Excellent);
+            Assert.Empty(OwnExceptions(game));
+        }
+    }
+
+    static bool Playing { get { return UnityEngine.Object.FindObjectOfType<DIYVideoPlayer>() != null; } }
+
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 1800 && !done(); i++) StubEngine.Frame();
+        Assert.True(done());
+    }
+
+    [Fact]
+    public void DIYFromTheMapPlaysItsVideoWhichIsReplayedPostedAndClosedToTheRankChange()
+    {
+        using (var game = NewGame())
+        {
+            ToMap(game);
+            // Likes from earlier work, just short of the sixth place's 60.
+            var board = Get<GLDControl>().LeaderboardUnit;
+            board.CommitMainRoleLikes(20, true);
+            Assert.False(board.ShouldShowRanking);
+
+            // A DIY from its Map button: a style, a pattern placed (as its putter records it), then Next through every step.
+            Program.Run(new[] { "press", "DIY" });
+            StubEngine.Frames(60);
+            StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
+            Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
+            Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
+            for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
+            {
+                Program.Run(new[] { "press", "DIY_StepNext" });
+                for (int f = 0; f < 90 && SceneManager.GetActiveScene().name == "DIY"; f++) StubEngine.Frame();
+            }
+            Until(() => SceneManager.GetActiveScene().name == "Map");
+
+            // The new video's popup opens by itself and plays it through its avatars, effects and step.
+            var video = DIYVideoRecordData.Instance.VideoDatas.Single();
+            Assert.True(File.Exists(Path.Combine(game.DataPath, "diy", video.CoverAssetPath)));
+            var content = DIYVideoRecordData.LoadContentData(video.ContentAssetPath);
+            Assert.Equal(new[] { DIYStepType.Pattern }, content.StepSequence);
+            Assert.Equal(new[] { DIYVideoUnitType.Avatar, DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar }, content.UnitSequence);
+            Until(() => Playing);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
+            // Its likes went to the leaderboard when its status first showed.
+            Assert.True(video.IsStatusShowed);
+            Assert.Equal(20 + video.LikeCount, board.MainRoleRankData.Likes);
+            Until(() => !Playing);
+            StubEngine.Frames(60);
+
+            Program.Run(new[] { "press", "DIY_VideoPlay" });
+            Until(() => Playing);
+            Program.Run(new[] { "press", "DIY_VideoExit" });
+            StubEngine.Frames(30);
+            Assert.False(Playing);
+
+            Program.Run(new[] { "press", "DIY_VideoPost" });
+            Program.Run(new[] { "press", "DIY_VideoPopupClose" });
+            StubEngine.Frames(60);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
+            Assert.True(DIYVideoRecordData.Instance.VideoDatas.Single().IsPosted);
+
+            // The video's likes passed the sixth place: the rank popup shows the move.
+            Assert.Equal(6, board.MainRoleRankData.Ranking);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
+            StubEngine.Frames(120);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void RequestRewardGrowsWithFinishedStepsAndAFullOrderEarnsTheBonus()
+    {
+        using (var game = NewGame())
+        {
+            ToMap(game);
+            var likes = Get<GLDControl>().LikeUnit;
+            Assert.Equal(0, likes.GenerateVideoRequestRewardLikes(200, 0, 0));
+            int two = likes.GenerateVideoRequestRewardLikes(200, 3, 2);
+            int one = likes.GenerateVideoRequestRewardLikes(200, 3, 1);
+            int all = likes.GenerateVideoRequestRewardLikes(200, 3, 3);
+            Assert.True(one > 0 && two - one == one, "each finished step adds the same share");
+            Assert.True(all > two + one, "a full order adds the completion bonus");
+            Assert.True(likes.GenerateVideoStatusData(3, 3).Likes > likes.GenerateVideoStatusData(0, 0).Likes);
+        }
+    }
+
+    [Fact]
+    public void GeneratedRequestsKeepTheirFollowerStartWithStyleAndStayWithinTheStepLimit()
+    {
+        using (var game = NewGame())
+        {
+            ToMap(game);
+            var missions = Get<GLDControl>().MissionUnit;
+            for (int id = 1; id <= 12; id++)
+            {
+                var content = missions.GenerateRequestContent(id, "follower_01");
+                Assert.Equal(id, content.Id);
+                Assert.Equal("follower_01", content.FollowerId);
+                Assert.Equal(DIYStepType.Style, content.StepDatas[0].StepType);
+                Assert.InRange(content.StepDatas.Count, 1, DIYRequestConfigData.CONTENT_STEP_MAX_COUNT);
+                Assert.Equal(content.StepDatas.Count, content.StepDatas.Select(s => s.StepType).Distinct().Count());
+                Assert.True(content.RewardLikes > 0);
+            }
+        }
+    }
+
+    [Fact]
+    public void OpenRequestsAreSavedAndReadBackAndIdsAreNotReused()
+    {
+        using (var game = NewGame())
+        {
+            var data = DIYRequestData.Instance;
+            var first = new DIYRequestContentData { Id = 1, FollowerId = "follower_01" };
+            data.AddContentData(first);
+            data.AddContentData(new DIYRequestContentData { Id = 1, FollowerId = "follower_02" });
+            data.AddContentData(new DIYRequestContentData { Id = 2, FollowerId = "follower_02" });
+            data.NextContentId = 3;
+            data.RemoveContentData(first);
+            data.ProcessingContentId = 2;
+
+            typeof(DIYRequestData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            game.Restart();
+            var read = DIYRequestData.Instance;
+            Assert.Equal("follower_02", read.ContentDatas.Single().FollowerId);
+            Assert.Equal(3, read.NextContentId);
+            Assert.Null(read.CurrContentData);
+        }
+    }
+
+    [Fact]
+    public void VideoIndexKeepsTheTenNewestAndDeletesTheOldestFiles()
+    {
+        using (var game = NewGame())
+        {
+            var data = DIYVideoRecordData.Instance;
+            for (int i = 0; i < DIYVideoConfigData.VIDEO_MAX_COUNT + 1; i++)
+            {
+                Assert.True(data.SaveVideoData(new DIYVideoContentData(), new Texture2D(4, 4), new Texture2D(2, 2), new GLDLikeStatusData { Likes = i }));
+            }
+            Assert.Equal(DIYVideoConfigData.VIDEO_MAX_COUNT, data.VideoDatas.Count);
+            Assert.Equal("diy_video_001.json", data.VideoDatas[0].ContentAssetPath);
+            Assert.Same(data.VideoDatas.Last(), data.CurrVideoData);
+            string dir = Path.Combine(game.DataPath, "diy");
+            Assert.False(File.Exists(Path.Combine(dir, "diy_video_000.json")));
+            Assert.False(File.Exists(Path.Combine(dir, "diy_video_000_cover.png")));
+            Assert.True(File.Exists(Path.Combine(dir, "diy_video_010_cover_small.png")));
+            Assert.NotNull(DIYVideoRecordData.LoadContentData("diy_video_010.json"));
+            Assert.Null(DIYVideoRecordData.LoadContentData("diy_video_000.json"));
+        }
+    }
+}
