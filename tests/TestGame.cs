@@ -35,6 +35,12 @@ public sealed class TestGame : IDisposable
                 }
             }
         }
+        // ...and without the DIY asset pools, which cache loaded files by their names in the save folder.
+        foreach (string pool in new[] { "_assetPools", "_assetPaths" })
+        {
+            ((System.Collections.IDictionary)typeof(Game.DIY.Customized.DIYCustomizedHelper)
+                .GetField(pool, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        }
     }
 
     // The program's own start: scene 0, then frames until the scene named is loaded.
