@@ -50,11 +50,16 @@ public static class Program
         StubEngine.AddScene("Startup", typeof(GameStartup));
         StubEngine.AddScene("Root", typeof(GameRoot));
         StubEngine.AddScene("Cover", typeof(GameCoverSceneManage));
+        // The cover holds its logo and the Start button's group hidden until the age gate is passed.
+        StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"$parent\":{\"$name\":\"Start\",\"$active\":false}}}");
         // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
             new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) }, new[] { typeof(DIYSceneEnterButton), typeof(UnityEngine.UI.Image) } },
             typeof(Game.DIY.Request.DIYRequestSystem), typeof(Game.DIY.Request.DIYRequestBadge), typeof(GameDummyMapCameraController));
-        StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"_sceneLockButton\":[null],\"_diySceneLockButton\":[null]}");
+        // Its tutorial focus and hand, hidden until a guide shows them, and its order button, where the order guide points and which it clicks.
+        StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"_sceneLockButton\":[null],\"_diySceneLockButton\":[null],"
+            + "\"focusUIParent\":{\"$active\":false},\"handTipParent\":{\"$active\":false},"
+            + "\"orderTrans\":{\"$children\":[{\"$type\":\"TallenorUINormalButton\",\"$name\":\"Map_Btn_Order\",\"m_ButtonID\":\"Map_Btn_Order\",\"m_UseButtonID\":true}]}}");
         StubEngine.AddSceneData(typeof(SceneEnterButton), "{\"_sceneId\":\"Hairsalon\"}");
         StubEngine.AddSceneData(typeof(DIYSceneEnterButton), "{\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\"}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Intro), typeof(IntroSceneModule), typeof(IntroSceneManager));
@@ -70,14 +75,35 @@ public static class Program
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
+        // The makeup item prefabs, each with its lock below the button.
+        foreach (string item in new[] { "Cheek", "Lipgloss", "Lipstick", "Painting", "EyeShadow", "EyeLine", "EyeLash", "Eyebrow", "EyeColor" })
+        {
+            StubEngine.AddPrefab("prefabs/Makeup_Item_" + item, "{\"$children\":[{\"$type\":\"GameButtonStateControl\",\"$name\":\"State\"}]}");
+        }
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Hairsalon), typeof(HairsalonSceneModule), typeof(HairsalonSceneManager));
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager));
-        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result.
+        // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
+            new object[] { typeof(Canvas), typeof(GoldAddStarControl) });
+        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result with its three countdown sprites, its three places (each with its three rank marks) and the fans target in its rank button.
         StubEngine.AddPrefab("UIPrefabs/Prefab_SelectTheme", "{\"$children\":[{\"$type\":\"ContestStageItemView\",\"$name\":\"StageFree\",\"type\":0},"
             + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Vote", "{\"$type\":\"ContestVoteView\",\"m_ProgressImages\":[{},{},{},{},{}],"
             + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"}}");
-        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\"}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"_countDown\":[null,null,null],"
+            + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
+            + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
+        // The scene's photo factory; the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
+        // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
+        // step's buttons and the photo's corners for the download.
+        StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"}}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Contest", "{\"$type\":\"ContestCatwalkView\",\"CatwalkProgressImage\":{\"$parent\":\"CatwalkProgress\"},"
+            + "\"takePhotoButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"TakePhoto\"},"
+            + "\"m_SmallPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"ContestCatwalkPhotoItemView\",\"index\":" + i + "}")) + "],"
+            + "\"m_BigPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"TallenorUISelectableButton\",\"m_ButtonKey\":\"btnSelectPhoto" + i
+                + "\",\"$children\":[{\"$type\":\"UnityEngine.UI.Image\",\"$name\":\"content\"}]}")) + "],"
+            + "\"m_btnNext\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnSelectPhotoNext\",\"$active\":false}}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_FilterSticker", "{\"$type\":\"ContestFilterStickerView\",\"m_btnDownload\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnDownload\"},"
+            + "\"m_btnFilterNext\":{\"m_ButtonKey\":\"btnFilterNext\"},\"m_btnStickerNext\":{\"m_ButtonKey\":\"btnStickerNext\"},\"m_EndPos\":{\"$position\":[292,316]}}");
         StubEngine.AddScene("DIYVideo", typeof(Game.DIY.Video.DIYVideoPlayer), typeof(CameraCutscene.CutsceneControl));
         // The role picker prefab's selection marks, one a preset model.
         // The rank popup prefab's rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.

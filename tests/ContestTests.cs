@@ -44,43 +44,6 @@ public class ContestTests
     }
 
     [Fact]
-    public void FreeContestRunsFromStageChoiceToResult()
-    {
-        using (var game = new TestGame())
-        {
-            StartFinished(game);
-            TallenorMainController.EnterScene(TallenorSceneID.Contest);
-            StubEngine.Frames(60);
-            var contest = Object.FindObjectOfType<ContestSceneManager>();
-            Program.Run(new[] { "press", "StageFree" });
-            StubEngine.Frames(30);
-            var data = ContestData.Instance;
-            Assert.Equal(ContestStageID.DiyStudio, data.currentSelectStageInfo.stageID);
-            Assert.NotNull(Object.FindObjectOfType<ContestBonusPanel>());
-
-            Press("btnBounsReady");
-            Assert.Equal(ContestStep.Catwalk, data.currentStep);
-            Assert.NotNull(contest.transform.Find("SceneParent/content_diystudio"));
-
-            Press("btnVoteNext");
-            StubEngine.Frames(2);
-            Assert.Equal(ContestStep.Result, data.currentStep);
-            var result = contest.transform.Find("m_SceneUIPreant").GetChild(0).GetComponent<ContestResultView>();
-            Author(result, "_countDown", new[] { Sprite.Create(null, new Rect(), Vector2.zero), null, null });
-            StubEngine.Frames(120);
-
-            // A first contest is always second place; its likes go to the main role and the state is saved.
-            Assert.Equal(GLDVotePlace.Second, contest.m_ResultData_manager.Place);
-            Assert.InRange(contest.m_ResultData_manager.Likes, 54, 66);
-            Assert.Equal(contest.m_ResultData_manager.Likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
-            Assert.Equal(1, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.FinishContest));
-            Assert.False(new GameRecordStateModel().GetGuideEnable("guide_map_contest"));
-            Assert.Equal(contest.m_ResultData_manager.Likes, new GLDStateModel().LeaderboardStateData.RankDatas.Single(r => r.RoleId == "player").Likes);
-            Assert.Empty(game.Exceptions);
-        }
-    }
-
-    [Fact]
     public void FinishedNormalContestSavesNewNormalStage()
     {
         using (var game = new TestGame())
@@ -212,6 +175,7 @@ public class ContestTests
             var data = ContestData.Instance;
             data.currentSelectStageInfo = data.getStageInfoByID(ContestStageID.DiyStudio);
             for (int i = 0; i < 10; i++) data.votePhotoTextureList.Add(new Texture2D(4, 4));
+            data.playerPhotoDict[0] = new Texture2D(4, 4);
             // The preview popup's close leads to the vote.
             TallenorRoot.GetInstance<TallenorPopupClosedSignal>().Dispatch("PanelPreview");
             var vote = Step<ContestVoteView>(contest);
@@ -297,6 +261,172 @@ public class ContestTests
             ContestData.Instance.signalRolePlayLoser.AddListener(() => loser = true);
             Assert.Equal(ContestCatwalkEffectType.None, TapItem(parent, -440, false));
             Assert.True(loser);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+    static void Run(string command, int frames)
+    {
+        Program.Run(command.Split(' '));
+        StubEngine.Frames(frames);
+    }
+
+    static void Tap(Component c)
+    {
+        StubInput.Tap(c.gameObject);
+        StubEngine.Frame();
+    }
+
+    // From the start of a free contest: the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
+    static ContestFilterStickerView ShootAndPick(string pick)
+    {
+        TallenorMainController.EnterScene(TallenorSceneID.Contest);
+        StubEngine.Frames(60);
+        Run("press StageFree", 30);
+        Run("press btnBounsReady", 60);
+        for (int i = 0; i < 3; i++) Run("press TakePhoto", 30);
+        Run("frames 150", 0);
+        Run("press " + pick, 10);
+        Run("press btnSelectPhotoNext", 60);
+        return Object.FindObjectOfType<ContestFilterStickerView>();
+    }
+
+    [Fact]
+    public void FreeContestRunsThroughPhotoFilterAndStickersToResult()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var data = ContestData.Instance;
+            var view = ShootAndPick("btnSelectPhoto3");
+            // The third shot is the picked photo; the other shots are let go.
+            Assert.Equal(ContestStep.ApplyFilter, data.currentStep);
+            Assert.Same(data.playerPhotoDict[3], data.playerPhotoDict[0]);
+            Assert.True(data.playerPhotoDict[1] == null && data.playerPhotoDict[2] == null);
+
+            Tap(view.GetComponentsInChildren<ContestFilterItemView>()[2]);
+            Run("press btnFilterNext", 30);
+            Assert.Equal(ContestStep.Sticker, data.currentStep);
+            Tap(view.GetComponentsInChildren<ContestStickerItemView>()[0]);
+            Run("press btnDownload", 5);
+            Assert.True(File.Exists(Path.Combine(game.DataPath, "contest_preview.png")));
+
+            // Upload makes the ten rival photos, then the preview closes itself and the vote follows.
+            Run("press btnStickerNext", 0);
+            for (int i = 0; i < 600 && data.currentStep != ContestStep.Vote; i++) StubEngine.Frame();
+            Assert.Equal(ContestStep.Vote, data.currentStep);
+            Assert.Equal(10, data.votePhotoTextureList.Count);
+            Run("press btnVoteNext", 200);
+            Assert.Equal(ContestStep.Result, data.currentStep);
+
+            // A first contest is always second place; its likes go to the main role and the state is saved.
+            var contest = Object.FindObjectOfType<ContestSceneManager>();
+            Assert.Equal(GLDVotePlace.Second, contest.m_ResultData_manager.Place);
+            Assert.InRange(contest.m_ResultData_manager.Likes, 54, 66);
+            Assert.Equal(contest.m_ResultData_manager.Likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+            Assert.Equal(1, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.FinishContest));
+            Assert.False(new GameRecordStateModel().GetGuideEnable("guide_map_contest"));
+            Assert.Equal(contest.m_ResultData_manager.Likes, new GLDStateModel().LeaderboardStateData.RankDatas.Single(r => r.RoleId == "player").Likes);
+            // The photo's filter and sticker are saved with the contest.
+            var saved = LitJson.JsonMapper.ToObject<ContestSaveData>(new GameRecordStateModel().GetString(ContestData.KEY_CONTEST_STAGE_SAVE_INFO), false);
+            Assert.Equal((int)GameInstaFilterType.IF_Hudson, saved.VIPFilterType);
+            Assert.Equal("icon_000", saved.VIPStickerInfos.Single().fileName);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void FilterTapChoosesByIndexTapAgainClearsLockedNeedsVideoAndChoiceIsSaved()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var data = ContestData.Instance;
+            var view = ShootAndPick("btnSelectPhoto1");
+            var filters = view.GetComponentsInChildren<ContestFilterItemView>();
+            var content = view.transform.Find("m_ContentImage").GetComponent<Image>();
+            Assert.Equal(data.FilterDataDic.Count, filters.Length);
+
+            Tap(filters[4]);
+            Assert.Equal((int)GameInstaFilterType.IF_Sierra, data.playerFilterType);
+            Assert.Same(data.FilterDataDic[GameInstaFilterType.IF_Sierra].GenerateFilterMaterial(), content.material);
+            // Another filter takes the selection; the same one again clears it.
+            Tap(filters[6]);
+            Assert.Equal((int)GameInstaFilterType.IF_Earlybird, data.playerFilterType);
+            Assert.False(filters[4].IsSelected);
+            Assert.True(filters[6].IsSelected);
+            Tap(filters[6]);
+            Assert.Equal(-1, data.playerFilterType);
+            Assert.NotSame(data.FilterDataDic[GameInstaFilterType.IF_Earlybird].GenerateFilterMaterial(), content.material);
+            // An odd filter is locked behind a video, and none is ready.
+            Tap(filters[3]);
+            Assert.Equal(-1, data.playerFilterType);
+            Assert.False(filters[3].IsSelected);
+
+            Tap(filters[8]);
+            Run("press btnFilterNext", 30);
+            Run("press btnStickerNext", 5);
+            Assert.Equal((int)GameInstaFilterType.IF_Toaster, data.contestSaveData.VIPFilterType);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StickersAddOneSelectedAtATimeCloseRemovesAndOnlyKeptOnesAreSaved()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            var data = ContestData.Instance;
+            var view = ShootAndPick("btnSelectPhoto2");
+            Run("press btnFilterNext", 30);
+            var stickers = view.GetComponentsInChildren<ContestStickerItemView>();
+            Assert.Equal(data.stickerFileNames.Count, stickers.Length);
+
+            Tap(stickers[0]);
+            Tap(stickers[2]);
+            Assert.Equal(2, data.Stickers.Count);
+            Assert.False(data.Stickers[0].isSelected);
+            Assert.True(data.Stickers[1].isSelected);
+            // An odd sticker is locked behind a video.
+            Tap(stickers[1]);
+            Assert.Equal(2, data.Stickers.Count);
+
+            // Close removes the selected sticker only; with none selected it removes nothing.
+            Run("press btnOperateClose", 1);
+            Assert.Single(data.Stickers);
+            Run("press btnOperateClose", 1);
+            Assert.Single(data.Stickers);
+
+            // A sticker dragged onto the photo lands where it is dropped; one dropped off the photo is not added.
+            data.signalAddSticker.Dispatch(4, view.transform.TransformPoint(new Vector3(200, 0, 0)));
+            Assert.Single(data.Stickers);
+            data.signalAddSticker.Dispatch(4, view.transform.TransformPoint(new Vector3(100, 50, 0)));
+            Assert.Equal(2, data.Stickers.Count);
+
+            Run("press btnStickerNext", 5);
+            var infos = data.contestSaveData.VIPStickerInfos;
+            Assert.Equal(new[] { "icon_000", "icon_004" }, infos.Select(i => i.fileName));
+            Assert.Equal(new Vector3(100, 50, 0), infos[1].postion);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DownloadSavesPhotoToGalleryAndItsAnswerAllowsTheNextSave()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            ShootAndPick("btnSelectPhoto1");
+            Run("press btnFilterNext", 30);
+            EtceteraAndroid.GallerySaves.Clear();
+            Run("press btnDownload", 5);
+            string file = Path.Combine(game.DataPath, "contest_preview.png");
+            Assert.True(File.Exists(file));
+            Assert.Equal(file, EtceteraAndroid.GallerySaves.Single().Key);
+            // The gallery's answer ends the save, so a second tap saves again.
+            Run("press btnDownload", 5);
+            Assert.Equal(2, EtceteraAndroid.GallerySaves.Count);
             Assert.Empty(game.Exceptions);
         }
     }

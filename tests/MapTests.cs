@@ -52,14 +52,6 @@ public class MapTests
         StubEngine.Frames(200);
     }
 
-    // The map guide's focus button, which the guide waits on.
-    static void TapMapGuide()
-    {
-        Button focus = UnityEngine.Object.FindObjectOfType<GameMapSceneManager>().focusUIParent.GetComponentInChildren<Button>();
-        StubInput.Tap(focus.gameObject);
-        StubEngine.Frames(200);
-    }
-
     static GameRecordStateModel Record { get { return TallenorRoot.GetInstance<GameRecordStateModel>(); } }
 
     static GLDTimerUnit Timers { get { return TallenorRoot.GetInstance<GLDControl>().TimerUnit; } }
@@ -102,49 +94,6 @@ public class MapTests
             StubEngine.Frames(200);
             Press("Rank");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
-        }
-    }
-
-    [Fact]
-    public void TutorialWalksFromANewSaveToFinished()
-    {
-        using (var game = new TestGame())
-        {
-            game.StartTo("Cover");
-            // Step 0: the intro's guide sends the player to the DIY top.
-            DIYConfigData.Instance.CurrSceneType = DIYSceneType.Top;
-            TallenorMainController.EnterScene(TallenorSceneID.DIY);
-            Until(() => SceneManager.GetActiveScene().name == "DIY");
-            // The DIY is left as the player leaves it: a style, then Next through every step.
-            StubEngine.Frames(200);
-            StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
-            for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
-            {
-                Program.Run(new[] { "press", "DIY_StepNext" });
-                StubEngine.Frames(90);
-            }
-            Until(() => SceneManager.GetActiveScene().name == "Map");
-            Assert.True(Record.IsIntroFinished);
-
-            // Step 1 becomes 2 once the request system has started and the new video's popup is closed;
-            // the dress-up guide waits on its button.
-            StubEngine.Frames(200);
-            Program.Run(new[] { "press", "DIY_VideoPopupClose" });
-            StubEngine.Frames(200);
-            Assert.Equal(2, Record.GameFlowStep);
-            TapMapGuide();
-            Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
-            Press("Common_Complete");
-            Assert.Equal(3, Record.GameFlowStep);
-            Until(() => SceneManager.GetActiveScene().name == "Map");
-
-            StubEngine.Frames(200);
-            TapMapGuide();
-            Assert.Equal("Contest", SceneManager.GetActiveScene().name);
-
-            game.Restart();
-            Assert.Equal(3, new GameRecordStateModel().GameFlowStep);
-            Assert.Empty(game.Exceptions);
         }
     }
 

@@ -78,11 +78,15 @@ public class StartTests
             Assert.Null(Object.FindObjectOfType<TallenorAgeGatePopup>());
 
             Assert.True(FramesUntil(() => Object.FindObjectOfType<TallenorAgeGatePopup>() != null, 60));
+            // On a new save the logo and Start wait for the age gate.
+            Assert.False(cover.transform.Find("m_Logo").gameObject.activeSelf);
+            Assert.False(cover.transform.Find("Start").gameObject.activeSelf);
             var gate = Object.FindObjectOfType<TallenorAgeGatePopup>();
             StubInput.Tap(gate.transform.Find("m_BtnAgeConfirm").gameObject);
             Assert.True(FramesUntil(() => Object.FindObjectOfType<TallenorAgeGatePopup>() == null, 30));
             StubEngine.Frames(2);
-            Transform start = cover.transform.Find("m_BtnStart");
+            Transform start = cover.transform.Find("Start/m_BtnStart");
+            Assert.True(start.gameObject.activeInHierarchy && cover.transform.Find("m_Logo").gameObject.activeSelf);
             Assert.Equal(Vector3.zero, start.localScale);
             StubEngine.Frames(60);
             Assert.Equal(Vector3.one, start.localScale);

@@ -252,4 +252,145 @@ public class StyleTests
             Assert.Empty(game.Exceptions);
         }
     }
+    // The main controller's one-finger drag: a start, moves of this size a frame, an end.
+    static void DragScene(Vector2 move, int moves)
+    {
+        DragRecognizer drag = TallenorMainController.FingerControl.GetComponents<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
+        Vector2 at = new Vector2(400, 300);
+        drag.RaiseDrag(at += move, move, ContinuousGesturePhase.Started);
+        for (int i = 0; i < moves; i++)
+        {
+            drag.RaiseDrag(at += move, move, ContinuousGesturePhase.Updated);
+            StubEngine.Frame();
+        }
+        drag.RaiseDrag(at, Vector2.zero, ContinuousGesturePhase.Ended);
+    }
+
+    static void Pinch(float delta)
+    {
+        PinchRecognizer pinch = TallenorMainController.FingerControl.GetComponent<PinchRecognizer>();
+        pinch.RaisePinch(new Vector2(400, 300), 0f, ContinuousGesturePhase.Started);
+        pinch.RaisePinch(new Vector2(400, 300), delta, ContinuousGesturePhase.Updated);
+        pinch.RaisePinch(new Vector2(400, 300), 0f, ContinuousGesturePhase.Ended);
+        StubEngine.Frame();
+    }
+
+    [Fact]
+    public void WardrobeTurnsTheModelOnAHorizontalDragAndAPinchZoomsInBeforeAVerticalDragMovesTheCamera()
+    {
+        using (var game = StartToMap(true))
+        {
+            OpenScene("Dressup");
+            StubEngine.Frames(60);
+            Transform role = Role.transform;
+            Transform camera = Camera.main.transform;
+            float turn = role.eulerAngles.y;
+            Vector3 far = camera.position;
+
+            // Half a degree a unit of horizontal drag, against the finger.
+            DragScene(new Vector2(20, 2), 2);
+            Assert.Equal(-20f, (role.eulerAngles.y - turn + 540f) % 360f - 180f, 3);
+            // At the far view a vertical drag has no room.
+            DragScene(new Vector2(0, 30), 2);
+            Assert.Equal(far, camera.position);
+
+            // A wide pinch stops at the near view, where a vertical drag lowers the camera 0.08 a unit a second.
+            Pinch(1000f);
+            Assert.Equal(2.5f, camera.position.z, 3);
+            Assert.Equal(1.86f, camera.position.y, 3);
+            DragScene(new Vector2(0, 30), 2);
+            Assert.Equal(1.86f - 2 * 30 * 0.08f / 30, camera.position.y, 3);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    static void Paint(string art, Color color)
+    {
+        Texture2D texture = Resources.Load<Texture2D>(art);
+        texture.SetPixels(Enumerable.Repeat(color, texture.width * texture.height).ToArray());
+        texture.Apply();
+    }
+
+    static MakeupEffectState CameraState
+    {
+        get { return (MakeupEffectState)typeof(MakeupEffectControl).GetField("m_CameraState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<MakeupEffectControl>()); }
+    }
+
+    [Fact]
+    public void MakeupDragZoomsInAndAStrokePaintsTheFaceLayerWhichTheEraserAndClearRestore()
+    {
+        using (var game = StartToMap(true))
+        {
+            OpenScene("Makeup");
+            var ui = Object.FindObjectOfType<GameMakeupUIControl>();
+            var control = Object.FindObjectOfType<MakeupNewControl>();
+            // The art the scene's brush, the cheek's mask and the first blush would carry: an opaque brush and mask, a red blush.
+            Paint("brush/brush", Color.white);
+            Paint("mask/cheek_mask", Color.white);
+            Paint("texture/cheek/cheek_001", Color.red);
+            Tap("Cheek");
+            Assert.Equal(MakeupEffectState.Far, CameraState);
+
+            // Dragging the free first blush picks it and zooms in on the face.
+            StubInput.Drag(ui.ButtonList[0].gameObject, new Vector2(200, 0));
+            StubEngine.Frames(30);
+            Assert.Equal(MakeupEffectState.Near, CameraState);
+
+            // The stroke where the brush meets the face, as the face's ray-cast hands it on: the blush lands on the head's texture there only.
+            Texture2D face = (Texture2D)Role.Body.GetRenderer(TallenorRoleRendererID.Head).material.mainTexture;
+            Color bare = face.GetPixel(128, 128);
+            control.CurControlExecutorDic[TallenorMakeupPaintLayer.Head].Paint(new Vector2(0.5f, 0.5f));
+            Assert.Equal(Color.red, face.GetPixel(128, 128));
+            Assert.Equal(bare, face.GetPixel(0, 0));
+
+            // The eraser's signal clears the blush...
+            TallenorRoot.GetInstance<MakeupClearSignal>().Dispatch(TallenorMakeupCategory.Cheek);
+            Assert.Equal(bare, face.GetPixel(128, 128));
+            // ...and so does MakeupClear.
+            control.CurControlExecutorDic[TallenorMakeupPaintLayer.Head].Paint(new Vector2(0.5f, 0.5f));
+            Press("MakeupClear");
+            Assert.Equal(bare, face.GetPixel(128, 128));
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void MakeupTapOnAFreeEyeColourChangesItsTextureWhileALockedOneStaysLockedAndClearRestoresIt()
+    {
+        using (var game = StartToMap(true))
+        {
+            OpenScene("Makeup");
+            var ui = Object.FindObjectOfType<GameMakeupUIControl>();
+            var control = Object.FindObjectOfType<MakeupNewControl>();
+            // The eyes makeup's eye-colour category (no reachable scene lists it) on the scene's control, its items the scene's own.
+            TallenorMakeupCategoryData eyecolor = new GameMakeupEyesData().GetCategoryData(TallenorMakeupCategory.Eyecolor);
+            control.SetCategoryData(eyecolor);
+            // The role's own eye colour, from its pick, is recorded; a free item (every third from the first) and one behind a video.
+            int own = MakeupRoleData.Instance.GetTextureIndex(TallenorMakeupCategory.Eyecolor);
+            var items = ui.MakeupData.GetItemList(TallenorMakeupCategory.Eyecolor);
+            MakeupItemButton free = MakeupItemButton.Create(eyecolor.m_ItemPrefabsPath, ui.transform);
+            free.InitInfo(items[own == 3 ? 6 : 3]);
+            MakeupItemButton video = MakeupItemButton.Create(eyecolor.m_ItemPrefabsPath, ui.transform);
+            video.InitInfo(items[own == 4 ? 7 : 4]);
+            StubEngine.Frame();
+            Material eye = Role.Body.GetRenderer(TallenorRoleRendererID.EyeBall).material;
+            Texture bare = eye.mainTexture;
+
+            StubInput.Tap(video.gameObject);
+            StubEngine.Frames(10);
+            Assert.Same(bare, eye.mainTexture);
+            Assert.Equal(own, MakeupRoleData.Instance.GetTextureIndex(TallenorMakeupCategory.Eyecolor));
+            Assert.False(control.IsRoleMakeuped());
+
+            StubInput.Tap(free.gameObject);
+            StubEngine.Frames(10);
+            Assert.NotSame(bare, eye.mainTexture);
+            Assert.True(MakeupRoleData.Instance.ContainsData(free.MakeupItemData));
+            Assert.True(control.IsRoleMakeuped());
+
+            Press("MakeupClear");
+            Assert.Same(bare, eye.mainTexture);
+            Assert.Empty(game.Exceptions);
+        }
+    }
 }

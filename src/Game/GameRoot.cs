@@ -37,6 +37,8 @@ namespace Game
             binder.Bind<StoreClickSignal>().ToSingleton();
             binder.Bind<ZenmeNia.TallenorStoreConfigData>().To<StoreConfigData>().ToSingleton();
             binder.Bind<SaveImageSignal>().ToSingleton();
+            // A picture the game saves goes to the device gallery through the plug-in, which answers whether it was saved.
+            TallenorRoot.GetInstance<SaveImageSignal>().AddListener((path, done) => done(EtceteraAndroid.saveImageToGallery(path, System.IO.Path.GetFileNameWithoutExtension(path))));
             binder.Bind<PsdkSessionStartSignal>().ToSingleton();
             binder.Bind<LocationClosedSignal>().ToSingleton();
             binder.Bind<ITallenorAudioData>().To<GameAudioData>().ToSingleton();

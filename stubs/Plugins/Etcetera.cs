@@ -1,5 +1,7 @@
-// Stand-in for Prime31 Etcetera for Android (outside library, stubs/Plugins): an alert answers with its first button, the album chooser with no pick.
+// Stand-in for Prime31 Etcetera for Android (outside library, stubs/Plugins): an alert answers with its first button, the album chooser with no pick;
+// a picture saved to the gallery is recorded (its path and title) and saved when its file exists.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -20,6 +22,14 @@ public static class EtceteraAndroid
         EtceteraAndroidManager.RaiseAlertButtonClicked(positiveButton);
 
     public static void promptForPictureFromAlbum(string name) => EtceteraAndroidManager.RaiseAlbumChooserCancelled();
+
+    public static readonly List<KeyValuePair<string, string>> GallerySaves = new List<KeyValuePair<string, string>>();
+
+    public static bool saveImageToGallery(string pathToPhoto, string title)
+    {
+        GallerySaves.Add(new KeyValuePair<string, string>(pathToPhoto, title));
+        return File.Exists(pathToPhoto);
+    }
 
     public static Texture2D textureFromFileAtPath(string filePath)
     {

@@ -54,9 +54,10 @@ namespace Game.DIY
         public const int BackFaceType = 2;
     }
 
+    // The first cut ends the looping cut hint: a hide of index 3 is the plain StopGuide.
     public enum eFIGUE
     {
-        DIY_First_Cut = 0,
+        DIY_First_Cut = 3,
     }
 
     public enum PagePopIconGuideID
@@ -79,11 +80,12 @@ namespace Logic.Popups
 {
     public class DIYPopupModel
     {
-        // Paint hints: FTUEGuideControl shows none of them, so they are outside its 0..3.
+        // Paint hints: a brush move stops the paint finger (a hide of index 3, the plain StopGuide), a stroke's end shows the
+        // tap hand on Next (index 0).
         public enum FtueType
         {
-            PaintFingerDrag = 4,
-            PaintFingerTap = 5,
+            PaintFingerDrag = 3,
+            PaintFingerTap = 0,
         }
     }
 }

@@ -69,6 +69,9 @@ namespace ZenmeNia
             GameObject cameraObject = new GameObject("UICamera");
             cameraObject.transform.SetParent(transform, false);
             m_UICamera = cameraObject.AddComponent<Camera>();
+            // The scenes' UI camera: orthographic, a canvas unit a screen pixel.
+            m_UICamera.orthographic = true;
+            m_UICamera.orthographicSize = Screen.height / 2f;
 
             // The popups' canvas camera: orthographic, a canvas unit a screen pixel.
             GameObject dialogCameraObject = new GameObject("DialogCanvas Camera");

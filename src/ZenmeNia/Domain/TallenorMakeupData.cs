@@ -97,22 +97,7 @@ namespace ZenmeNia
     {
     }
 
-    public class MakeupClearSignal : Signal<TallenorMakeupCategory>
-    {
-    }
-
     public class TallenorMakeupSceneModule : TallenorSceneModuleBase
     {
-        protected override void InitSignals()
-        {
-            base.InitSignals();
-            Bind<MakeupClearSignal>();
-        }
-
-        protected override void CleanSignals()
-        {
-            Unbind<MakeupClearSignal>();
-            base.CleanSignals();
-        }
     }
 }

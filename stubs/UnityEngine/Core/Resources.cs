@@ -101,7 +101,12 @@ namespace UnityEngine
                     StubEngine.Wire(c, new HashSet<Type> { type });
                     // A model's renderer carries its material slot, blank here.
                     if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = LastSegment(path) };
-                    if (c is SkinnedMeshRenderer smr) smr.sharedMesh = new Mesh { name = LastSegment(path) };
+                    // A model is an imported mesh: it carries its renderer and nothing the code adds, and a blank mesh.
+                    if (c is SkinnedMeshRenderer smr)
+                    {
+                        smr.sharedMesh = BlankMesh(LastSegment(path));
+                        go.m_Placeholder = false;
+                    }
                 }
                 return c;
             }
@@ -120,6 +125,28 @@ namespace UnityEngine
             }
             if (!(asset is null)) s_Assets[(path, type)] = asset;
             return asset;
+        }
+
+        // A flat unit square facing the camera (+z), 4 x 4 vertices numbered row by row from the lower left.
+        static Mesh BlankMesh(string name)
+        {
+            const int n = 4;
+            var vertices = new Vector3[n * n];
+            var normals = new Vector3[n * n];
+            var uv = new Vector2[n * n];
+            var triangles = new List<int>();
+            for (int y = 0; y < n; y++)
+                for (int x = 0; x < n; x++)
+                {
+                    int i = y * n + x;
+                    uv[i] = new Vector2(x / (n - 1f), y / (n - 1f));
+                    vertices[i] = new Vector3(uv[i].x - 0.5f, uv[i].y - 0.5f, 0f);
+                    normals[i] = Vector3.forward;
+                    if (x < n - 1 && y < n - 1) triangles.AddRange(new[] { i, i + 1, i + n, i + 1, i + n + 1, i + n });
+                }
+            var mesh = new Mesh { name = name, vertices = vertices, normals = normals, uv = uv };
+            mesh.triangles = triangles.ToArray();
+            return mesh;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object

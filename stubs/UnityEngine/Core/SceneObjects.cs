@@ -24,10 +24,11 @@ namespace UnityEngine
             return none;
         }
 
-        // A component reference (or array of them) given an object in scene data is an authored object: a blank child named after
+        // A component or GameObject reference (or array of them) given an object in scene data is an authored object: a blank child named after
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
         // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
-        // "$name" (else the type's name); "$parent" names a blank object between the owner and it.
+        // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
+        // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive.
         static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
         {
             foreach (FieldInfo f in SerializedFields(c.GetType()))
@@ -35,7 +36,7 @@ namespace UnityEngine
                 Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
                 JToken v = values[f.Name];
                 if (v != null && v.Type == JTokenType.Null && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) none.Add(f.Name);
-                if (!typeof(Component).IsAssignableFrom(ft) || v == null) continue;
+                if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || v == null) continue;
                 if (v is JObject one)
                     f.SetValue(c, Authored(c, f.Name, ft, one, path));
                 else if (v is JArray many && f.FieldType.IsArray && many.Count > 0 && many.All(e => e is JObject))
@@ -50,12 +51,17 @@ namespace UnityEngine
             if (values.Count > 0) JsonUtility.FromJsonOverwrite(values.ToString(), c);
         }
 
-        static Component Authored(Component owner, string name, Type fieldType, JObject values, HashSet<Type> path)
+        // A GameObject field is given the object itself, carrying "$type" (if any).
+        static object Authored(Component owner, string name, Type fieldType, JObject values, HashSet<Type> path)
         {
+            JObject between = values["$parent"] as JObject ?? (values["$parent"] == null ? null : new JObject { ["$name"] = values["$parent"] });
+            Transform parent = between == null ? owner.transform : owner.transform.Find((string)between["$name"]) ?? NewChild(owner, (string)between["$name"]);
+            if (between?["$active"] != null) parent.m_GameObject.m_ActiveSelf = (bool)between["$active"];
             GameObject go = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
                 ? new GameObject(name, false) { m_IsAsset = true, m_Placeholder = true }
-                : NewChild(values["$parent"] == null ? owner : NewChild(owner, (string)values["$parent"]), name).m_GameObject;
-            return Author(go, values["$type"] == null ? fieldType : ComponentType((string)values["$type"]), values, path);
+                : NewChild(parent, name).m_GameObject;
+            Component comp = Author(go, values["$type"] != null ? ComponentType((string)values["$type"]) : fieldType == typeof(GameObject) ? typeof(Transform) : fieldType, values, path);
+            return fieldType == typeof(GameObject) ? (object)go : comp;
         }
 
         static Component Author(GameObject go, Type type, JObject values, HashSet<Type> path)
@@ -68,12 +74,14 @@ namespace UnityEngine
                     Author(NewChild(comp, (string)child["$name"] ?? childType.Name).m_GameObject, childType, child, path);
                 }
             if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
+            if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];
             var own = (JObject)values.DeepClone();
             own.Remove("$type");
             own.Remove("$children");
             own.Remove("$name");
             own.Remove("$position");
             own.Remove("$parent");
+            own.Remove("$active");
             Wire(comp, new HashSet<Type>(path) { type }, own);
             return comp;
         }

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Game;
+using Game.DIY;
+using Game.DIY.Video;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using ZenmeNia;
+
+public class DIYStepTests
+{
+    // The game from its start into the DIY scene, as the player goes: the cover's Start, the Map's DIY button.
+    static TestGame StartToDIY()
+    {
+        var game = new TestGame();
+        game.StartTo("Cover");
+        Press("btnCoverPageStart");
+        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
+        {
+            StubEngine.Frame();
+        }
+        StubEngine.Frames(300);
+        Press("DIY");
+        StubEngine.Frames(60);
+        return game;
+    }
+
+    // A scene button of this key, clicked through the framework's button as the player's press does.
+    static void Press(string key)
+    {
+        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
+        TallenorUIButtonID id;
+        if (Enum.TryParse(key, out id))
+        {
+            button.ButtonID = id;
+        }
+        StubInput.Tap(button.gameObject);
+        UnityEngine.Object.Destroy(button.gameObject);
+        StubEngine.Frame();
+    }
+
+    static void Next()
+    {
+        Press("DIY_StepNext");
+        StubEngine.Frames(90);
+    }
+
+    static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    static object Field(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+    }
+
+    // The Style step's item tapped, then Next into the step after it.
+    static void PickStyleAndNext(string itemId = "top_001")
+    {
+        StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First(i => i.ItemData.Id == itemId).gameObject);
+        StubEngine.Frame();
+        Next();
+    }
+
+    [Fact]
+    public void CutAlongTheLineMovesThePartOutRecordsTheTickAndGoesOn()
+    {
+        using (var game = StartToDIY())
+        {
+            PickStyleAndNext();
+            var ticks = new List<DIYVideoCutTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordCutTickSignal>().AddListener(ticks.Add);
+
+            // The finger on the cut line's first vertex, then along it to the last, the scissor's tip off the finger as the step sets it.
+            DIYMeshCutter cutter = Find<DIYMeshCutter>();
+            Camera camera = Find<DIYSceneManager>().MainCamera;
+            Vector3[] vertices = cutter.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices;
+            Vector2 offset = (Vector2)Field(Find<DIYStepCut>(), "_cutOffsetPixel");
+            Vector2 from = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[0])) - offset;
+            Vector2 to = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[3])) - offset;
+            var drag = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
+            Find<FingerDownDetector>().RaiseFingerDown(from);
+            drag.RaiseDrag(from + (to - from) * 0.05f, (to - from) * 0.05f, ContinuousGesturePhase.Started);
+            StubEngine.Frame();
+            for (int i = 0; i < 40 && !cutter.IsCutOver; i++)
+            {
+                drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Updated);
+                StubEngine.Frame();
+            }
+            Assert.True(cutter.IsCutOver);
+            Assert.Single(ticks);
+            Assert.True(ticks[0].IsForward);
+            Assert.True(ticks[0].Length >= 0.9f * 0.9f);
+            drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Ended);
+            Find<FingerUpDetector>().RaiseFingerUp(to, 1f);
+
+            // The part slides out by its offset, leaves, and the step goes on by itself.
+            Transform part = cutter.transform;
+            StubEngine.Frames(30);
+            Assert.True(part.localPosition.y < 0f);
+            StubEngine.Frames(150);
+            Assert.Null(Find<DIYMeshCutter>());
+            Assert.Null(Find<DIYCutUIScissor>());
+            Assert.IsType<DIYStepPatternCustom>(Field(Find<DIYSceneManager>(), "_currStep"));
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+
+    // Style, Cut, then the first free session's Custom and Sticker steps.
+    static DIYCanvasMeshSpritePutter EnterStickerStep()
+    {
+        PickStyleAndNext();
+        Next();
+        Next();
+        Assert.IsType<DIYStepSticker>(Field(Find<DIYSceneManager>(), "_currStep"));
+        return Find<DIYCanvasMeshSpritePutter>();
+    }
+
+    static DIYPatternUIItem StickerItem(string id)
+    {
+        return UnityEngine.Object.FindObjectsOfType<DIYPatternUIItem>().First(i => i.PatternData.Id == id);
+    }
+
+    // A sideways drag begun on the list item; ray-casts are inert, so where the drag meets the dress the test puts the item on the
+    // dress's first canvas as the putter does on a hit, then the finger lifts.
+    static DIYCanvasMeshSpriteItem DragOntoDress(DIYCanvasMeshSpritePutter putter, DIYPatternUIItem item)
+    {
+        Vector2 at = new Vector2(900, 500);
+        var ev = new PointerEventData(EventSystem.current) { position = at, pressPosition = at - new Vector2(40, 0) };
+        ExecuteEvents.Execute(item.gameObject, ev, ExecuteEvents.beginDragHandler);
+        DIYCanvasMeshSpriteItem placed = putter.GetComponentsInChildren<DIYCanvasMeshSpriteItem>(true).FirstOrDefault();
+        if (placed != null)
+        {
+            DIYCanvas canvas = putter.GetComponentInChildren<DIYCanvas>();
+            placed.InCanvas = canvas;
+            canvas.PutInItem(placed.gameObject, new Vector2(0.5f, 0.5f));
+        }
+        ExecuteEvents.Execute(item.gameObject, ev, ExecuteEvents.endDragHandler);
+        StubEngine.Frame();
+        return placed;
+    }
+
+    [Fact]
+    public void StickerDroppedOnTheDressStaysOnItsCanvasAndIsRecorded()
+    {
+        using (var game = StartToDIY())
+        {
+            DIYCanvasMeshSpritePutter putter = EnterStickerStep();
+            var ticks = new List<DIYVideoPatternTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordPatternTickSignal>().AddListener(ticks.Add);
+            var used = new List<string>();
+            TallenorRoot.GetInstance<Game.DIY.Request.DIYRequestUseContentStepSignal>().AddListener((step, id) => used.Add(id));
+
+            DIYCanvasMeshSpriteItem placed = DragOntoDress(putter, StickerItem("sticker_001"));
+            Assert.NotNull(placed);
+            Assert.True(placed != null && placed.gameObject.activeSelf);
+            Assert.Equal(putter.GetComponentInChildren<DIYCanvas>().ItemContainer, placed.transform.parent);
+            Assert.Equal("sticker_001", Assert.Single(ticks).PatternId);
+            Assert.Equal(DIYVideoTickType.None, ticks[0].TickType);
+            Assert.Equal(0, ticks[0].CanvasId);
+            Assert.Equal(new[] { "sticker_heart" }, used);
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void LockedStickerIsNotPlaced()
+    {
+        using (var game = StartToDIY())
+        {
+            DIYCanvasMeshSpritePutter putter = EnterStickerStep();
+            var ticks = new List<DIYVideoPatternTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordPatternTickSignal>().AddListener(ticks.Add);
+
+            Assert.Null(DragOntoDress(putter, StickerItem("sticker_002")));
+            Assert.Empty(ticks);
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void EditBoxScalesAndRotatesThePlacedStickerAndItsCloseButtonDeletesIt()
+    {
+        using (var game = StartToDIY())
+        {
+            DIYCanvasMeshSpritePutter putter = EnterStickerStep();
+            DIYCanvasMeshSpriteItem placed = DragOntoDress(putter, StickerItem("sticker_001"));
+            var removed = new List<string>();
+            putter.OnItemRemoved += removed.Add;
+            var ticks = new List<DIYVideoPatternTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordPatternTickSignal>().AddListener(ticks.Add);
+            DIYStepElementUIEditBox box = Find<DIYStepElementUIEditBox>();
+            Assert.NotNull(box);
+
+            float scale = placed.Scale;
+            StubInput.Drag(box._scaleButton, new Vector2(60, 40));
+            Assert.NotEqual(scale, placed.Scale);
+            Assert.NotEqual(0f, placed.transform.localEulerAngles.z);
+            Assert.True(placed.gameObject.activeSelf);
+            Assert.Equal(DIYVideoTickType.None, Assert.Single(ticks).TickType);
+
+            StubInput.Tap(box._closeButton);
+            StubEngine.Frame();
+            Assert.True(placed == null);
+            Assert.Equal(new[] { "sticker_001" }, removed);
+            Assert.Equal(DIYVideoTickType.Delete, ticks.Last().TickType);
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+
+    // An order asking for paint and a decoration in progress, as its Go button leaves it, then the Map's DIY button: Style, Cut, Paint, Decoration.
+    static TestGame StartToDIYWithOrder()
+    {
+        var game = new TestGame();
+        game.StartTo("Cover");
+        Press("btnCoverPageStart");
+        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
+        {
+            StubEngine.Frame();
+        }
+        StubEngine.Frames(300);
+        var order = new Game.DIY.Request.DIYRequestContentData { Id = 50, FollowerId = "follower_01" };
+        order.StepDatas.Add(new Game.DIY.Request.DIYRequestContentStepData { StepType = DIYStepType.Paint, ContentId = "paint_001" });
+        order.StepDatas.Add(new Game.DIY.Request.DIYRequestContentStepData { StepType = DIYStepType.Decoration, ContentId = "decoration_001" });
+        Game.DIY.Request.DIYRequestData.Instance.AddContentData(order);
+        Game.DIY.Request.DIYRequestData.Instance.ProcessingContentId = 50;
+        Press("DIY");
+        StubEngine.Frames(60);
+        PickStyleAndNext();
+        Next();
+        Assert.IsType<DIYStepPaint>(Field(Find<DIYSceneManager>(), "_currStep"));
+        return game;
+    }
+
+    [Fact]
+    public void PaintColourIsPickedAndADragOffTheDressTurnsItWithoutAStroke()
+    {
+        using (var game = StartToDIYWithOrder())
+        {
+            var ticks = new List<DIYVideoPaintTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordPaintTickSignal>().AddListener(ticks.Add);
+            DIYCanvasMeshLinePainter painter = Find<DIYCanvasMeshLinePainter>();
+            DIYPaintUIItem blue = UnityEngine.Object.FindObjectsOfType<DIYPaintUIItem>().First(i => i.PaintData.Id == "paint_002");
+            StubInput.Tap(blue.gameObject);
+            StubEngine.Frame();
+            Assert.Equal(blue.PaintData.BrushColor, painter.PaintColor);
+
+            // Ray-casts are inert, so the finger meets no dress: the drag turns it, 0.2 degrees a pixel the other way.
+            Transform turned = Find<DIYSceneManager>().GetTargetItemParent(DIYTargetItemType.Final);
+            var drag = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
+            drag.RaiseDrag(new Vector2(900, 500), Vector2.zero, ContinuousGesturePhase.Started);
+            drag.RaiseDrag(new Vector2(950, 500), new Vector2(50, 0), ContinuousGesturePhase.Updated);
+            drag.RaiseDrag(new Vector2(950, 500), Vector2.zero, ContinuousGesturePhase.Ended);
+            StubEngine.Frame();
+            Assert.Equal(350f, turned.localEulerAngles.y, 2);
+            Assert.Empty(ticks);
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void DecorationDroppedOffTheDressIsDeletedAndNotCounted()
+    {
+        using (var game = StartToDIYWithOrder())
+        {
+            Next();
+            Assert.IsType<DIYStepDecoration>(Field(Find<DIYSceneManager>(), "_currStep"));
+            DIYDecorationPutter putter = Find<DIYDecorationPutter>();
+            var added = new List<string>();
+            putter.OnItemAdded += added.Add;
+            var ticks = new List<DIYVideoDecorationTickData>();
+            TallenorRoot.GetInstance<DIYVideoRecordDecorationTickSignal>().AddListener(ticks.Add);
+
+            DIYDecorationUIItem bow = UnityEngine.Object.FindObjectsOfType<DIYDecorationUIItem>().First(i => i.Data.Id == "decoration_001");
+            StubInput.Drag(bow.gameObject, new Vector2(-200, 0));
+            StubEngine.Frame();
+            Assert.Empty(added);
+            Assert.Null(Find<DIYDecorationItem>());
+            Assert.Equal(DIYVideoTickType.Delete, Assert.Single(ticks).TickType);
+            Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
+        }
+    }
+}
