@@ -80,7 +80,21 @@ public static class Program
         {
             StubEngine.AddPrefab("prefabs/Makeup_Item_" + item, "{\"$children\":[{\"$type\":\"GameButtonStateControl\",\"$name\":\"State\"}]}");
         }
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Hairsalon), typeof(HairsalonSceneModule), typeof(HairsalonSceneManager));
+        // The salon's role holds the step machine, the styling panel and the turning control, which all point at it as the manager does.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Hairsalon), typeof(HairsalonSceneModule), typeof(HairsalonSceneManager),
+            new object[] { typeof(HairSalonRoleControl), typeof(HairSalonAllItemView), typeof(HairSalonUIControl), typeof(HairSalonRotateControl) });
+        const string salonRole = "\"HairSalonRoleControl\"", salonUI = "\"HairSalonRoleControl/HairSalonUIControl\"";
+        StubEngine.AddSceneData(typeof(HairsalonSceneManager), "{\"m_HairRoleControl\":" + salonRole + "}");
+        // The step machine's tool panel per step (hidden until its step), the first tool the scissors with its four cut hints.
+        StubEngine.AddSceneData(typeof(HairSalonAllItemView), "{\"m_RoleControl\":" + salonRole + ",\"m_RightUIControl\":" + salonUI + ",\"$children\":["
+            + string.Join(",", new[] { "Scissors", "Shampoo", "Shower", "Direr", "Curler" }.Select(step => "{\"$type\":\"HairsalonCategoryTag\",\"$name\":\"" + step
+                + "\",\"category\":\"" + step + "\",\"$active\":false,\"$children\":[{\"$type\":\"HairSalon" + step + "View\"}]}")) + "]}");
+        StubEngine.AddSceneData(typeof(HairSalonScissorsView), "{\"tips\":[null,null,null,null]}");
+        // The styling panel's three tabs: styles, hand dye and auto dye.
+        StubEngine.AddSceneData(typeof(HairSalonUIControl), "{\"m_RoleControl\":" + salonRole + ",\"m_RotateControl\":\"HairSalonRoleControl/HairSalonRotateControl\",\"$children\":["
+            + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
+        StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
+            + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\"}");
         // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
             new object[] { typeof(Canvas), typeof(GoldAddStarControl) });
@@ -105,10 +119,10 @@ public static class Program
         StubEngine.AddPrefab("UIPrefabs/Prefab_FilterSticker", "{\"$type\":\"ContestFilterStickerView\",\"m_btnDownload\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnDownload\"},"
             + "\"m_btnFilterNext\":{\"m_ButtonKey\":\"btnFilterNext\"},\"m_btnStickerNext\":{\"m_ButtonKey\":\"btnStickerNext\"},\"m_EndPos\":{\"$position\":[292,316]}}");
         StubEngine.AddScene("DIYVideo", typeof(Game.DIY.Video.DIYVideoPlayer), typeof(CameraCutscene.CutsceneControl));
-        // The role picker prefab's selection marks, one a preset model.
         // The rank popup prefab's rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.
-        StubEngine.AddSceneData(typeof(RankPopupControl), "{\"grid\":{\"$children\":["
+        StubEngine.AddPrefab("RankPopup", "{\"$type\":\"RankPopupControl\",\"grid\":{\"$children\":["
             + string.Join(",", Enumerable.Range(0, 7).Select(i => "{\"$type\":\"RankItemControl\",\"$name\":\"row" + i + "\",\"$children\":[{\"$type\":\"GameUINormalButton\",\"$name\":\"Video\",\"$children\":[{\"$type\":\"Transform\",\"$name\":\"tip\"}]}]}")) + "]}}");
+        // The role picker prefab's selection marks, one a preset model.
         StubEngine.AddSceneData(typeof(RoleSelectPopupControl), "{\"selectSprites\":[null,null,null,null],\"nameSelectSprites\":[null,null,null,null]}");
         // The drawing board prefab: its picture to the right of the tools (tiled line, background colour, tiled stamp), brush sizes and
         // its Ok, Clean, Undo and Redo buttons.
@@ -193,6 +207,14 @@ public static class Program
                     StubEngine.Frame();
                 }
                 break;
+            case "type":
+                // A finger on the input field, the keyboard's text, then its Done.
+                GameObject field = Find(words[1]);
+                StubInput.Tap(field);
+                field.GetComponent<UnityEngine.UI.InputField>().text = string.Join(" ", words.Skip(2));
+                field.GetComponent<UnityEngine.UI.InputField>().DeactivateInputField();
+                StubEngine.Frame();
+                break;
             case "back":
                 StubInput.Back();
                 StubEngine.Frame();
@@ -202,7 +224,7 @@ public static class Program
                 StubEngine.Frame();
                 return false;
             default:
-                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH DX DY, back, quit");
+                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH DX DY, type PATH TEXT, back, quit");
                 break;
         }
         return true;

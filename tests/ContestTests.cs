@@ -132,19 +132,25 @@ public class ContestTests
         using (var game = new TestGame())
         {
             StartFinished(game);
-            var popup = RankPopupControl.Create();
-            var grid = popup.transform.Find("grid");
-            var rows = Enumerable.Range(0, 7).Select(i => grid.Find("row" + i + "/Video/tip").parent.parent.GetComponent<RankItemControl>()).ToArray();
-            StubEngine.Frames(60);
-            var main = rows.Single(r => r.isMainData);
+            Program.Run(new[] { "press", "btnCoverPageStart" });
+            StubEngine.Frames(300);
+            Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            var rankText = Object.FindObjectsOfType<Text>().Single(t => t.name == "m_rankingText");
+            Assert.Equal("7/7", rankText.text);
+            // Likes come in on the Map: the popup opened from the Map's Rank button shows the move to third.
+            Gld.LeaderboardUnit.CommitMainRoleLikes(540, true);
+            Program.Run(new[] { "press", "Rank" });
+            StubEngine.Frames(90);
+            var main = Object.FindObjectsOfType<RankItemControl>().Single(r => r.isMainData);
             Assert.Equal("YOU", main.transform.Find("rolename").GetComponent<Text>().text);
-            Assert.Equal("7", main.transform.Find("ItemText").GetComponent<Text>().text);
+            Assert.Equal("540", main.transform.Find("fansNum").GetComponent<Text>().text);
+            // The row slid from seventh to third and was relabelled with the third place's mark.
+            Assert.False(main.transform.Find("ItemText").gameObject.activeSelf);
 
-            StubInput.Tap(main.GetComponentsInChildren<TallenorUINormalButton>().Single(b => b.ButtonKey == "rank_set_name").gameObject);
+            Program.Run(new[] { "press", "rank_set_name" });
             StubEngine.Frames(30);
-            var rename = Object.FindObjectOfType<ShapingNamePopup>();
-            rename.transform.Find("m_InputField").GetComponent<InputField>().text = "Nia";
-            Press("Popup_Save", rename);
+            Program.Run(new[] { "type", "ShapingNamePopup/m_InputField", "Nia" });
+            Program.Run(new[] { "press", "Popup_Save" });
             StubEngine.Frames(30);
 
             var global = TallenorRoot.GetInstance<GameGlobalData>();
@@ -152,6 +158,12 @@ public class ContestTests
             Assert.True(global.roleMode.IsNameSet);
             Assert.Equal("Nia", main.transform.Find("rolename").GetComponent<Text>().text);
             Assert.Null(Object.FindObjectOfType<ShapingNamePopup>());
+
+            // Closing the rank popup refreshes the Map's rank text.
+            Program.Run(new[] { "press", "popup_close_rank" });
+            StubEngine.Frames(30);
+            Assert.Null(Object.FindObjectOfType<RankPopupControl>());
+            Assert.Equal("3/7", rankText.text);
             Assert.Empty(game.Exceptions);
         }
     }

@@ -17,30 +17,15 @@ public class DIYStepTests
     static TestGame StartToDIY()
     {
         var game = new TestGame();
-        game.StartTo("Cover");
-        Press("btnCoverPageStart");
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
-        {
-            StubEngine.Frame();
-        }
-        StubEngine.Frames(300);
+        game.StartToMap();
         Press("DIY");
         StubEngine.Frames(60);
         return game;
     }
 
-    // A scene button of this key, clicked through the framework's button as the player's press does.
     static void Press(string key)
     {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        UnityEngine.Object.Destroy(button.gameObject);
-        StubEngine.Frame();
+        TestGame.Press(key);
     }
 
     static void Next()
@@ -217,13 +202,7 @@ public class DIYStepTests
     static TestGame StartToDIYWithOrder()
     {
         var game = new TestGame();
-        game.StartTo("Cover");
-        Press("btnCoverPageStart");
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
-        {
-            StubEngine.Frame();
-        }
-        StubEngine.Frames(300);
+        game.StartToMap();
         var order = new Game.DIY.Request.DIYRequestContentData { Id = 50, FollowerId = "follower_01" };
         order.StepDatas.Add(new Game.DIY.Request.DIYRequestContentStepData { StepType = DIYStepType.Paint, ContentId = "paint_001" });
         order.StepDatas.Add(new Game.DIY.Request.DIYRequestContentStepData { StepType = DIYStepType.Decoration, ContentId = "decoration_001" });

@@ -20,28 +20,13 @@ public class DIYTests
     static TestGame StartToMap()
     {
         var game = new TestGame();
-        game.StartTo("Cover");
-        Press("btnCoverPageStart");
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
-        {
-            StubEngine.Frame();
-        }
-        StubEngine.Frames(300);
+        game.StartToMap();
         return game;
     }
 
-    // A scene button of this key, clicked through the framework's button as the player's press does.
     static void Press(string key)
     {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        UnityEngine.Object.Destroy(button.gameObject);
-        StubEngine.Frame();
+        TestGame.Press(key);
     }
 
     static GameObject DressGo()

@@ -38,18 +38,9 @@ public class MapTests
         Until(() => SceneManager.GetActiveScene().name == "Map");
     }
 
-    // A finger on the scene's button with this id or key, as the player's press does.
     static void Press(string key)
     {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        UnityEngine.Object.Destroy(button.gameObject);
-        StubEngine.Frames(200);
+        TestGame.Press(key, 199);
     }
 
     static GameRecordStateModel Record { get { return TallenorRoot.GetInstance<GameRecordStateModel>(); } }

@@ -57,23 +57,24 @@ public class OrderVideoTests
 
     static T Get<T>() { return TallenorRoot.GetInstance<T>(); }
 
-    // The DIY as its steps do it: the dress is set, the order's steps are used and recorded, then the DIY is left by its last step.
+    // The DIY from its start: the order's style is picked, each step the order asks for uses its item
+    // (as the step's putter reports it), and DIY_StepNext goes through every step back to the Map.
     static void DoDIY(DIYRequestContentData order)
     {
-        var dm = UnityEngine.Object.FindObjectOfType<DIYSceneManager>();
-        dm.DressItemData = dm.SceneConfigData.GetItemData(dm.SceneConfigData.ItemDatas.Keys.First());
-        Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
-        Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
-        if (order != null)
+        var current = DIYStepType.Style;
+        Get<DIYVideoStartStepRecordSignal>().AddListener(t => current = t);
+        StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First(i => i.ItemData.Id == order.StepDatas[0].ContentId).gameObject);
+        StubEngine.Frame();
+        for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
         {
-            foreach (var step in order.StepDatas)
+            var step = order.GetStepData(current);
+            if (step != null && current != DIYStepType.Style)
             {
-                Get<DIYRequestUseContentStepSignal>().Dispatch(step.StepType, string.IsNullOrEmpty(step.FuzzyId) ? step.ContentId : step.FuzzyId);
+                Get<DIYRequestUseContentStepSignal>().Dispatch(current, string.IsNullOrEmpty(step.FuzzyId) ? step.ContentId : step.FuzzyId);
             }
+            Press("DIY_StepNext");
+            StubEngine.Frames(90);
         }
-        Get<DIYVideoEndStepRecordSignal>().Dispatch();
-        Get<DIYVideoCaptureRecordCoverSignal>().Dispatch(UnityEngine.Object.FindObjectOfType<DIYCameraControl>());
-        typeof(DIYSceneManager).GetMethod("EnterNextScene", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dm, null);
         FramesTo("Map");
     }
 
@@ -104,7 +105,7 @@ public class OrderVideoTests
             Assert.True(Get<GLDControl>().StatisticsUnit.IsFlagCompleted(GLDStatisticsFlagType.CompleteRequest));
             var video = DIYVideoRecordData.Instance.VideoDatas.Single();
             Assert.Contains(video.CommentDatas, c => c.FollowerId == order.FollowerId && c.Level == DIYVideoUICommentLevel.Excellent);
-            Assert.Empty(OwnExceptions(game));
+            Assert.Empty(game.Exceptions);
         }
     }
 

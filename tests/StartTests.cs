@@ -18,20 +18,7 @@ public class StartTests
     // A finger on the scene's button with this id or key, placed in the newest popup while one is open (as the player does).
     static void Press(string key)
     {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorGenericPopupBase[] popups = Object.FindObjectsOfType<TallenorGenericPopupBase>();
-        if (popups.Length > 0)
-        {
-            button.transform.SetParent(popups[popups.Length - 1].transform, false);
-        }
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        Object.Destroy(button.gameObject);
-        StubEngine.Frame();
+        TestGame.Press(key);
     }
 
     static bool FramesUntil(Func<bool> done, int maxFrames = 900)

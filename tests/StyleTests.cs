@@ -15,33 +15,17 @@ public class StyleTests
     static TestGame StartToMap(bool tutorialDone = false)
     {
         var game = new TestGame();
-        typeof(DIYCustomizedData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         if (tutorialDone)
         {
             File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
         }
-        game.StartTo("Cover");
-        Press("btnCoverPageStart");
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
-        {
-            StubEngine.Frame();
-        }
-        StubEngine.Frames(300);
+        game.StartToMap();
         return game;
     }
 
-    // A scene button of this key or id, clicked through the framework's button as the player's press does.
     static void Press(string key)
     {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (System.Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        Object.Destroy(button.gameObject);
-        StubEngine.Frame();
+        TestGame.Press(key);
     }
 
     static void Tap(string name)

@@ -55,6 +55,25 @@ public sealed class TestGame : IDisposable
         Xunit.Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
     }
 
+    // The Map as the player reaches it: the cover's Start button, then the Map settled.
+    public void StartToMap()
+    {
+        StartTo("Cover");
+        Press("btnCoverPageStart");
+        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
+        {
+            StubEngine.Frame();
+        }
+        StubEngine.Frames(300);
+    }
+
+    // A scene button of this key, pressed as the player's `press` does, then the frames given.
+    public static void Press(string key, int frames = 0)
+    {
+        Program.Run(new[] { "press", key });
+        StubEngine.Frames(frames);
+    }
+
     public string[] Exceptions
     {
         get { return StubEngine.Errors.Where(e => e.Contains("Exception")).ToArray(); }

@@ -28,16 +28,25 @@ namespace UnityEngine
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
         // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
-        // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive.
+        // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive. A reference given a string
+        // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
+        // component's own "$children" are authored below it.
         static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
         {
+            if (values["$children"] is JArray children)
+            {
+                AuthorChildren(c, children, path);
+                values.Remove("$children");
+            }
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
                 Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
                 JToken v = values[f.Name];
                 if (v != null && v.Type == JTokenType.Null && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) none.Add(f.Name);
                 if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || v == null) continue;
-                if (v is JObject one)
+                if (v.Type == JTokenType.String)
+                    f.SetValue(c, SceneObjectAt((string)v, ft));
+                else if (v is JObject one)
                     f.SetValue(c, Authored(c, f.Name, ft, one, path));
                 else if (v is JArray many && f.FieldType.IsArray && many.Count > 0 && many.All(e => e is JObject))
                 {
@@ -67,12 +76,7 @@ namespace UnityEngine
         static Component Author(GameObject go, Type type, JObject values, HashSet<Type> path)
         {
             Component comp = AddComponent(go, type, false);
-            if (values["$children"] is JArray children)
-                foreach (JObject child in children)
-                {
-                    Type childType = ComponentType((string)child["$type"]);
-                    Author(NewChild(comp, (string)child["$name"] ?? childType.Name).m_GameObject, childType, child, path);
-                }
+            if (values["$children"] is JArray children) AuthorChildren(comp, children, path);
             if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
             if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];
             var own = (JObject)values.DeepClone();
@@ -84,6 +88,25 @@ namespace UnityEngine
             own.Remove("$active");
             Wire(comp, new HashSet<Type>(path) { type }, own);
             return comp;
+        }
+
+        static void AuthorChildren(Component owner, JArray children, HashSet<Type> path)
+        {
+            foreach (JObject child in children)
+            {
+                Type childType = ComponentType((string)child["$type"]);
+                Author(NewChild(owner, (string)child["$name"] ?? childType.Name).m_GameObject, childType, child, path);
+            }
+        }
+
+        static object SceneObjectAt(string at, Type fieldType)
+        {
+            string[] parts = at.Split(new[] { '/' }, 2);
+            GameObject root = s_Roots.LastOrDefault(r => !r.m_Destroyed && r.name == parts[0]);
+            Transform t = root == null ? null : parts.Length == 1 ? root.m_Transform : root.m_Transform.Find(parts[1]);
+            object found = t == null ? null : fieldType == typeof(GameObject) ? (object)t.m_GameObject : t.m_GameObject.Find(fieldType);
+            if (found == null) throw new ArgumentException("scene data points at no " + fieldType.Name + " at " + at);
+            return found;
         }
 
         static Type ComponentType(string name)
