@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Game;
 using Game.DIY;
 using Game.DIY.Request;
@@ -15,11 +14,9 @@ using ZenmeNia;
 
 public class OrderVideoTests
 {
-    // The saved requests and videos are read once a run; a new run on a new save reads them afresh.
+    // A save with the intro and the first-time guide finished.
     static TestGame NewGame()
     {
-        typeof(DIYRequestData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        typeof(DIYVideoRecordData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         var game = new TestGame();
         File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
         return game;
@@ -27,12 +24,7 @@ public class OrderVideoTests
 
     static void Press(string key)
     {
-        var b = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id)) b.ButtonID = id;
-        StubInput.Tap(b.gameObject);
-        UnityEngine.Object.Destroy(b.gameObject);
-        StubEngine.Frame();
+        TestGame.Press(key, 1);
     }
 
     static void FramesTo(string scene)
@@ -47,12 +39,6 @@ public class OrderVideoTests
         game.StartTo("Cover");
         Press("btnCoverPageStart");
         FramesTo("Map");
-    }
-
-    // Exceptions raised in the order and video code (the DIY steps and the rank popup are other jobs').
-    static string[] OwnExceptions(TestGame game)
-    {
-        return game.Exceptions.Where(e => e.Contains("Game.DIY.Request") || e.Contains("Game.DIY.Video") || e.Contains("DIYRequest")).ToArray();
     }
 
     static T Get<T>() { return TallenorRoot.GetInstance<T>(); }
@@ -161,6 +147,11 @@ public class OrderVideoTests
             StubEngine.Frames(30);
             Assert.False(Playing);
 
+            // Its counters grow to the video's totals.
+            StubEngine.Frames(300);
+            Assert.Equal(new[] { video.DislikeCount, video.LikeCount, video.ViewCount }.OrderBy(v => v),
+                UnityEngine.Object.FindObjectsOfType<DIYVideoUIStatusValue>().Select(v => v.Value).OrderBy(v => v));
+
             Program.Run(new[] { "press", "DIY_VideoPost" });
             Program.Run(new[] { "press", "DIY_VideoPopupClose" });
             StubEngine.Frames(60);
@@ -226,7 +217,6 @@ public class OrderVideoTests
             data.RemoveContentData(first);
             data.ProcessingContentId = 2;
 
-            typeof(DIYRequestData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             game.Restart();
             var read = DIYRequestData.Instance;
             Assert.Equal("follower_02", read.ContentDatas.Single().FollowerId);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Game;
 using Game.GLD;
 using UnityEngine;
@@ -11,29 +10,6 @@ using ZenmeNia;
 
 public class SalonTests
 {
-    static object Get(object o, string field)
-    {
-        return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-    }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-    }
-
-    static void Press(string key)
-    {
-        TallenorUINormalButton button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (System.Enum.TryParse(key, out id))
-        {
-            button.ButtonID = id;
-        }
-        StubInput.Tap(button.gameObject);
-        Object.Destroy(button.gameObject);
-        StubEngine.Frame();
-    }
-
     // From the start to the salon through the Map's own button; the hair salon bought first when asked.
     static void EnterSalon(TestGame game, bool bought = true)
     {
@@ -44,39 +20,18 @@ public class SalonTests
         {
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
         }
-        Press("btnCoverPageStart");
+        TestGame.Press("btnCoverPageStart");
         StubEngine.Frames(120);
-        Press("Hairsalon");
+        TestGame.Press("Hairsalon");
         StubEngine.Frames(30);
         Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
     }
 
-    // The salon panel as the scene holds it: the step machine and the styling panel under the salon role,
-    // all sharing that role, with a panel per step and the three styling tabs.
-    static HairSalonAllItemView AddSalonPanel()
+    // The salon's step machine as the scene holds it, settled on its first step.
+    static HairSalonAllItemView Steps()
     {
-        HairSalonRoleControl role = Object.FindObjectOfType<HairSalonRoleControl>();
-        HairSalonAllItemView steps = Object.Instantiate(Resources.Load<HairSalonAllItemView>("HairSalonPanel"), role.transform);
-        HairSalonUIControl ui = steps.m_RightUIControl;
-        HairSalonRotateControl rotate = (HairSalonRotateControl)Get(ui, "m_RotateControl");
-        Set(steps, "m_RoleControl", role);
-        Set(ui, "m_RoleControl", role);
-        Set(rotate, "m_RoleControl", role);
-        Set(rotate, "m_UIControl", ui);
-        Set(rotate, "m_PaintControl", Get(ui, "m_PaintColorControl"));
-        foreach (HairsalonCategory step in new[] { HairsalonCategory.Scissors, HairsalonCategory.Shampoo, HairsalonCategory.Shower, HairsalonCategory.Direr, HairsalonCategory.Curler })
-        {
-            GameObject panel = new GameObject(step.ToString());
-            panel.transform.SetParent(steps.transform, false);
-            panel.AddComponent<HairsalonCategoryTag>().category = step;
-            panel.SetActive(false);
-        }
-        foreach (HairsalonCategory tab in new[] { HairsalonCategory.HairDress, HairsalonCategory.HairColor, HairsalonCategory.HairColorAuto })
-        {
-            Object.Instantiate(Resources.Load<HairSalonCategoryButton>("hair_tab_" + tab), ui.transform).category = tab;
-        }
         StubEngine.Frames(60);
-        return steps;
+        return Object.FindObjectOfType<HairSalonAllItemView>();
     }
 
     static GameObject Panel(HairSalonAllItemView steps, HairsalonCategory step)
@@ -105,17 +60,20 @@ public class SalonTests
     {
         using (var game = new TestGame())
         {
-            EnterSalon(game);
+            // Unbought, as from the start: back closes the lock and the salon stays usable behind it.
+            EnterSalon(game, false);
+            StubInput.Back();
+            HairSalonAllItemView steps = Steps();
             Assert.True(Role.gameObject.activeSelf);
-            HairSalonAllItemView steps = AddSalonPanel();
+            Assert.NotNull(Panel(steps, HairsalonCategory.Scissors).GetComponentInChildren<HairSalonScissorsView>());
             Assert.True(Panel(steps, HairsalonCategory.Scissors).activeSelf);
 
-            Press("Skip");
+            TestGame.Press("Skip");
             StubEngine.Frames(60);
             ChooseStyle(3);
             Assert.Equal(new[] { "girl_hair_003" }, Role.Dress.GetDressIdsByCategory("hair"));
 
-            Press("Common_Complete");
+            TestGame.Press("Common_Complete");
             StubEngine.Frames(30);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.True(HairFlag);
@@ -129,8 +87,8 @@ public class SalonTests
         using (var game = new TestGame())
         {
             EnterSalon(game);
-            AddSalonPanel();
-            Press("Skip");
+            Steps();
+            TestGame.Press("Skip");
             StubEngine.Frames(60);
             ChooseStyle(5);
             StubInput.Tap(Object.FindObjectsOfType<HairSalonCategoryButton>().First(b => b.category == HairsalonCategory.HairColorAuto).gameObject);
@@ -139,7 +97,7 @@ public class SalonTests
             StubInput.Tap(dye.gameObject);
             StubEngine.Frames(60);
             Texture2D dyed = (Texture2D)Role.Dress.GetDressItem("girl_hair_005").ItemRenderers[0].material.GetTexture("_MainTex");
-            Press("Common_Complete");
+            TestGame.Press("Common_Complete");
             StubEngine.Frames(30);
             Assert.Equal("girl_hair_001", PlayerPrefs.GetString("hairsalon_hair_id"));
             Assert.True(File.Exists(CCShot.GetTexturePersistentDataPath("hairsalon_hair")));
@@ -158,7 +116,7 @@ public class SalonTests
         using (var game = new TestGame())
         {
             EnterSalon(game);
-            HairSalonAllItemView steps = AddSalonPanel();
+            HairSalonAllItemView steps = Steps();
             HairSalonToNextStepSignal next = TallenorRoot.GetInstance<HairSalonToNextStepSignal>();
             TallenorRoot.GetInstance<HairSalonPlayCompletePSSignal>().Dispatch(HairsalonCategory.Scissors);
             next.Dispatch(HairsalonCategory.Scissors);
@@ -194,9 +152,9 @@ public class SalonTests
             EnterSalon(game, false);
             Assert.NotNull(GameObject.Find("SceneLock"));
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
-            Press("Common_Complete");
+            TestGame.Press("Common_Complete");
             StubEngine.Frames(30);
-            Press("Hairsalon");
+            TestGame.Press("Hairsalon");
             StubEngine.Frames(30);
             Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.Null(GameObject.Find("SceneLock"));
@@ -210,7 +168,7 @@ public class SalonTests
         using (var game = new TestGame())
         {
             EnterSalon(game);
-            Press("Common_Complete");
+            TestGame.Press("Common_Complete");
             StubEngine.Frames(30);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.False(HairFlag);
@@ -219,7 +177,7 @@ public class SalonTests
             ContestData.InReady = true;
             try
             {
-                Press("Hairsalon");
+                TestGame.Press("Hairsalon");
                 StubEngine.Frames(30);
                 StubInput.Back();
                 StubEngine.Frames(30);

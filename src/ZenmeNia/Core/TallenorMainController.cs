@@ -69,7 +69,8 @@ namespace ZenmeNia
             GameObject cameraObject = new GameObject("UICamera");
             cameraObject.transform.SetParent(transform, false);
             m_UICamera = cameraObject.AddComponent<Camera>();
-            // The scenes' UI camera: orthographic, a canvas unit a screen pixel.
+            // The scenes' UI camera, tagged as such: orthographic, a canvas unit a screen pixel.
+            cameraObject.tag = "UICamera";
             m_UICamera.orthographic = true;
             m_UICamera.orthographicSize = Screen.height / 2f;
 

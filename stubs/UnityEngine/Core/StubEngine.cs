@@ -617,18 +617,19 @@ namespace UnityEngine
                     if (!root.m_DontDestroy) DestroyNow(root);
                 s_ActiveScene = scene;
             }
+            // The scene's objects all exist before any of them is wired, as a scene file's references may point at any of them.
             var created = new List<GameObject>();
+            var components = new List<Component>();
             foreach (object root in s_Scenes[index].Value)
             {
                 object[] spec = root as object[] ?? new[] { root };
                 var go = new GameObject(((Type)spec[0]).Name, false) { m_Scene = scene, m_Placeholder = true };
                 s_Roots.Add(go);
-                var components = new List<Component>();
                 AddSceneObject(go, spec, components);
-                foreach (Component c in components)
-                    Wire(c, new HashSet<Type> { c.GetType() });
                 created.Add(go);
             }
+            foreach (Component c in components)
+                Wire(c, new HashSet<Type> { c.GetType() });
             foreach (GameObject go in created)
                 if (!go.m_Destroyed && go.activeInHierarchy) Activate(go);
         }
