@@ -63,6 +63,8 @@ public static class Program
         StubEngine.AddSceneData(typeof(SceneEnterButton), "{\"_sceneId\":\"Hairsalon\"}");
         StubEngine.AddSceneData(typeof(DIYSceneEnterButton), "{\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\"}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Intro), typeof(IntroSceneModule), typeof(IntroSceneManager));
+        // The intro's idea bubble prefab carries its popup, which grows it in and destroys it.
+        StubEngine.AddPrefab("intro_idea", "{\"$type\":\"IntroIdeaPopup\"}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DIY), typeof(DIYSceneModule),
             new[] { typeof(DIYSceneManager), typeof(DIYStepStyle), typeof(DIYStepCut), typeof(DIYStepPattern), typeof(DIYStepPatternCustom), typeof(DIYStepSticker), typeof(DIYStepPaint), typeof(DIYStepDecoration) },
             typeof(CameraCutscene.CutsceneControl),
@@ -110,6 +112,8 @@ public static class Program
         // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
         // step's buttons and the photo's corners for the download.
         StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"}}");
+        // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
+        StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Contest", "{\"$type\":\"ContestCatwalkView\",\"CatwalkProgressImage\":{\"$parent\":\"CatwalkProgress\"},"
             + "\"takePhotoButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"TakePhoto\"},"
             + "\"m_SmallPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"ContestCatwalkPhotoItemView\",\"index\":" + i + "}")) + "],"
@@ -119,6 +123,9 @@ public static class Program
         StubEngine.AddPrefab("UIPrefabs/Prefab_FilterSticker", "{\"$type\":\"ContestFilterStickerView\",\"m_btnDownload\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnDownload\"},"
             + "\"m_btnFilterNext\":{\"m_ButtonKey\":\"btnFilterNext\"},\"m_btnStickerNext\":{\"m_ButtonKey\":\"btnStickerNext\"},\"m_EndPos\":{\"$position\":[292,316]}}");
         StubEngine.AddScene("DIYVideo", typeof(Game.DIY.Video.DIYVideoPlayer), typeof(CameraCutscene.CutsceneControl));
+        // The video avatar's animation models and the clips each holds.
+        StubEngine.AddAssets("video/anim/avatar_pose", "avatar_pose_01", "avatar_pose_02");
+        StubEngine.AddAssets("video/anim/avatar_walk", "avatar_walk_01");
         // The rank popup prefab's rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.
         StubEngine.AddPrefab("RankPopup", "{\"$type\":\"RankPopupControl\",\"grid\":{\"$children\":["
             + string.Join(",", Enumerable.Range(0, 7).Select(i => "{\"$type\":\"RankItemControl\",\"$name\":\"row" + i + "\",\"$children\":[{\"$type\":\"GameUINormalButton\",\"$name\":\"Video\",\"$children\":[{\"$type\":\"Transform\",\"$name\":\"tip\"}]}]}")) + "]}}");

@@ -43,6 +43,25 @@ public class ContestTests
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
+    // The bonus panel's Ready (its OK) starts the catwalk and closes the panel, which gives the role back to the runway.
+    [Fact]
+    public void BonusReadyStartsCatwalkAndClosesPanel()
+    {
+        using (var game = new TestGame())
+        {
+            StartFinished(game);
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            StubEngine.Frames(60);
+            Run("press StageFree", 30);
+            Assert.Equal(new Vector3(-20, 0, 0), TallenorRoot.GetInstance<TallenorRoleControl>().CurRole.transform.position);
+            Run("press btnBounsReady", 60);
+            Assert.Equal(ContestStep.Catwalk, ContestData.Instance.currentStep);
+            Assert.Null(Object.FindObjectOfType<ContestBonusPanel>());
+            Assert.Equal(Vector3.zero, TallenorRoot.GetInstance<TallenorRoleControl>().CurRole.transform.position);
+            Assert.Empty(game.Exceptions);
+        }
+    }
+
     [Fact]
     public void FinishedNormalContestSavesNewNormalStage()
     {

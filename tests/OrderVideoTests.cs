@@ -162,6 +162,8 @@ public class OrderVideoTests
             Assert.Equal(6, board.MainRoleRankData.Ranking);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
             StubEngine.Frames(120);
+            // The avatar units found the clips the avatar config names.
+            Assert.DoesNotContain(StubEngine.Errors, e => e.Contains("NOT found"));
             Assert.Empty(game.Exceptions);
         }
     }

@@ -120,12 +120,16 @@ public class StartTests
             StubEngine.Frames(2);
             Assert.False(TallenorMainController.Instance.TouchEnable);
             Assert.NotNull(Object.FindObjectOfType<IntroManager>());
+            // The intro's idea bubble grows in under the story root, then destroys itself.
+            Assert.True(FramesUntil(() => Object.FindObjectOfType<IntroIdeaPopup>() != null));
+            Assert.Equal("m_StoryRoot", Object.FindObjectOfType<IntroIdeaPopup>().transform.parent.name);
 
             var map = Object.FindObjectOfType<GameMapSceneManager>();
             // The first tutorial step puts the focus on the DIY Top entry.
             Assert.True(FramesUntil(() => map.focusUIParent.transform.localScale == Vector3.one * 1.4f));
             Assert.Null(Object.FindObjectOfType<IntroManager>());
             Assert.Null(Object.FindObjectOfType<IntroTransitionView>());
+            Assert.Null(Object.FindObjectOfType<IntroIdeaPopup>());
             Assert.True(TallenorMainController.Instance.TouchEnable);
             Assert.False(new GameRecordStateModel().IsIntroFinished);
             Assert.Empty(game.Exceptions);

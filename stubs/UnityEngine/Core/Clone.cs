@@ -115,7 +115,15 @@ namespace UnityEngine
             }
             Type t = value.GetType();
             if (t.IsValueType) return true;
-            if (value is Delegate || value is UnityEventBase || depth > 8) return false;
+            if (value is UnityEventBase ev)
+            {
+                var events = (UnityEventBase)Activator.CreateInstance(t, true);
+                foreach (KeyValuePair<Object, string> p in ev.m_Persistent)
+                    events.m_Persistent.Add(new KeyValuePair<Object, string>(map.TryGetValue(p.Key, out Object target) ? target : p.Key, p.Value));
+                result = events;
+                return true;
+            }
+            if (value is Delegate || depth > 8) return false;
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);

@@ -10,6 +10,8 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
+        // The calls set in the editor (target, public method without arguments): serialized, so a copy calls its copy of the target.
+        internal readonly List<KeyValuePair<Object, string>> m_Persistent = new List<KeyValuePair<Object, string>>();
 
         internal void Add(Delegate call) => m_Calls.Add(call);
         internal void Remove(Delegate call) => m_Calls.Remove(call);
@@ -25,6 +27,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (KeyValuePair<Object, string> p in m_Persistent.ToArray()) p.Key.GetType().GetMethod(p.Value, Type.EmptyTypes).Invoke(p.Key, null);
             foreach (Delegate d in Calls) ((UnityAction)d)();
         }
     }

@@ -161,6 +161,9 @@ namespace UnityEngine
                     if (Array.IndexOf(s_DataExtensions, Path.GetExtension(file)) >= 0)
                         list.Add((T)Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(file), typeof(TextAsset)));
             }
+            else if (!typeof(T).IsAbstract)
+                foreach (string name in StubEngine.AssetNames(path.TrimEnd('/')))
+                    list.Add((T)Load(path.TrimEnd('/') + "/" + name, typeof(T)));
             return list.ToArray();
         }
 

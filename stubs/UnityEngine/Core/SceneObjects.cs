@@ -30,7 +30,8 @@ namespace UnityEngine
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
         // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive. A reference given a string
         // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
-        // component's own "$children" are authored below it.
+        // component's own "$children" are authored below it. "$onClick": "Method" gives the object a Button whose serialized
+        // onClick calls the owner's public method of that name.
         static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
         {
             if (values["$children"] is JArray children)
@@ -70,6 +71,8 @@ namespace UnityEngine
                 ? new GameObject(name, false) { m_IsAsset = true, m_Placeholder = true }
                 : NewChild(parent, name).m_GameObject;
             Component comp = Author(go, values["$type"] != null ? ComponentType((string)values["$type"]) : fieldType == typeof(GameObject) ? typeof(Transform) : fieldType, values, path);
+            if (values["$onClick"] != null)
+                ((UI.Button)AddComponent(go, typeof(UI.Button), false)).onClick.m_Persistent.Add(new KeyValuePair<Object, string>(owner, (string)values["$onClick"]));
             return fieldType == typeof(GameObject) ? (object)go : comp;
         }
 
@@ -86,6 +89,7 @@ namespace UnityEngine
             own.Remove("$position");
             own.Remove("$parent");
             own.Remove("$active");
+            own.Remove("$onClick");
             Wire(comp, new HashSet<Type>(path) { type }, own);
             return comp;
         }

@@ -681,6 +681,17 @@ namespace UnityEngine
             s_PrefabData[path] = json;
         }
 
+        static readonly Dictionary<string, string[]> s_AssetNames = new Dictionary<string, string[]>();
+
+        // The names of the assets the art at this Resources path holds (a model's animation clips, a folder's sprites), which
+        // Resources.LoadAll gives as blanks.
+        public static void AddAssets(string path, params string[] names)
+        {
+            s_AssetNames[path] = names;
+        }
+
+        internal static string[] AssetNames(string path) => s_AssetNames.TryGetValue(path, out string[] names) ? names : new string[0];
+
         internal static void FillPrefab(GameObject go, string path)
         {
             if (!s_PrefabData.TryGetValue(path, out string json)) return;
