@@ -2,7 +2,8 @@ using Game;
 using ZenmeNia;
 
 /// <summary>
-/// Debug store mode: instead of paying, the tester may mark the product as bought.
+/// Debug store mode: the tester's purchase of one product, asked of the store directly instead of
+/// through the item button; the store answers as it always does, so nothing is bought unpaid.
 /// </summary>
 public class StoreSkipPopup : TallenorGenericPopupBase
 {
@@ -23,7 +24,7 @@ public class StoreSkipPopup : TallenorGenericPopupBase
     {
         if (buttonName == "Skip")
         {
-            storeControl.OnPurchaseSucceeded(m_StoreID);
+            storeControl.Purchase(m_StoreID);
         }
         CloseBtnClick();
     }
