@@ -45,6 +45,7 @@ public class GameRateUsPopup : TallenorGenericPopupBase
 
                 // Rate is reported with true, whatever the tick state.
                 mRateUsService.DialogResultEvent(RateUsDialogResult.Rate, true);
+                CloseBtnClick();
                 break;
             case "AskMe":
                 // Flips the tick and then reports the new state, turning the service off when set.

@@ -231,7 +231,7 @@ public class StartTests
     [Theory]
     [InlineData("Later", false, false)]
     [InlineData("Popup_Close", false, false)]
-    [InlineData("RateNow", true, true)]
+    [InlineData("RateNow", false, true)]
     [InlineData("AskMe", true, true)]
     [InlineData("AskMe AskMe", true, false)]
     public void RateUsButtonsAnswerTheService(string presses, bool stillOpen, bool neverShow)
