@@ -108,12 +108,12 @@ public static class Program
         StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"_countDown\":[null,null,null],"
             + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
             + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
+        // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
+        StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
         // The scene's photo factory; the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
         // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
         // step's buttons and the photo's corners for the download.
         StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"}}");
-        // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
-        StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Contest", "{\"$type\":\"ContestCatwalkView\",\"CatwalkProgressImage\":{\"$parent\":\"CatwalkProgress\"},"
             + "\"takePhotoButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"TakePhoto\"},"
             + "\"m_SmallPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"ContestCatwalkPhotoItemView\",\"index\":" + i + "}")) + "],"
@@ -261,7 +261,7 @@ public static class Program
             return;
         }
         string components = string.Join(", ", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
-        UnityEngine.UI.Text text = t.GetComponents<UnityEngine.UI.Text>().FirstOrDefault();
+        UnityEngine.UI.Text text = t.GetComponent<UnityEngine.UI.Text>();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (components.Length > 0 ? " [" + components + "]" : "")
             + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
         foreach (Transform child in t)

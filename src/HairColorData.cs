@@ -35,13 +35,13 @@ public class HairColorData
         for (int i = 0; i < m_PaintDatas.Length; i++)
         {
             Color color = GetColor(i + 1);
-            float saturation;
+            float max = Mathf.Max(color.r, Mathf.Max(color.g, color.b));
+            float min = Mathf.Min(color.r, Mathf.Min(color.g, color.b));
             m_PaintDatas[i] = new HairPaintingData
             {
                 index = i + 1,
-                hue = GetHue(color, out saturation),
                 // Greys (white, near black) keep the hair's hue and only take its lightness.
-                replaceHue = saturation > 0.2f,
+                replaceHue = max > 0f && (max - min) / max > 0.2f,
             };
         }
     }
@@ -79,32 +79,5 @@ public class HairColorData
                 SetHairMaterial(renderer, paintData);
             }
         }
-    }
-
-    private static float GetHue(Color color, out float saturation)
-    {
-        float max = Mathf.Max(color.r, Mathf.Max(color.g, color.b));
-        float min = Mathf.Min(color.r, Mathf.Min(color.g, color.b));
-        float delta = max - min;
-        saturation = max > 0f ? delta / max : 0f;
-        if (delta <= 0f)
-        {
-            return 0f;
-        }
-        float hue;
-        if (max == color.r)
-        {
-            hue = (color.g - color.b) / delta;
-        }
-        else if (max == color.g)
-        {
-            hue = 2f + (color.b - color.r) / delta;
-        }
-        else
-        {
-            hue = 4f + (color.r - color.g) / delta;
-        }
-        hue /= 6f;
-        return hue < 0f ? hue + 1f : hue;
     }
 }

@@ -156,7 +156,7 @@ public class RankItemControl : GameView
     }
 
     void OnProfileButtonClick(){
-        TallenorMainController.ShowPopup("ProfilePopup", IModalMaskType.Masked);
+        TallenorMainController.ShowPopup("Profilepopup", IModalMaskType.Masked);
     }
 
     //设置主角名字信息

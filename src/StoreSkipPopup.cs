@@ -3,7 +3,7 @@ using ZenmeNia;
 
 /// <summary>
 /// Debug store mode: the tester's purchase of one product, asked of the store directly instead of
-/// through the item button; the store answers as it always does, so nothing is bought unpaid.
+/// through the item button.
 /// </summary>
 public class StoreSkipPopup : TallenorGenericPopupBase
 {

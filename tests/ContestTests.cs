@@ -16,26 +16,11 @@ public class ContestTests
     // A save whose tutorial is done, then the program's start up to the cover.
     static void StartFinished(TestGame game)
     {
-        File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+        game.SaveTutorialFinished();
         game.StartTo("Cover");
     }
 
     static GLDControl Gld { get { return TallenorRoot.GetInstance<GLDControl>(); } }
-
-    // A scene button with this key, as the scene would hold it (under a popup, as a child of it).
-    static void Press(string key, Component parent = null)
-    {
-        var b = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        TallenorUIButtonID id;
-        if (Enum.TryParse(key, out id)) b.ButtonID = id;
-        if (parent != null)
-        {
-            b.transform.SetParent(parent.transform, false);
-            parent.SendMessage("InitButton", SendMessageOptions.DontRequireReceiver);
-        }
-        StubInput.Tap(b.gameObject);
-        StubEngine.Frame();
-    }
 
     // Authored content a prefab holds in a serialized field.
     static void Author(object target, string field, object value)
@@ -52,9 +37,9 @@ public class ContestTests
             StartFinished(game);
             TallenorMainController.EnterScene(TallenorSceneID.Contest);
             StubEngine.Frames(60);
-            Run("press StageFree", 30);
+            TestGame.Press("StageFree", 30);
             Assert.Equal(new Vector3(-20, 0, 0), TallenorRoot.GetInstance<TallenorRoleControl>().CurRole.transform.position);
-            Run("press btnBounsReady", 60);
+            TestGame.Press("btnBounsReady", 60);
             Assert.Equal(ContestStep.Catwalk, ContestData.Instance.currentStep);
             Assert.Null(Object.FindObjectOfType<ContestBonusPanel>());
             Assert.Equal(Vector3.zero, TallenorRoot.GetInstance<TallenorRoleControl>().CurRole.transform.position);
@@ -73,10 +58,9 @@ public class ContestTests
             var data = ContestData.Instance;
             int vip = (int)data.contestSaveData.vipStageID;
             var contest = Object.FindObjectOfType<ContestSceneManager>();
-            Program.Run(new[] { "press", "StageNormal" });
+            TestGame.Press("StageNormal");
             Assert.Equal(ContestStageID.DiyStudio_2, data.currentSelectStageInfo.stageID);
-            Press("btnVoteNext");
-            StubEngine.Frames(2);
+            TestGame.Press("btnVoteNext", 2);
             var saved = LitJson.JsonMapper.ToObject<ContestSaveData>(new GameRecordStateModel().GetString(ContestData.KEY_CONTEST_STAGE_SAVE_INFO), false);
             Assert.Equal(ContestStageType.Normal, data.getStageInfoByID(saved.normalStageID).type);
             Assert.Equal(vip, (int)saved.vipStageID);
@@ -151,26 +135,22 @@ public class ContestTests
         using (var game = new TestGame())
         {
             StartFinished(game);
-            Program.Run(new[] { "press", "btnCoverPageStart" });
-            StubEngine.Frames(300);
+            TestGame.Press("btnCoverPageStart", 300);
             Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             var rankText = Object.FindObjectsOfType<Text>().Single(t => t.name == "m_rankingText");
             Assert.Equal("7/7", rankText.text);
             // Likes come in on the Map: the popup opened from the Map's Rank button shows the move to third.
             Gld.LeaderboardUnit.CommitMainRoleLikes(540, true);
-            Program.Run(new[] { "press", "Rank" });
-            StubEngine.Frames(90);
+            TestGame.Press("Rank", 90);
             var main = Object.FindObjectsOfType<RankItemControl>().Single(r => r.isMainData);
             Assert.Equal("YOU", main.transform.Find("rolename").GetComponent<Text>().text);
             Assert.Equal("540", main.transform.Find("fansNum").GetComponent<Text>().text);
             // The row slid from seventh to third and was relabelled with the third place's mark.
             Assert.False(main.transform.Find("ItemText").gameObject.activeSelf);
 
-            Program.Run(new[] { "press", "rank_set_name" });
-            StubEngine.Frames(30);
+            TestGame.Press("rank_set_name", 30);
             Program.Run(new[] { "type", "ShapingNamePopup/m_InputField", "Nia" });
-            Program.Run(new[] { "press", "Popup_Save" });
-            StubEngine.Frames(30);
+            TestGame.Press("Popup_Save", 30);
 
             var global = TallenorRoot.GetInstance<GameGlobalData>();
             Assert.Equal("Nia", global.curRoleInfos.name);
@@ -179,8 +159,7 @@ public class ContestTests
             Assert.Null(Object.FindObjectOfType<ShapingNamePopup>());
 
             // Closing the rank popup refreshes the Map's rank text.
-            Program.Run(new[] { "press", "popup_close_rank" });
-            StubEngine.Frames(30);
+            TestGame.Press("popup_close_rank", 30);
             Assert.Null(Object.FindObjectOfType<RankPopupControl>());
             Assert.Equal("3/7", rankText.text);
             Assert.Empty(game.Exceptions);
@@ -221,7 +200,7 @@ public class ContestTests
                 StubEngine.Frames(90);
                 int likes = Gld.LeaderboardUnit.MainRoleRankData.Likes;
                 string pick = round % 2 == 0 ? "btnVoteLeft" : "btnVoteRight";
-                Press(pick);
+                TestGame.Press(pick);
                 var score = vote.transform.Find(pick == "btnVoteLeft" ? "LeftScore/txtLeftScore" : "RightScore/txtRightScore").GetComponent<Text>();
                 StubEngine.Frames(40);
                 if (round == 5)
@@ -240,8 +219,7 @@ public class ContestTests
             // Each round but the last uses up its two photos.
             Assert.Equal(2, data.votePhotoTextureList.Count);
             Assert.Equal(wins > 0, Gld.LeaderboardUnit.MainRoleRankData.Likes > 0);
-            Press("btnVoteNext");
-            StubEngine.Frames(2);
+            TestGame.Press("btnVoteNext", 2);
             Assert.Equal(ContestStep.Result, data.currentStep);
             Assert.Empty(game.Exceptions);
         }
@@ -295,11 +273,6 @@ public class ContestTests
             Assert.Empty(game.Exceptions);
         }
     }
-    static void Run(string command, int frames)
-    {
-        Program.Run(command.Split(' '));
-        StubEngine.Frames(frames);
-    }
 
     static void Tap(Component c)
     {
@@ -312,12 +285,12 @@ public class ContestTests
     {
         TallenorMainController.EnterScene(TallenorSceneID.Contest);
         StubEngine.Frames(60);
-        Run("press StageFree", 30);
-        Run("press btnBounsReady", 60);
-        for (int i = 0; i < 3; i++) Run("press TakePhoto", 30);
-        Run("frames 150", 0);
-        Run("press " + pick, 10);
-        Run("press btnSelectPhotoNext", 60);
+        TestGame.Press("StageFree", 30);
+        TestGame.Press("btnBounsReady", 60);
+        for (int i = 0; i < 3; i++) TestGame.Press("TakePhoto", 30);
+        StubEngine.Frames(150);
+        TestGame.Press(pick, 10);
+        TestGame.Press("btnSelectPhotoNext", 60);
         return Object.FindObjectOfType<ContestFilterStickerView>();
     }
 
@@ -335,18 +308,18 @@ public class ContestTests
             Assert.True(data.playerPhotoDict[1] == null && data.playerPhotoDict[2] == null);
 
             Tap(view.GetComponentsInChildren<ContestFilterItemView>()[2]);
-            Run("press btnFilterNext", 30);
+            TestGame.Press("btnFilterNext", 30);
             Assert.Equal(ContestStep.Sticker, data.currentStep);
             Tap(view.GetComponentsInChildren<ContestStickerItemView>()[0]);
-            Run("press btnDownload", 5);
+            TestGame.Press("btnDownload", 5);
             Assert.True(File.Exists(Path.Combine(game.DataPath, "contest_preview.png")));
 
             // Upload makes the ten rival photos, then the preview closes itself and the vote follows.
-            Run("press btnStickerNext", 0);
+            TestGame.Press("btnStickerNext");
             for (int i = 0; i < 600 && data.currentStep != ContestStep.Vote; i++) StubEngine.Frame();
             Assert.Equal(ContestStep.Vote, data.currentStep);
             Assert.Equal(10, data.votePhotoTextureList.Count);
-            Run("press btnVoteNext", 200);
+            TestGame.Press("btnVoteNext", 200);
             Assert.Equal(ContestStep.Result, data.currentStep);
 
             // A first contest is always second place; its likes go to the main role and the state is saved.
@@ -394,8 +367,8 @@ public class ContestTests
             Assert.False(filters[3].IsSelected);
 
             Tap(filters[8]);
-            Run("press btnFilterNext", 30);
-            Run("press btnStickerNext", 5);
+            TestGame.Press("btnFilterNext", 30);
+            TestGame.Press("btnStickerNext", 5);
             Assert.Equal((int)GameInstaFilterType.IF_Toaster, data.contestSaveData.VIPFilterType);
             Assert.Empty(game.Exceptions);
         }
@@ -409,7 +382,7 @@ public class ContestTests
             StartFinished(game);
             var data = ContestData.Instance;
             var view = ShootAndPick("btnSelectPhoto2");
-            Run("press btnFilterNext", 30);
+            TestGame.Press("btnFilterNext", 30);
             var stickers = view.GetComponentsInChildren<ContestStickerItemView>();
             Assert.Equal(data.stickerFileNames.Count, stickers.Length);
 
@@ -423,9 +396,9 @@ public class ContestTests
             Assert.Equal(2, data.Stickers.Count);
 
             // Close removes the selected sticker only; with none selected it removes nothing.
-            Run("press btnOperateClose", 1);
+            TestGame.Press("btnOperateClose", 1);
             Assert.Single(data.Stickers);
-            Run("press btnOperateClose", 1);
+            TestGame.Press("btnOperateClose", 1);
             Assert.Single(data.Stickers);
 
             // A sticker dragged onto the photo lands where it is dropped; one dropped off the photo is not added.
@@ -434,7 +407,7 @@ public class ContestTests
             data.signalAddSticker.Dispatch(4, view.transform.TransformPoint(new Vector3(100, 50, 0)));
             Assert.Equal(2, data.Stickers.Count);
 
-            Run("press btnStickerNext", 5);
+            TestGame.Press("btnStickerNext", 5);
             var infos = data.contestSaveData.VIPStickerInfos;
             Assert.Equal(new[] { "icon_000", "icon_004" }, infos.Select(i => i.fileName));
             Assert.Equal(new Vector3(100, 50, 0), infos[1].postion);
@@ -449,14 +422,14 @@ public class ContestTests
         {
             StartFinished(game);
             ShootAndPick("btnSelectPhoto1");
-            Run("press btnFilterNext", 30);
+            TestGame.Press("btnFilterNext", 30);
             EtceteraAndroid.GallerySaves.Clear();
-            Run("press btnDownload", 5);
+            TestGame.Press("btnDownload", 5);
             string file = Path.Combine(game.DataPath, "contest_preview.png");
             Assert.True(File.Exists(file));
             Assert.Equal(file, EtceteraAndroid.GallerySaves.Single().Key);
             // The gallery's answer ends the save, so a second tap saves again.
-            Run("press btnDownload", 5);
+            TestGame.Press("btnDownload", 5);
             Assert.Equal(2, EtceteraAndroid.GallerySaves.Count);
             Assert.Empty(game.Exceptions);
         }

@@ -18,20 +18,13 @@ public class DIYStepTests
     {
         var game = new TestGame();
         game.StartToMap();
-        Press("DIY");
-        StubEngine.Frames(60);
+        TestGame.Press("DIY", 60);
         return game;
-    }
-
-    static void Press(string key)
-    {
-        TestGame.Press(key);
     }
 
     static void Next()
     {
-        Press("DIY_StepNext");
-        StubEngine.Frames(90);
+        TestGame.Press("DIY_StepNext", 90);
     }
 
     static T Find<T>() where T : UnityEngine.Object
@@ -208,8 +201,7 @@ public class DIYStepTests
         order.StepDatas.Add(new Game.DIY.Request.DIYRequestContentStepData { StepType = DIYStepType.Decoration, ContentId = "decoration_001" });
         Game.DIY.Request.DIYRequestData.Instance.AddContentData(order);
         Game.DIY.Request.DIYRequestData.Instance.ProcessingContentId = 50;
-        Press("DIY");
-        StubEngine.Frames(60);
+        TestGame.Press("DIY", 60);
         PickStyleAndNext();
         Next();
         Assert.IsType<DIYStepPaint>(Field(Find<DIYSceneManager>(), "_currStep"));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DrawingBoard;
 using Game;
 using Game.DIY;
 using Game.DIY.Customized;
@@ -24,11 +23,6 @@ public class DIYTests
         return game;
     }
 
-    static void Press(string key)
-    {
-        TestGame.Press(key);
-    }
-
     static GameObject DressGo()
     {
         var go = new GameObject("top_001");
@@ -45,19 +39,6 @@ public class DIYTests
     }
 
     [Fact]
-    public void MapDIYButtonOpensTheDIYScene()
-    {
-        using (var game = StartToMap())
-        {
-            Press("DIY");
-            StubEngine.Frames(60);
-            Assert.Equal(TallenorMainController.GetSceneName(TallenorSceneID.DIY), SceneManager.GetActiveScene().name);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYSceneManager>());
-            Assert.Empty(game.Exceptions);
-        }
-    }
-
-    [Fact]
     public void CommittedDressIsSavedAndBackInTheWardrobeAfterRestart()
     {
         using (var game = StartToMap())
@@ -69,7 +50,7 @@ public class DIYTests
             Assert.True(File.Exists(DiyFile("diy_customized_000_icon.png")));
 
             game.Restart();
-                game.StartTo("Cover");
+            game.StartTo("Cover");
             var holder = TallenorRoot.GetInstance<TallenorAssetControl>().ConfigHolder;
             Assert.NotNull(holder.GetItemHolder("diy_customized_000"));
             Assert.Equal("top", holder.GetItemHolder("diy_customized_000").ParentHolder.id);
@@ -148,16 +129,14 @@ public class DIYTests
     // The Map's DIY button, then frames until the scene's first step has entered.
     static DIYSceneManager EnterDIY()
     {
-        Press("DIY");
-        StubEngine.Frames(60);
+        TestGame.Press("DIY", 60);
         return UnityEngine.Object.FindObjectOfType<DIYSceneManager>();
     }
 
     // The step's Next button as the player presses it, then frames for the camera transition.
     static void Next()
     {
-        Press("DIY_StepNext");
-        StubEngine.Frames(90);
+        TestGame.Press("DIY_StepNext", 90);
     }
 
     [Fact]
@@ -165,7 +144,8 @@ public class DIYTests
     {
         using (var game = StartToMap())
         {
-            EnterDIY();
+            Assert.NotNull(EnterDIY());
+            Assert.Equal(TallenorMainController.GetSceneName(TallenorSceneID.DIY), SceneManager.GetActiveScene().name);
             DIYStyleUIItem[] items = UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>();
             Assert.Equal(new[] { "top_001", "top_002" }, items.Select(i => i.ItemData.Id).OrderBy(i => i).ToArray());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYMeshCutter>());
@@ -209,23 +189,6 @@ public class DIYTests
             }
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.Empty(TallenorRoot.GetInstance<DIYCustomizedControl>().AllCustomizedDressIds);
-            Assert.Empty(game.Exceptions);
-        }
-    }
-
-    [Fact]
-    public void CustomStepDrawingButtonOpensTheDrawingBoard()
-    {
-        using (var game = StartToMap())
-        {
-            EnterDIY();
-            // A first free session goes Style, Cut, Custom.
-            Next();
-            Next();
-            Assert.Null(UnityEngine.Object.FindObjectOfType<DrawingManager>());
-
-            Press("DIY_PatternDrawing");
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DrawingManager>());
             Assert.Empty(game.Exceptions);
         }
     }

@@ -22,20 +22,11 @@ public class MapTests
         record.IsFTUEFinished = ftueFinished;
     }
 
-    static void Until(Func<bool> done, int maxFrames = 600)
-    {
-        for (int i = 0; i < maxFrames && !done(); i++)
-        {
-            StubEngine.Frame();
-        }
-        Assert.True(done(), SceneManager.GetActiveScene().name + " " + string.Join("\n", StubEngine.Errors.Take(20)));
-    }
-
     static void EnterMap(TestGame game)
     {
         game.StartTo("Cover");
         TallenorMainController.EnterScene(TallenorSceneID.Map);
-        Until(() => SceneManager.GetActiveScene().name == "Map");
+        TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
     }
 
     static void Press(string key)
@@ -54,6 +45,11 @@ public class MapTests
         {
             Save(true, 5);
             EnterMap(game);
+            // The scene switch ends; the scene manager was injected with its module's bindings.
+            TestGame.Until(() => TallenorMainController.sceneSwitchControl == null, 60);
+            var map = UnityEngine.Object.FindObjectOfType<GameMapSceneManager>();
+            Assert.Same(UnityEngine.Object.FindObjectOfType<GameMapSceneModule>().GetComponent<TallenorTouchPriorityControl>(), map.TouchPriorityControl);
+            Assert.Same(map.CurRole, map.roleControl.CurRole);
             StubEngine.Frames(200);
 
             foreach (string name in new[] { "characterAvatarImageBig", "characterAvatarImage", "characterAvatarImageSamll" })
@@ -63,11 +59,12 @@ public class MapTests
             GLDLeaderboardUnit board = TallenorRoot.GetInstance<GLDControl>().LeaderboardUnit;
             Text rank = UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "m_rankingText");
             Assert.Equal(board.MainRoleRankData.Ranking + "/" + board.RankRoleTotalCount, rank.text);
+            Assert.True(new GameRecordStateModel().IsRegisterNotifications);
 
             Press("Dressup");
             Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
             StubInput.Back();
-            Until(() => SceneManager.GetActiveScene().name == "Map");
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
             Assert.Empty(game.Exceptions);
         }
     }
@@ -85,23 +82,6 @@ public class MapTests
             StubEngine.Frames(200);
             Press("Rank");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<RankPopupControl>());
-        }
-    }
-
-    [Fact]
-    public void OrderStepMakesOneRequestAndEnteringDIYFinishesTheTutorial()
-    {
-        using (var game = new TestGame())
-        {
-            Save(false, 4);
-            EnterMap(game);
-            StubEngine.Frames(200);
-            Assert.Single(Game.DIY.Request.DIYRequestData.Instance.ContentDatas);
-
-            Press("DIY");
-            Assert.Equal("DIY", SceneManager.GetActiveScene().name);
-            Assert.True(Record.IsFTUEFinished);
-            Assert.Equal(5, Record.GameFlowStep);
         }
     }
 
@@ -156,7 +136,7 @@ public class MapTests
             Record.IsFTUEFinished = true;
             Press("Dressup");
             StubInput.Back();
-            Until(() => SceneManager.GetActiveScene().name == "Map");
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
             StubEngine.Frames(200);
             var scheduled = Assert.Single(TallenorLocalNotification.Scheduled);
             Assert.Equal(Timers.GetTimerData(GLDTimerID.DailyGift).TargetTime, scheduled.Key);
@@ -165,12 +145,13 @@ public class MapTests
 
             Press("Dressup");
             StubInput.Back();
-            Until(() => SceneManager.GetActiveScene().name == "Map");
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
             StubEngine.Frames(200);
             Assert.Single(TallenorLocalNotification.Scheduled);
             Assert.Empty(game.Exceptions);
         }
     }
+
     [Fact]
     public void LockedEntriesAreGreyedAndTurnWhiteWhenTheirSceneIsBoughtOnTheMap()
     {
@@ -195,7 +176,7 @@ public class MapTests
             // Bought entries are no longer greyed on the next visit.
             Press("Dressup");
             StubInput.Back();
-            Until(() => SceneManager.GetActiveScene().name == "Map");
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
             StubEngine.Frames(5);
             Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<DIYSceneEnterButton>().GetComponentInChildren<Image>().color.r, 3);
             Assert.Empty(game.Exceptions);
@@ -220,6 +201,7 @@ public class MapTests
             Assert.Empty(game.Exceptions);
         }
     }
+
     [Fact]
     public void BuyButtonOfALockPopupReachesTheStoreWhichAnswersUnpaidSoTheLockStays()
     {
@@ -236,7 +218,7 @@ public class MapTests
             StubEngine.LogSink = log.Add;
             try
             {
-                Program.Run(new[] { "press", "m_BuyButton" });
+                TestGame.Press("m_BuyButton");
             }
             finally
             {

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Game;
@@ -18,7 +17,7 @@ public class OrderVideoTests
     static TestGame NewGame()
     {
         var game = new TestGame();
-        File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+        game.SaveTutorialFinished();
         return game;
     }
 
@@ -97,12 +96,6 @@ public class OrderVideoTests
 
     static bool Playing { get { return UnityEngine.Object.FindObjectOfType<DIYVideoPlayer>() != null; } }
 
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 1800 && !done(); i++) StubEngine.Frame();
-        Assert.True(done());
-    }
-
     [Fact]
     public void DIYFromTheMapPlaysItsVideoWhichIsReplayedPostedAndClosedToTheRankChange()
     {
@@ -115,17 +108,16 @@ public class OrderVideoTests
             Assert.False(board.ShouldShowRanking);
 
             // A DIY from its Map button: a style, a pattern placed (as its putter records it), then Next through every step.
-            Program.Run(new[] { "press", "DIY" });
-            StubEngine.Frames(60);
+            TestGame.Press("DIY", 60);
             StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
             Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
             Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
             for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
             {
-                Program.Run(new[] { "press", "DIY_StepNext" });
+                TestGame.Press("DIY_StepNext");
                 for (int f = 0; f < 90 && SceneManager.GetActiveScene().name == "DIY"; f++) StubEngine.Frame();
             }
-            Until(() => SceneManager.GetActiveScene().name == "Map");
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map", 1800);
 
             // The new video's popup opens by itself and plays it through its avatars, effects and step.
             var video = DIYVideoRecordData.Instance.VideoDatas.Single();
@@ -133,18 +125,17 @@ public class OrderVideoTests
             var content = DIYVideoRecordData.LoadContentData(video.ContentAssetPath);
             Assert.Equal(new[] { DIYStepType.Pattern }, content.StepSequence);
             Assert.Equal(new[] { DIYVideoUnitType.Avatar, DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar }, content.UnitSequence);
-            Until(() => Playing);
+            TestGame.Until(() => Playing, 1800);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
             // Its likes went to the leaderboard when its status first showed.
             Assert.True(video.IsStatusShowed);
             Assert.Equal(20 + video.LikeCount, board.MainRoleRankData.Likes);
-            Until(() => !Playing);
+            TestGame.Until(() => !Playing, 1800);
             StubEngine.Frames(60);
 
-            Program.Run(new[] { "press", "DIY_VideoPlay" });
-            Until(() => Playing);
-            Program.Run(new[] { "press", "DIY_VideoExit" });
-            StubEngine.Frames(30);
+            TestGame.Press("DIY_VideoPlay");
+            TestGame.Until(() => Playing, 1800);
+            TestGame.Press("DIY_VideoExit", 30);
             Assert.False(Playing);
 
             // Its counters grow to the video's totals.
@@ -152,9 +143,8 @@ public class OrderVideoTests
             Assert.Equal(new[] { video.DislikeCount, video.LikeCount, video.ViewCount }.OrderBy(v => v),
                 UnityEngine.Object.FindObjectsOfType<DIYVideoUIStatusValue>().Select(v => v.Value).OrderBy(v => v));
 
-            Program.Run(new[] { "press", "DIY_VideoPost" });
-            Program.Run(new[] { "press", "DIY_VideoPopupClose" });
-            StubEngine.Frames(60);
+            TestGame.Press("DIY_VideoPost");
+            TestGame.Press("DIY_VideoPopupClose", 60);
             Assert.Null(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
             Assert.True(DIYVideoRecordData.Instance.VideoDatas.Single().IsPosted);
 

@@ -19,19 +19,12 @@ public class PatternTests
     {
         var game = new TestGame();
         game.StartToMap();
-        Press("DIY");
-        StubEngine.Frames(60);
+        TestGame.Press("DIY", 60);
         for (int i = 0; i < 2; i++)
         {
-            Press("DIY_StepNext");
-            StubEngine.Frames(90);
+            TestGame.Press("DIY_StepNext", 90);
         }
         return game;
-    }
-
-    static void Press(string key)
-    {
-        TestGame.Press(key);
     }
 
     static GameObject Board(string path)
@@ -67,7 +60,9 @@ public class PatternTests
     {
         using (var game = StartToCustomStep())
         {
-            Press("DIY_PatternDrawing");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<DrawingManager>());
+            TestGame.Press("DIY_PatternDrawing");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DrawingManager>());
             StubEngine.Frames(3);
             Stroke(120, 60);
             Assert.Equal(9, Lines().Length);
@@ -98,8 +93,7 @@ public class PatternTests
     {
         using (var game = StartToCustomStep())
         {
-            Press("DIY_PatternDrawing");
-            StubEngine.Frames(3);
+            TestGame.Press("DIY_PatternDrawing", 3);
             Assert.False(Enabled("Ok"));
             Assert.False(Enabled("Undo"));
             Stroke(120, 0);
@@ -139,8 +133,7 @@ public class PatternTests
     {
         using (var game = StartToCustomStep())
         {
-            Press("DIY_PatternDrawing");
-            StubEngine.Frames(3);
+            TestGame.Press("DIY_PatternDrawing", 3);
             // The line width is the size times the line tool's factor.
             Tap("_sizeParent/Size3");
             Stroke(80, 0);
@@ -175,11 +168,9 @@ public class PatternTests
         using (var game = StartToCustomStep())
         {
             TallenorRoot.GetInstance<DIYCustomizedControl>().CommitPatternTexture(new Texture2D(8, 8));
-            Press("DIY_PatternAlbum");
-            StubEngine.Frames(60);
+            TestGame.Press("DIY_PatternAlbum", 60);
             // A second pick is taken too: the first one let go of the album.
-            Press("DIY_PatternAlbum");
-            StubEngine.Frames(60);
+            TestGame.Press("DIY_PatternAlbum", 60);
             Assert.Single(TallenorRoot.GetInstance<DIYCustomizedControl>().AllCustomizedPatternDatas);
             Assert.False(File.Exists(DIYCustomizedData.GetAssetFullPath("diy_pattern_1.png")));
             Assert.Empty(game.Exceptions);
@@ -191,30 +182,17 @@ public class PatternTests
     {
         using (var game = StartToCustomStep())
         {
-            Press("DIY_PatternShoot");
-            StubEngine.Frames(10);
+            TestGame.Press("DIY_PatternShoot", 10);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYCameraPopup>());
             Assert.True(DIYCameraPopup.InShow);
 
-            PressInPopup("camera_switch");
-            StubEngine.Frames(10);
-            PressInPopup("camera_shot");
-            StubEngine.Frames(60);
+            TestGame.Press("camera_switch", 10);
+            TestGame.Press("camera_shot", 60);
             Assert.Null(UnityEngine.Object.FindObjectOfType<DIYCameraPopup>());
             Assert.False(DIYCameraPopup.InShow);
             Assert.True(File.Exists(DIYCustomizedData.GetAssetFullPath("diy_pattern_0.png")));
             Assert.Equal(new[] { "diy_pattern_0" }, ListedPatterns());
             Assert.Empty(game.Exceptions);
         }
-    }
-
-    // A button of the open popup, as the popup's prefab holds it.
-    static void PressInPopup(string key)
-    {
-        var button = new GameObject(key).AddComponent<TallenorUINormalButton>();
-        button.transform.SetParent(UnityEngine.Object.FindObjectOfType<TallenorGenericPopupBase>().transform, false);
-        StubInput.Tap(button.gameObject);
-        UnityEngine.Object.Destroy(button.gameObject);
-        StubEngine.Frame();
     }
 }

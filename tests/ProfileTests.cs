@@ -13,7 +13,7 @@ public class ProfileTests
     // A save whose intro and tutorial are done, then the Map entered from the cover as the start button does.
     static void EnterMap(TestGame game)
     {
-        File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+        game.SaveTutorialFinished();
         game.StartTo("Cover");
         TallenorMainController.EnterScene(TallenorSceneID.Map);
         for (int i = 0; i < 400 && SceneManager.GetActiveScene().name != "Map"; i++)
@@ -23,11 +23,9 @@ public class ProfileTests
         StubEngine.Frames(100);
     }
 
-    // The player's own command.
     static void Press(string key, int frames = 100)
     {
-        Program.Run(new[] { "press", key });
-        StubEngine.Frames(frames);
+        TestGame.Press(key, frames);
     }
 
     static string Shown(Component popup, string path)

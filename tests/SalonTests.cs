@@ -20,10 +20,8 @@ public class SalonTests
         {
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
         }
-        TestGame.Press("btnCoverPageStart");
-        StubEngine.Frames(120);
-        TestGame.Press("Hairsalon");
-        StubEngine.Frames(30);
+        TestGame.Press("btnCoverPageStart", 120);
+        TestGame.Press("Hairsalon", 30);
         Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
     }
 
@@ -68,13 +66,11 @@ public class SalonTests
             Assert.NotNull(Panel(steps, HairsalonCategory.Scissors).GetComponentInChildren<HairSalonScissorsView>());
             Assert.True(Panel(steps, HairsalonCategory.Scissors).activeSelf);
 
-            TestGame.Press("Skip");
-            StubEngine.Frames(60);
+            TestGame.Press("Skip", 60);
             ChooseStyle(3);
             Assert.Equal(new[] { "girl_hair_003" }, Role.Dress.GetDressIdsByCategory("hair"));
 
-            TestGame.Press("Common_Complete");
-            StubEngine.Frames(30);
+            TestGame.Press("Common_Complete", 30);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.True(HairFlag);
             Assert.Empty(game.Exceptions);
@@ -88,8 +84,7 @@ public class SalonTests
         {
             EnterSalon(game);
             Steps();
-            TestGame.Press("Skip");
-            StubEngine.Frames(60);
+            TestGame.Press("Skip", 60);
             ChooseStyle(5);
             StubInput.Tap(Object.FindObjectsOfType<HairSalonCategoryButton>().First(b => b.category == HairsalonCategory.HairColorAuto).gameObject);
             StubEngine.Frames(60);
@@ -97,8 +92,7 @@ public class SalonTests
             StubInput.Tap(dye.gameObject);
             StubEngine.Frames(60);
             Texture2D dyed = (Texture2D)Role.Dress.GetDressItem("girl_hair_005").ItemRenderers[0].material.GetTexture("_MainTex");
-            TestGame.Press("Common_Complete");
-            StubEngine.Frames(30);
+            TestGame.Press("Common_Complete", 30);
             Assert.Equal("girl_hair_001", PlayerPrefs.GetString("hairsalon_hair_id"));
             Assert.True(File.Exists(CCShot.GetTexturePersistentDataPath("hairsalon_hair")));
 
@@ -152,10 +146,8 @@ public class SalonTests
             EnterSalon(game, false);
             Assert.NotNull(GameObject.Find("SceneLock"));
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
-            TestGame.Press("Common_Complete");
-            StubEngine.Frames(30);
-            TestGame.Press("Hairsalon");
-            StubEngine.Frames(30);
+            TestGame.Press("Common_Complete", 30);
+            TestGame.Press("Hairsalon", 30);
             Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.Null(GameObject.Find("SceneLock"));
             Assert.Empty(game.Exceptions);
@@ -168,8 +160,7 @@ public class SalonTests
         using (var game = new TestGame())
         {
             EnterSalon(game);
-            TestGame.Press("Common_Complete");
-            StubEngine.Frames(30);
+            TestGame.Press("Common_Complete", 30);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.False(HairFlag);
             Assert.False(PlayerPrefs.HasKey("hairsalon_hair_id"));
@@ -177,8 +168,7 @@ public class SalonTests
             ContestData.InReady = true;
             try
             {
-                TestGame.Press("Hairsalon");
-                StubEngine.Frames(30);
+                TestGame.Press("Hairsalon", 30);
                 StubInput.Back();
                 StubEngine.Frames(30);
                 Assert.Equal("Contest", SceneManager.GetActiveScene().name);

@@ -17,15 +17,10 @@ public class StyleTests
         var game = new TestGame();
         if (tutorialDone)
         {
-            File.WriteAllText(Path.Combine(game.DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+            game.SaveTutorialFinished();
         }
         game.StartToMap();
         return game;
-    }
-
-    static void Press(string key)
-    {
-        TestGame.Press(key);
     }
 
     static void Tap(string name)
@@ -51,8 +46,7 @@ public class StyleTests
 
     static void OpenScene(string mapButton)
     {
-        Press(mapButton);
-        StubEngine.Frames(120);
+        TestGame.Press(mapButton, 120);
     }
 
     [Fact]
@@ -81,8 +75,7 @@ public class StyleTests
             Assert.False(Statistics.IsFlagCompleted(GLDStatisticsFlagType.UseRV));
 
             // During the tutorial Complete leads back to the Map.
-            Press("Common_Complete");
-            StubEngine.Frames(60);
+            TestGame.Press("Common_Complete", 60);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.Empty(game.Exceptions);
         }
@@ -132,10 +125,9 @@ public class StyleTests
             var control = Object.FindObjectOfType<MakeupNewControl>();
             TallenorRoot.GetInstance<MakeupItemClickSignal>().Dispatch(ui.ButtonList[0]);
             Assert.True(control.IsRoleMakeuped());
-            Press("MakeupClear");
+            TestGame.Press("MakeupClear");
 
-            Press("Common_Complete");
-            StubEngine.Frames(60);
+            TestGame.Press("Common_Complete", 60);
             Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.True(Statistics.IsFlagCompleted(GLDStatisticsFlagType.MakeUp));
             Assert.Empty(game.Exceptions);
@@ -148,13 +140,11 @@ public class StyleTests
         using (var game = StartToMap(true))
         {
             OpenScene("Dressup");
-            Press("Common_Complete");
-            StubEngine.Frames(120);
+            TestGame.Press("Common_Complete", 120);
             Assert.Equal("Makeup", SceneManager.GetActiveScene().name);
             Assert.False(Statistics.IsFlagCompleted(GLDStatisticsFlagType.DressUp));
 
-            Press("Common_Complete");
-            StubEngine.Frames(60);
+            TestGame.Press("Common_Complete", 60);
             Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.False(Statistics.IsFlagCompleted(GLDStatisticsFlagType.MakeUp));
             Assert.Empty(game.Exceptions);
@@ -172,8 +162,7 @@ public class StyleTests
             ContestData.InReady = true;
             try
             {
-                Press("Common_Complete");
-                StubEngine.Frames(5);
+                TestGame.Press("Common_Complete", 5);
                 Assert.Equal("Contest", SceneManager.GetActiveScene().name);
                 Assert.True(Statistics.IsFlagCompleted(GLDStatisticsFlagType.DressUp));
             }
@@ -236,6 +225,7 @@ public class StyleTests
             Assert.Empty(game.Exceptions);
         }
     }
+
     // The main controller's one-finger drag: a start, moves of this size a frame, an end.
     static void DragScene(Vector2 move, int moves)
     {
@@ -332,7 +322,7 @@ public class StyleTests
             Assert.Equal(bare, face.GetPixel(128, 128));
             // ...and so does MakeupClear.
             control.CurControlExecutorDic[TallenorMakeupPaintLayer.Head].Paint(new Vector2(0.5f, 0.5f));
-            Press("MakeupClear");
+            TestGame.Press("MakeupClear");
             Assert.Equal(bare, face.GetPixel(128, 128));
             Assert.Empty(game.Exceptions);
         }
@@ -372,7 +362,7 @@ public class StyleTests
             Assert.True(MakeupRoleData.Instance.ContainsData(free.MakeupItemData));
             Assert.True(control.IsRoleMakeuped());
 
-            Press("MakeupClear");
+            TestGame.Press("MakeupClear");
             Assert.Same(bare, eye.mainTexture);
             Assert.Empty(game.Exceptions);
         }

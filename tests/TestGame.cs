@@ -67,6 +67,22 @@ public sealed class TestGame : IDisposable
         StubEngine.Frames(300);
     }
 
+    // A save whose intro and tutorial are done, as the record file the game reads when it starts.
+    public void SaveTutorialFinished()
+    {
+        File.WriteAllText(Path.Combine(DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+    }
+
+    // Frames until the condition holds, at most the frames given.
+    public static void Until(Func<bool> done, int maxFrames = 600)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            StubEngine.Frame();
+        }
+        Xunit.Assert.True(done(), SceneManager.GetActiveScene().name + " " + string.Join("\n", StubEngine.Errors.Where(e => e.Contains("Exception")).Take(5)));
+    }
+
     // A scene button of this key, pressed as the player's `press` does, then the frames given.
     public static void Press(string key, int frames = 0)
     {

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using Game;
 using Game.DIY;
 using UnityEngine;
@@ -13,19 +11,9 @@ using Object = UnityEngine.Object;
 
 public class TutorialTests
 {
-    static void Until(Func<bool> done, int maxFrames = 600)
-    {
-        for (int i = 0; i < maxFrames && !done(); i++)
-        {
-            StubEngine.Frame();
-        }
-        Assert.True(done(), SceneManager.GetActiveScene().name + " " + string.Join("\n", StubEngine.Errors.Where(e => e.Contains("Exception")).Take(5)));
-    }
-
     static void Press(string key, int frames = 200)
     {
-        Program.Run(new[] { "press", key });
-        StubEngine.Frames(frames);
+        TestGame.Press(key, frames);
     }
 
     // The map guide's focus button, which the guide waits on.
@@ -53,9 +41,9 @@ public class TutorialTests
             game.StartTo("Cover");
             Press("btnCoverPageStart");
             // Step 0: the intro plays on the Map, then its guide sends the player to the DIY top.
-            Until(() => Scene == "Map" && MapGuideShown, 3000);
+            TestGame.Until(() => Scene == "Map" && MapGuideShown, 3000);
             TapMapGuide();
-            Until(() => Scene == "DIY");
+            TestGame.Until(() => Scene == "DIY");
             Assert.Equal(DIYSceneType.Top, DIYConfigData.Instance.CurrSceneType);
             // The DIY is left as the player leaves it: a style, then Next through every step, its first hint masking all but Next.
             StubEngine.Frames(200);
@@ -65,7 +53,7 @@ public class TutorialTests
             {
                 Press("DIY_StepNext", 90);
             }
-            Until(() => Scene == "Map");
+            TestGame.Until(() => Scene == "Map");
             Assert.True(Record.IsIntroFinished);
             Assert.Equal(1, Record.GameFlowStep);
 
@@ -83,7 +71,7 @@ public class TutorialTests
             Assert.False(dressup.transform.Find("m_BackButton").gameObject.activeSelf);
             Press("Common_Complete", 0);
             Assert.Equal(3, Record.GameFlowStep);
-            Until(() => Scene == "Map");
+            TestGame.Until(() => Scene == "Map");
 
             // Step 3: the photo guide leads to the contest, run from stage choice to the rank popup.
             StubEngine.Frames(200);
@@ -102,14 +90,14 @@ public class TutorialTests
             Press("btnSelectPhotoNext", 60);
             Press("btnFilterNext", 30);
             Press("btnStickerNext", 0);
-            Until(() => ContestData.Instance.currentStep == ContestStep.Vote);
+            TestGame.Until(() => ContestData.Instance.currentStep == ContestStep.Vote);
             Press("btnVoteNext", 0);
-            Until(() => Object.FindObjectOfType<RankPopupControl>() != null, 900);
+            TestGame.Until(() => Object.FindObjectOfType<RankPopupControl>() != null, 900);
             Press("popup_close_rank");
             Assert.Equal(4, Record.GameFlowStep);
             // The special offer follows the rank; closing it goes back to the Map.
             Press("Popup_Close", 0);
-            Until(() => Scene == "Map");
+            TestGame.Until(() => Scene == "Map");
 
             // Step 4: the order guide opens the one request made at once; its Go enters the DIY, which finishes the tutorial.
             StubEngine.Frames(200);
@@ -119,7 +107,7 @@ public class TutorialTests
             Assert.NotNull(Object.FindObjectOfType<DIYRequestContentPanel>());
             Assert.True(Object.FindObjectOfType<GameMapSceneManager>().handTipParent.activeSelf);
             Press("DIY_Request_Content_Go");
-            Until(() => Scene == "DIY");
+            TestGame.Until(() => Scene == "DIY");
             Assert.Equal(5, Record.GameFlowStep);
             Assert.True(Record.IsFTUEFinished);
 
@@ -136,7 +124,7 @@ public class TutorialTests
         game.StartTo("Cover");
         DIYConfigData.Instance.CurrSceneType = DIYSceneType.Top;
         TallenorMainController.EnterScene(TallenorSceneID.DIY);
-        Until(() => Scene == "DIY");
+        TestGame.Until(() => Scene == "DIY");
         StubEngine.Frames(60);
         return Object.FindObjectOfType<FTUEGuideControl>();
     }

@@ -1,5 +1,4 @@
 using ZenmeNia;
-using Game.AnimatorState;
 using System;
 using UnityEngine;
 
@@ -32,7 +31,7 @@ namespace CameraCutscene
         private Action<Transition> _endAction;
 
         private Animator _animator;
-        private AnimatorStateEventDispatcher[] _dispatchers;
+        private IntroStateMachine[] _dispatchers;
         private int _inStateHash;
         private int _outStateHash;
 
@@ -71,7 +70,7 @@ namespace CameraCutscene
             _animator = TallenorLoad.Instantiate<Animator>(_animatorAssetPath, _animatorParent, TallenorLoad.TransStayOption.Non);
             _animator.speed = _playSpeed;
 
-            _dispatchers = _animator.GetBehaviours<AnimatorStateEventDispatcher>();
+            _dispatchers = _animator.GetBehaviours<IntroStateMachine>();
 
             foreach (var dispatcher in _dispatchers)
             {

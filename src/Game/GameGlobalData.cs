@@ -41,16 +41,6 @@ namespace Game
         {
             return "gameRoleState";
         }
-
-        public string ToLogString()
-        {
-            return string.Format("{0}: {1} ({2})", GetStateName(), curGameRoleId, selectRoleDB != null ? selectRoleDB.name : string.Empty);
-        }
-
-        public IStateData Clone()
-        {
-            return LitJson.JsonMapper.ToObject<GameRoleStateData>(LitJson.JsonMapper.ToJson(this));
-        }
     }
 
     /// <summary>

@@ -42,15 +42,5 @@ namespace Game
         {
             return "gameRecordState";
         }
-
-        public string ToLogString()
-        {
-            return string.Format("{0}: scenes {1}, intro {2}, FTUE {3}", GetStateName(), firstEnterScenes, isIntroFinished, isFTUEFinished);
-        }
-
-        public IStateData Clone()
-        {
-            return LitJson.JsonMapper.ToObject<GameRecordData>(LitJson.JsonMapper.ToJson(this));
-        }
     }
 }

@@ -14,9 +14,6 @@ public enum ContinuousGesturePhase
 public abstract class Gesture
 {
     public Vector2 Position { get; set; }
-    public Vector2 StartPosition { get; set; }
-    public GameObject Selection { get; set; }
-    public GestureRecognizer Recognizer { get; set; }
 }
 
 public abstract class ContinuousGesture : Gesture
@@ -26,25 +23,21 @@ public abstract class ContinuousGesture : Gesture
 
 public class TapGesture : Gesture
 {
-    public int Taps { get; set; }
 }
 
 public class DragGesture : ContinuousGesture
 {
     public Vector2 DeltaMove { get; set; }
-    public Vector2 TotalMove { get; set; }
 }
 
 public class PinchGesture : ContinuousGesture
 {
     public float Delta { get; set; }
-    public float Gap { get; set; }
 }
 
 public abstract class FingerEvent
 {
     public Vector2 Position { get; set; }
-    public GameObject Selection { get; set; }
 }
 
 public class FingerDownEvent : FingerEvent

@@ -8,18 +8,14 @@ public abstract class GestureRecognizer : MonoBehaviour
     public bool IsExclusive { get; set; }
     public bool UseSendMessage { get; set; } = true;
     public string EventMessageName { get; set; }
-    public GameObject EventMessageTarget { get; set; }
 
     protected bool Live => enabled && gameObject.activeInHierarchy;
 
-    protected void Send(object data, GameObject selection)
+    protected void Send(object data)
     {
         if (!UseSendMessage || string.IsNullOrEmpty(EventMessageName))
             return;
-        GameObject target = EventMessageTarget != null ? EventMessageTarget : gameObject;
-        target.SendMessage(EventMessageName, data, SendMessageOptions.DontRequireReceiver);
-        if (selection != null && selection != target)
-            selection.SendMessage(EventMessageName, data, SendMessageOptions.DontRequireReceiver);
+        gameObject.SendMessage(EventMessageName, data, SendMessageOptions.DontRequireReceiver);
     }
 }
 
@@ -32,9 +28,8 @@ public abstract class GestureRecognizerTS<T> : GestureRecognizer where T : Gestu
     {
         if (!Live)
             return null;
-        gesture.Recognizer = this;
         OnGesture?.Invoke(gesture);
-        Send(gesture, gesture.Selection);
+        Send(gesture);
         return gesture;
     }
 }
@@ -45,15 +40,10 @@ public class TapRecognizer : GestureRecognizerTS<TapGesture>
     {
         EventMessageName = "OnTap";
     }
-
-    public TapGesture RaiseTap(Vector2 position) =>
-        RaiseGesture(new TapGesture { Position = position, StartPosition = position, Taps = 1 });
 }
 
 public class DragRecognizer : GestureRecognizerTS<DragGesture>
 {
-    DragGesture current;
-
     public DragRecognizer()
     {
         EventMessageName = "OnDrag";
@@ -62,25 +52,12 @@ public class DragRecognizer : GestureRecognizerTS<DragGesture>
     public float MoveTolerance { get; set; } = 5f;
 
     // position: where the finger is now; delta: its move since the last event (on Started, since it went down).
-    public DragGesture RaiseDrag(Vector2 position, Vector2 delta, ContinuousGesturePhase phase)
-    {
-        if (phase == ContinuousGesturePhase.Started || current == null)
-            current = new DragGesture { StartPosition = position - delta };
-        current.Phase = phase;
-        current.Position = position;
-        current.DeltaMove = delta;
-        current.TotalMove = position - current.StartPosition;
-        var g = current;
-        if (phase == ContinuousGesturePhase.Ended)
-            current = null;
-        return RaiseGesture(g);
-    }
+    public DragGesture RaiseDrag(Vector2 position, Vector2 delta, ContinuousGesturePhase phase) =>
+        RaiseGesture(new DragGesture { Phase = phase, Position = position, DeltaMove = delta });
 }
 
 public class PinchRecognizer : GestureRecognizerTS<PinchGesture>
 {
-    PinchGesture current;
-
     public PinchRecognizer()
     {
         EventMessageName = "OnPinch";
@@ -88,19 +65,8 @@ public class PinchRecognizer : GestureRecognizerTS<PinchGesture>
     }
 
     // delta: change of the gap between the two fingers since the last event.
-    public PinchGesture RaisePinch(Vector2 position, float delta, ContinuousGesturePhase phase)
-    {
-        if (phase == ContinuousGesturePhase.Started || current == null)
-            current = new PinchGesture { StartPosition = position };
-        current.Phase = phase;
-        current.Position = position;
-        current.Delta = delta;
-        current.Gap += delta;
-        var g = current;
-        if (phase == ContinuousGesturePhase.Ended)
-            current = null;
-        return RaiseGesture(g);
-    }
+    public PinchGesture RaisePinch(Vector2 position, float delta, ContinuousGesturePhase phase) =>
+        RaiseGesture(new PinchGesture { Phase = phase, Position = position, Delta = delta });
 }
 
 public class FingerDownDetector : GestureRecognizer
@@ -118,7 +84,7 @@ public class FingerDownDetector : GestureRecognizer
             return null;
         var e = new FingerDownEvent { Position = position };
         OnFingerDown?.Invoke(e);
-        Send(e, null);
+        Send(e);
         return e;
     }
 }
@@ -138,7 +104,7 @@ public class FingerUpDetector : GestureRecognizer
             return null;
         var e = new FingerUpEvent { Position = position, TimeHeldDown = timeHeldDown };
         OnFingerUp?.Invoke(e);
-        Send(e, null);
+        Send(e);
         return e;
     }
 }

@@ -24,16 +24,6 @@ namespace LitJson
         }
 
         public bool IsObject => _object != null;
-        public bool IsArray => _array != null;
-        public bool IsString => _value is string;
-        public bool IsBoolean => _value is bool;
-        public bool IsInt => _value is int;
-        public bool IsLong => _value is long;
-        public bool IsDouble => _value is double;
-
-        public int Count => _object != null ? _object.Count : _array != null ? _array.Count : 0;
-
-        public ICollection<string> Keys => AsObject().Keys;
 
         public bool ContainsKey(string key) => _object != null && _object.ContainsKey(key);
 
@@ -41,18 +31,6 @@ namespace LitJson
         {
             get => AsObject()[key];
             set => AsObject()[key] = value;
-        }
-
-        public JsonData this[int index]
-        {
-            get => _object != null ? new List<JsonData>(_object.Values)[index] : AsArray()[index];
-            set => AsArray()[index] = value;
-        }
-
-        public int Add(object value)
-        {
-            AsArray().Add(value as JsonData ?? new JsonData(value));
-            return _array.Count - 1;
         }
 
         private Dictionary<string, JsonData> AsObject()
@@ -65,27 +43,10 @@ namespace LitJson
             return _object;
         }
 
-        private List<JsonData> AsArray()
-        {
-            if (_array == null)
-            {
-                if (_object != null || _value != null) throw new InvalidOperationException("Instance of JsonData is not a list");
-                _array = new List<JsonData>();
-            }
-            return _array;
-        }
-
         public static implicit operator JsonData(bool v) => new JsonData(v);
         public static implicit operator JsonData(int v) => new JsonData(v);
-        public static implicit operator JsonData(long v) => new JsonData(v);
         public static implicit operator JsonData(double v) => new JsonData(v);
         public static implicit operator JsonData(string v) => new JsonData(v);
-
-        public static explicit operator bool(JsonData d) => (bool)d._value;
-        public static explicit operator int(JsonData d) => Convert.ToInt32(d._value, CultureInfo.InvariantCulture);
-        public static explicit operator long(JsonData d) => Convert.ToInt64(d._value, CultureInfo.InvariantCulture);
-        public static explicit operator double(JsonData d) => Convert.ToDouble(d._value, CultureInfo.InvariantCulture);
-        public static explicit operator string(JsonData d) => d._value as string;
 
         public string ToJson()
         {

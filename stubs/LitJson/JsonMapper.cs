@@ -33,8 +33,6 @@ namespace LitJson
 
         public static T ToObject<T>(string json, bool unused) => ToObject<T>(json);
 
-        public static object ToObject(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
-
         public static JsonData ToObject(string json) => JsonData.Parse(json);
     }
 

@@ -39,14 +39,11 @@ namespace TabTale
 
     public class ApplicationLocation
     {
-        private ApplicationLocation(string name)
+        private ApplicationLocation()
         {
-            Name = name;
         }
 
-        public string Name { get; }
-
-        public static ApplicationLocation NameToEvent(string name) => new ApplicationLocation(name);
+        public static ApplicationLocation NameToEvent(string name) => new ApplicationLocation();
     }
 
     public interface IRateUsService

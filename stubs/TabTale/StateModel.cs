@@ -8,8 +8,6 @@ namespace TabTale
     public interface IStateData
     {
         string GetStateName();
-        string ToLogString();
-        IStateData Clone();
     }
 
     public class StateModel<T> where T : IStateData

@@ -10,16 +10,12 @@ namespace strange.extensions.command.api
     public interface ICommandBinding
     {
         ICommandBinding To<T>();
-        ICommandBinding To(Type command);
-        ICommandBinding Once();
     }
 
     public interface ICommandBinder
     {
         ICommandBinding Bind<T>();
-        ICommandBinding Bind(Type signalType);
         void Unbind<T>();
-        void Unbind(Type signalType);
     }
 }
 
@@ -29,7 +25,6 @@ namespace strange.extensions.command.impl
 
     public class Command
     {
-        public IInjectionBinder injectionBinder { get; set; }
         public bool retain { get; private set; }
         internal Action<Command> onRelease;
 
@@ -52,12 +47,9 @@ namespace strange.extensions.command.impl
     public class CommandBinding : ICommandBinding
     {
         internal readonly List<Type> commands = new List<Type>();
-        internal bool once;
         internal BaseSignal signal;
 
-        public ICommandBinding To<T>() => To(typeof(T));
-        public ICommandBinding To(Type command) { commands.Add(command); return this; }
-        public ICommandBinding Once() { once = true; return this; }
+        public ICommandBinding To<T>() { commands.Add(typeof(T)); return this; }
     }
 
     public class SignalCommandBinder : ICommandBinder
@@ -97,14 +89,12 @@ namespace strange.extensions.command.impl
         private void OnDispatch(BaseSignal signal, object[] args)
         {
             if (!_bindings.TryGetValue(signal.GetType(), out var binding) || binding.signal != signal) return;
-            if (binding.once) Unbind(signal.GetType());
             var values = new Dictionary<Type, object>();
             var types = ValueTypes(signal.GetType());
             for (int i = 0; i < args.Length && i < types.Length; i++) values[types[i]] = args[i];
             foreach (var type in binding.commands.ToArray())
             {
                 var cmd = (Command)Activator.CreateInstance(type, true);
-                cmd.injectionBinder = _injectionBinder;
                 ((InjectionBinder)_injectionBinder).Inject(cmd, values);
                 cmd.onRelease = c => _retained.Remove(c);
                 cmd.Execute();

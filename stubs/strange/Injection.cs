@@ -12,16 +12,11 @@ namespace strange.extensions.injector.api
 {
     public interface IInjectionBinding
     {
-        object key { get; }
-        object name { get; }
         object value { get; }
         bool isSingleton { get; }
         IInjectionBinding To<T>();
-        IInjectionBinding To(Type type);
-        IInjectionBinding To(object value);
         IInjectionBinding ToValue(object value);
         IInjectionBinding ToSingleton();
-        IInjectionBinding ToName(object name);
         IInjectionBinding CrossContext();
     }
 
@@ -36,13 +31,9 @@ namespace strange.extensions.injector.api
         IInjectionBinding Bind<T>();
         IInjectionBinding Bind(Type key);
         T GetInstance<T>();
-        T GetInstance<T>(object name);
         object GetInstance(Type key);
-        object GetInstance(Type key, object name);
-        IInjectionBinding GetBinding<T>();
         IInjectionBinding GetBinding(Type key);
         void Unbind<T>();
-        void Unbind(Type key);
     }
 }
 
@@ -52,26 +43,19 @@ namespace strange.extensions.injector.impl
 
     public class InjectionBinding : IInjectionBinding
     {
-        private readonly InjectionBinder _binder;
         internal object instance;
         internal bool injected;
         internal bool isValue;
 
-        internal InjectionBinding(InjectionBinder binder, Type key)
+        internal InjectionBinding(Type key)
         {
-            _binder = binder;
-            this.key = key;
             value = key;
         }
 
-        public object key { get; }
-        public object name { get; private set; }
         public object value { get; private set; }
         public bool isSingleton { get; private set; }
 
-        public IInjectionBinding To<T>() => To(typeof(T));
-        public IInjectionBinding To(Type type) { value = type; isValue = false; instance = null; return this; }
-        public IInjectionBinding To(object value) => value is Type t ? To(t) : ToValue(value);
+        public IInjectionBinding To<T>() { value = typeof(T); isValue = false; instance = null; return this; }
         public IInjectionBinding ToValue(object value)
         {
             this.value = value;
@@ -81,49 +65,32 @@ namespace strange.extensions.injector.impl
             return this;
         }
         public IInjectionBinding ToSingleton() { isSingleton = true; return this; }
-        public IInjectionBinding ToName(object name)
-        {
-            _binder.Rekey(this, this.name, name);
-            this.name = name;
-            return this;
-        }
         public IInjectionBinding CrossContext() => this;
     }
 
     public class InjectionBinder : IInjectionBinder, IInjector
     {
-        private readonly Dictionary<(Type, object), InjectionBinding> _bindings = new Dictionary<(Type, object), InjectionBinding>();
+        private readonly Dictionary<Type, InjectionBinding> _bindings = new Dictionary<Type, InjectionBinding>();
 
         public IInjector injector => this;
 
         public IInjectionBinding Bind<T>() => Bind(typeof(T));
         public IInjectionBinding Bind(Type key)
         {
-            var b = new InjectionBinding(this, key);
-            _bindings[(key, null)] = b;
+            var b = new InjectionBinding(key);
+            _bindings[key] = b;
             return b;
         }
 
-        internal void Rekey(InjectionBinding b, object oldName, object newName)
+        public IInjectionBinding GetBinding(Type key) => Find(key);
+        private InjectionBinding Find(Type key) => _bindings.TryGetValue(key, out var b) ? b : null;
+
+        public void Unbind<T>() => _bindings.Remove(typeof(T));
+
+        public T GetInstance<T>() => (T)(GetInstance(typeof(T)) ?? default(T));
+        public object GetInstance(Type key)
         {
-            var k = ((Type)b.key, oldName);
-            if (_bindings.TryGetValue(k, out var cur) && cur == b) _bindings.Remove(k);
-            _bindings[((Type)b.key, newName)] = b;
-        }
-
-        public IInjectionBinding GetBinding<T>() => GetBinding(typeof(T));
-        public IInjectionBinding GetBinding(Type key) => Find(key, null);
-        private InjectionBinding Find(Type key, object name) => _bindings.TryGetValue((key, name), out var b) ? b : null;
-
-        public void Unbind<T>() => Unbind(typeof(T));
-        public void Unbind(Type key) => _bindings.Remove((key, null));
-
-        public T GetInstance<T>() => (T)(GetInstance(typeof(T), null) ?? default(T));
-        public T GetInstance<T>(object name) => (T)(GetInstance(typeof(T), name) ?? default(T));
-        public object GetInstance(Type key) => GetInstance(key, null);
-        public object GetInstance(Type key, object name)
-        {
-            var b = Find(key, name);
+            var b = Find(key);
             if (b == null) return null;
             if (b.isValue)
             {
@@ -167,8 +134,8 @@ namespace strange.extensions.injector.impl
         {
             if (extra != null && extra.TryGetValue(type, out value)) return true;
             value = null;
-            if (Find(type, null) == null) return false;
-            value = GetInstance(type, null);
+            if (Find(type) == null) return false;
+            value = GetInstance(type);
             return true;
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Game;
 using TabTale;
@@ -39,8 +38,6 @@ namespace ZenmeNia
             get { return m_PopupKey; }
             set { m_PopupKey = value; }
         }
-
-        internal Action ClosedAction { get; set; }
 
         protected override void Awake()
         {
@@ -138,10 +135,6 @@ namespace ZenmeNia
             if (popupClosedKeySignal != null)
             {
                 popupClosedKeySignal.Dispatch(PopupKey);
-            }
-            if (ClosedAction != null)
-            {
-                ClosedAction();
             }
         }
 

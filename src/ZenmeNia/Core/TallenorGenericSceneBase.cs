@@ -63,7 +63,7 @@ namespace ZenmeNia
             }
             finally
             {
-                TallenorMainController.OnSceneReady(this);
+                TallenorMainController.OnSceneReady();
             }
         }
 

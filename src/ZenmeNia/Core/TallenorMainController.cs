@@ -136,7 +136,7 @@ namespace ZenmeNia
                 return;
             }
             TallenorMainController controller = Instance;
-            sceneSwitchControl = new TallenorSceneSwitchControl(CurSceneID, sceneId);
+            sceneSwitchControl = new TallenorSceneSwitchControl();
 
             TallenorGenericSceneBase scene = controller.m_CurScene;
             if (scene != null)
@@ -165,7 +165,7 @@ namespace ZenmeNia
             Instance.m_CurScene = scene;
         }
 
-        internal static void OnSceneReady(TallenorGenericSceneBase scene)
+        internal static void OnSceneReady()
         {
             sceneSwitchControl = null;
         }
@@ -182,7 +182,7 @@ namespace ZenmeNia
 
         public static T ShowPopup<T>(string prefabPath) where T : TallenorGenericPopupBase
         {
-            T popup = TallenorLoad.Instantiate<T>(Resources.Load<T>(prefabPath).gameObject, null, TallenorLoad.TransStayOption.Local);
+            T popup = TallenorLoad.Instantiate<T>(prefabPath, null, TallenorLoad.TransStayOption.Local);
             // Popups show on the dialog canvas.
             popup.GetComponentInParent<Canvas>().worldCamera = Instance.m_DialogCamera;
             Instance.popManager.Register(popup, TallenorPopupTable.GetKey(prefabPath));
@@ -201,9 +201,7 @@ namespace ZenmeNia
 
         public static void ShowSceneLockPopup(TallenorStoreID storeId, Action onClosed = null)
         {
-            TallenorStorePopup popup = ShowPopup<TallenorStorePopup>("SceneLock");
-            popup.ClosedAction = onClosed;
-            popup.StoreID = storeId;
+            ShowPopup<TallenorStorePopup>("SceneLock").StoreID = storeId;
         }
 
         public void ShowMainStorePopup(Vector3 fromWorldPos, TallenorStoreID storeId = TallenorStoreID.None)
@@ -222,14 +220,6 @@ namespace ZenmeNia
     /// </summary>
     public class TallenorSceneSwitchControl
     {
-        public TallenorSceneSwitchControl(TallenorSceneID fromScene, TallenorSceneID toScene)
-        {
-            FromSceneID = fromScene;
-            ToSceneID = toScene;
-        }
-
-        public TallenorSceneID FromSceneID { get; private set; }
-        public TallenorSceneID ToSceneID { get; private set; }
     }
 
     /// <summary>

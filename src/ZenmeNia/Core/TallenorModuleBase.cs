@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using strange.extensions.injector.api;
 using UnityEngine;
 
@@ -20,7 +18,6 @@ namespace ZenmeNia
         }
 
         private ModuleState m_State;
-        private readonly HashSet<Type> m_CommandSignals = new HashSet<Type>();
 
         protected virtual void Awake()
         {
@@ -114,15 +111,11 @@ namespace ZenmeNia
         protected void BindCommand<TSignal, TCommand>()
         {
             TallenorRoot.CommandBinder.Bind<TSignal>().To<TCommand>();
-            m_CommandSignals.Add(typeof(TSignal));
         }
 
         protected void Unbind<T>()
         {
-            if (m_CommandSignals.Remove(typeof(T)))
-            {
-                TallenorRoot.CommandBinder.Unbind<T>();
-            }
+            TallenorRoot.CommandBinder.Unbind<T>();
             TallenorRoot.InjectionBinder.Unbind<T>();
         }
 

@@ -1,7 +1,6 @@
 using System;
 using strange.extensions.command.api;
 using strange.extensions.injector.api;
-using UnityEngine;
 
 namespace ZenmeNia
 {
@@ -71,16 +70,7 @@ namespace ZenmeNia
 
         private static void BindSingleton(Type type)
         {
-            if (typeof(Component).IsAssignableFrom(type))
-            {
-                GameObject holder = new GameObject(type.Name);
-                UnityEngine.Object.DontDestroyOnLoad(holder);
-                InjectionBinder.Bind(type).ToValue(holder.AddComponent(type));
-            }
-            else
-            {
-                InjectionBinder.Bind(type).ToSingleton();
-            }
+            InjectionBinder.Bind(type).ToSingleton();
         }
     }
 }

@@ -30,9 +30,6 @@ namespace ZenmeNia
         [SerializeField]
         private float m_ShowTime = 0.3f;
 
-        [SerializeField]
-        private bool m_ShowAtStart;
-
         private ShowState m_State = ShowState.Hided;
         private CanvasGroup m_CanvasGroup;
         private int m_TweenId = -1;
@@ -59,8 +56,7 @@ namespace ZenmeNia
             {
                 m_CanvasGroup = gameObject.AddComponent<CanvasGroup>();
             }
-            m_State = m_ShowAtStart ? ShowState.Showed : ShowState.Hided;
-            SetVisible(m_ShowAtStart ? 1f : 0f);
+            SetVisible(0f);
         }
 
         public void Show(Action onFinished)

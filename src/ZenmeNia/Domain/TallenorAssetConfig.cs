@@ -14,7 +14,6 @@ namespace ZenmeNia
         Neck,
         Body_Top,
         Body_Bottom,
-        Hand,
         Feet,
     }
 

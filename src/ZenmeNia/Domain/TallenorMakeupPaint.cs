@@ -235,7 +235,6 @@ namespace ZenmeNia
         protected readonly string m_MaterialProperty;
         protected readonly bool m_NeedToBeReplaced;
         protected readonly Material m_Material;
-        protected TallenorMakeupItemData m_ItemData;
 
         protected TallenorMakeupControlExecutorBase(GameObject target, string materialProperty, bool needToBeReplaced)
         {
@@ -257,10 +256,7 @@ namespace ZenmeNia
         {
         }
 
-        public virtual void SetItemData(TallenorMakeupItemData data)
-        {
-            m_ItemData = data;
-        }
+        public abstract void SetItemData(TallenorMakeupItemData data);
 
         public abstract void Paint(Vector2 uv);
 
@@ -323,7 +319,6 @@ namespace ZenmeNia
 
         public override void SetItemData(TallenorMakeupItemData data)
         {
-            base.SetItemData(data);
             ApplyItemTexture(data != null ? Resources.Load<Texture2D>(data.m_TexturePath) : null);
         }
 
@@ -405,7 +400,6 @@ namespace ZenmeNia
 
         public override void SetItemData(TallenorMakeupItemData data)
         {
-            base.SetItemData(data);
             m_ItemTexture = data != null ? Resources.Load<Texture2D>(data.m_TexturePath) : null;
         }
 

@@ -32,16 +32,6 @@ namespace ZenmeNia
         {
             return "tallenorDressState";
         }
-
-        public string ToLogString()
-        {
-            return string.Format("{0}: {1} items, {2} products", GetStateName(), PurchasedItems.Count, PurchasedProducts.Count);
-        }
-
-        public IStateData Clone()
-        {
-            return LitJson.JsonMapper.ToObject<TallenorDressStateData>(LitJson.JsonMapper.ToJson(this));
-        }
     }
 
     public class TallenorDressStateModel : StateModel<TallenorDressStateData>
@@ -49,15 +39,6 @@ namespace ZenmeNia
         public bool IsItemPurchased(string itemId)
         {
             return _data.PurchasedItems.Contains(itemId);
-        }
-
-        public void SetItemPurchased(string itemId)
-        {
-            if (!_data.PurchasedItems.Contains(itemId))
-            {
-                _data.PurchasedItems.Add(itemId);
-                Save();
-            }
         }
 
         public bool IsProductPurchased(TallenorStoreID id)

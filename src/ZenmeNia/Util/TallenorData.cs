@@ -181,7 +181,7 @@ namespace ZenmeNia
 
 public class Pair<TFirst, TSecond>
 {
-    public TFirst First { get; set; }
+    public TFirst First { get; private set; }
     public TSecond Second { get; set; }
 
     public Pair(TFirst first, TSecond second)

@@ -258,23 +258,7 @@ namespace ZenmeNia
     {
         public TallenorOptionalVector3Property followDumpping = new TallenorOptionalVector3Property();
 
-        public Transform FollowTargetTrans { get; set; }
+        public Transform FollowTargetTrans { get; private set; }
         public Vector3 FollowTargetOffset { get; set; }
-
-        private void LateUpdate()
-        {
-            if (FollowTargetTrans == null)
-            {
-                return;
-            }
-            Vector3 target = FollowTargetTrans.position + FollowTargetOffset;
-            if (followDumpping.Used)
-            {
-                Vector3 t = followDumpping.Value * Time.deltaTime;
-                Vector3 p = transform.position;
-                target = new Vector3(Mathf.Lerp(p.x, target.x, t.x), Mathf.Lerp(p.y, target.y, t.y), Mathf.Lerp(p.z, target.z, t.z));
-            }
-            transform.position = target;
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using ZenmeNia.Localization;
@@ -13,11 +12,8 @@ namespace ZenmeNia
     {
         public static readonly List<KeyValuePair<DateTime, string>> Scheduled = new List<KeyValuePair<DateTime, string>>();
 
-        public static bool IsRegistered { get; private set; }
-
         public static void Register()
         {
-            IsRegistered = true;
         }
 
         public static void Schedule(DateTime fireTime, string text)

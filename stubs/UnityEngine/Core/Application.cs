@@ -6,20 +6,14 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        Android = 11
     }
 
     public enum UserAuthorization
     {
-        WebCam = 1,
-        Microphone = 2
+        WebCam = 1
     }
 
     public static class Application
@@ -28,7 +22,6 @@ namespace UnityEngine
 
         public static string persistentDataPath => Slashed(StubEngine.PersistentDataPath);
         public static string dataPath => Slashed(Path.Combine(AppContext.BaseDirectory, "Data"));
-        public static string streamingAssetsPath => Slashed(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
         public static string temporaryCachePath
         {
@@ -44,11 +37,8 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static bool isPlaying => true;
-        public static string version => "1.0";
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() => StubEngine.QuitRequested = true;
-        public static void OpenURL(string url) { }
 
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) => new AsyncOperation();
         public static bool HasUserAuthorization(UserAuthorization mode) => true;

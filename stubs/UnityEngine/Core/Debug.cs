@@ -15,19 +15,9 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(Text(message));
-        public static void Log(object message, Object context) => Write(Text(message));
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: " + Text(message));
-        public static void LogWarning(object message, Object context) => Write("Warning: " + Text(message));
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: " + string.Format(format, args));
         public static void LogError(object message) => Error(Text(message));
-        public static void LogError(object message, Object context) => Error(Text(message));
         public static void LogErrorFormat(string format, params object[] args) => Error(string.Format(format, args));
         public static void LogException(Exception exception) => Error(exception.ToString());
-        public static void LogException(Exception exception, Object context) => Error(exception.ToString());
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         internal readonly List<KeyValuePair<Object, string>> m_Persistent = new List<KeyValuePair<Object, string>>();
 
         internal void Add(Delegate call) => m_Calls.Add(call);
-        internal void Remove(Delegate call) => m_Calls.Remove(call);
         internal Delegate[] Calls => m_Calls.ToArray();
 
         public void RemoveAllListeners() => m_Calls.Clear();
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -35,7 +33,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

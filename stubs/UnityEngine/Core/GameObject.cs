@@ -25,11 +25,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool register)
         {
             this.name = name;
@@ -43,7 +38,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public bool activeSelf => m_ActiveSelf;
 
@@ -75,7 +69,6 @@ namespace UnityEngine
             StubEngine.ActivityChanged(this, was);
         }
 
-        public void SendMessage(string methodName) => StubEngine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => StubEngine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => StubEngine.SendMessage(this, methodName, value, true, options);
         public void SendMessage(string methodName, SendMessageOptions options) => StubEngine.SendMessage(this, methodName, null, false, options);
@@ -90,12 +83,6 @@ namespace UnityEngine
             T found = Find<T>();
             if (found == null && m_Placeholder) found = (T)(object)StubEngine.PlaceholderComponent(this, typeof(T));
             return found;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            Component found = Find(type);
-            return found is null && m_Placeholder ? StubEngine.PlaceholderComponent(this, type) : found;
         }
 
         internal T Find<T>()
@@ -117,14 +104,6 @@ namespace UnityEngine
             var list = new List<T>();
             foreach (Component c in m_Components)
                 if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -161,15 +140,6 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (Component c in GetComponentsInChildren<Component>(includeInactive))
-                if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -189,16 +159,6 @@ namespace UnityEngine
             }
             // Authored content carries what a parent holds only when no parent holds it.
             return ActiveIgnoringAsset ? GetComponent<T>() : default(T);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-            {
-                Component found = t.m_GameObject.ActiveIgnoringAsset ? t.m_GameObject.Find(type) : null;
-                if (!(found is null)) return found;
-            }
-            return ActiveIgnoringAsset ? GetComponent(type) : null;
         }
 
         public static GameObject Find(string name)

@@ -17,8 +17,6 @@ namespace UnityEngine
             set { if (this is Component c) { if (!(c.m_GameObject is null)) c.m_GameObject.m_Name = value; } else m_Name = value; }
         }
 
-        public int GetInstanceID() => m_InstanceId;
-
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => m_InstanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_Destroyed;
@@ -43,9 +41,7 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj) => StubEngine.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => StubEngine.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => StubEngine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => StubEngine.DestroyNow(obj);
         public static void DestroyObject(Object obj) => StubEngine.ScheduleDestroy(obj, 0f);
         public static void DestroyObject(Object obj, float t) => StubEngine.ScheduleDestroy(obj, t);
 
@@ -56,15 +52,9 @@ namespace UnityEngine
         }
 
         public static Object Instantiate(Object original) => StubEngine.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => StubEngine.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => StubEngine.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => StubEngine.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => StubEngine.Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)StubEngine.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)StubEngine.Clone(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)StubEngine.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)StubEngine.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)StubEngine.Clone(original, parent, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 

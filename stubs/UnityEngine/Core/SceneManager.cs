@@ -32,9 +32,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => StubEngine.RequestScene(sceneBuildIndex, mode, false, sceneBuildIndex.ToString());
         public static void LoadScene(string sceneName, LoadSceneMode mode) => StubEngine.RequestScene(StubEngine.SceneIndex(sceneName), mode, false, sceneName);
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => StubEngine.RequestScene(sceneBuildIndex, LoadSceneMode.Single, false, sceneBuildIndex.ToString());
-        public static AsyncOperation LoadSceneAsync(string sceneName) => StubEngine.RequestScene(StubEngine.SceneIndex(sceneName), LoadSceneMode.Single, false, sceneName);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => StubEngine.RequestScene(sceneBuildIndex, mode, false, sceneBuildIndex.ToString());
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => StubEngine.RequestScene(StubEngine.SceneIndex(sceneName), mode, false, sceneName);
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => StubEngine.RequestScene(StubEngine.SceneIndex(sceneName), LoadSceneMode.Additive, true, sceneName);

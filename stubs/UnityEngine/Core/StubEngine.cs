@@ -13,15 +13,6 @@ namespace UnityEngine
         const BindingFlags kAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         const int W_Frame = 1, W_Time = 2, W_EndOfFrame = 3, W_Coroutine = 4, W_Op = 5;
 
-        sealed class Invocation
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public double Time;
-            public float Repeat;
-            public bool Cancelled;
-        }
-
         sealed class SceneOp
         {
             public int Index;
@@ -34,7 +25,6 @@ namespace UnityEngine
         static string s_ResourcesPath;
         static readonly List<GameObject> s_Roots = new List<GameObject>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
         static readonly List<KeyValuePair<string, object[]>> s_Scenes = new List<KeyValuePair<string, object[]>>();
         static readonly List<SceneOp> s_SceneOps = new List<SceneOp>();
@@ -90,7 +80,6 @@ namespace UnityEngine
                 }
             }
             SendAll("Update");
-            RunInvokes();
             RunCoroutines(false);
             SendAll("LateUpdate");
             s_InEndOfFrame = true;
@@ -110,7 +99,6 @@ namespace UnityEngine
             foreach (GameObject root in s_Roots.ToArray()) MarkDestroyed(root);
             s_Roots.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_PendingDestroy.Clear();
             s_SceneOps.Clear();
             s_Scenes.Clear();
@@ -141,13 +129,6 @@ namespace UnityEngine
         }
 
         internal static List<GameObject> Roots() => s_Roots;
-
-        internal static List<Transform> RootTransforms(Transform t)
-        {
-            var list = new List<Transform>();
-            foreach (GameObject go in s_Roots) list.Add(go.m_Transform);
-            return list;
-        }
 
         internal static IEnumerable<GameObject> AllSceneObjects(bool includeInactive)
         {
@@ -474,39 +455,6 @@ namespace UnityEngine
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
 
-        // ---- invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new Invocation { Owner = owner, Method = method, Time = Time.s_Time + time, Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            foreach (Invocation i in s_Invokes)
-                if (ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method)) i.Cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (Invocation i in s_Invokes)
-                if (!i.Cancelled && ReferenceEquals(i.Owner, owner) && i.Method == method) return true;
-            return false;
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation i in s_Invokes.ToArray())
-            {
-                if (i.Cancelled || i.Owner.m_Destroyed) { i.Cancelled = true; continue; }
-                if (Time.s_Time + 1e-4 < i.Time) continue;
-                if (i.Repeat > 0f) i.Time += i.Repeat;
-                else i.Cancelled = true;
-                Send(i.Owner, i.Method);
-            }
-            s_Invokes.RemoveAll(i => i.Cancelled);
-        }
-
         // ---- destroy ----
 
         internal static void ScheduleDestroy(Object obj, float t)
@@ -724,8 +672,7 @@ namespace UnityEngine
                 else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, NewChild(c, f.Name));
                 else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Component).Assembly && !(OwnWired(c, f) is null)) f.SetValue(c, OwnWired(c, f));
                 else if (typeof(Component).IsAssignableFrom(ft) && path.Contains(ft) && !(Ancestor(c, ft) is null)) f.SetValue(c, Ancestor(c, ft));
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters && !path.Contains(ft)
-                         && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                else if (Creatable(ft) && !path.Contains(ft))
                 {
                     Component comp = AddComponent(NewChild(c, f.Name).m_GameObject, ft, false);
                     f.SetValue(c, comp);

@@ -4,17 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3 }
 
-    public enum KeyCode { None = 0, Escape = 27, A = 97, B = 98, P = 112 }
+    public enum KeyCode { Escape = 27, A = 97, B = 98, P = 112 }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -24,7 +21,6 @@ namespace UnityEngine
         {
             public int frame;
             public Vector2 position;
-            public Vector2 delta;
             public TouchPhase phase;
         }
 
@@ -35,7 +31,6 @@ namespace UnityEngine
         private static int s_SeenFrame;
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
 
         // Forgets queued input when the engine was reset (frame count went back).
         private static void Sync()
@@ -61,9 +56,7 @@ namespace UnityEngine
 
         internal static void StubQueuePointer(Vector2 position, TouchPhase phase)
         {
-            int frame = NextFreeFrame();
-            Vector2 delta = s_Pointer.Count > 0 && phase != TouchPhase.Began ? position - s_Pointer[s_Pointer.Count - 1].position : Vector2.zero;
-            s_Pointer.Add(new PointerFrame { frame = frame, position = position, delta = delta, phase = phase });
+            s_Pointer.Add(new PointerFrame { frame = NextFreeFrame(), position = position, phase = phase });
         }
 
         internal static void StubSetMousePosition(Vector2 position)
@@ -113,26 +106,17 @@ namespace UnityEngine
             }
         }
 
-        public static Touch[] touches
-        {
-            get
-            {
-                PointerFrame p;
-                return Current(out p) ? new[] { GetTouch(0) } : new Touch[0];
-            }
-        }
-
         public static Touch GetTouch(int index)
         {
             PointerFrame p;
             if (index != 0 || !Current(out p)) throw new ArgumentException("Index out of bounds.");
-            return new Touch { fingerId = 0, position = p.position, deltaPosition = p.delta, deltaTime = Time.deltaTime, tapCount = 1, phase = p.phase };
+            return new Touch { fingerId = 0, position = p.position, phase = p.phase };
         }
 
         public static bool GetMouseButton(int button)
         {
             PointerFrame p;
-            return button == 0 && Current(out p) && p.phase != TouchPhase.Ended && p.phase != TouchPhase.Canceled;
+            return button == 0 && Current(out p) && p.phase != TouchPhase.Ended;
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -160,37 +144,19 @@ namespace UnityEngine
             int f;
             return s_KeyUp.TryGetValue(key, out f) && f == Time.frameCount;
         }
-
-        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
+    public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
     public static class Screen
     {
         public static int width { get { return 1920; } }
         public static int height { get { return 1080; } }
-        public static float dpi { get { return 320f; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
     }
 
     public static class SystemInfo
     {
         public static string operatingSystem { get { return "Android OS 8.1.0 / API-27 (stand-in)"; } }
-        public static string deviceUniqueIdentifier { get { return "00000000-stand-in-device"; } }
-        public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string deviceName { get { return "stand-in"; } }
     }
 }

@@ -6,10 +6,8 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
         SolidColor = 2,
         Depth = 3,
-        Nothing = 4,
     }
 
     public sealed class Camera : Behaviour

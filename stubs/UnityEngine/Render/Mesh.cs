@@ -28,7 +28,6 @@ namespace UnityEngine
         private Matrix4x4[] m_Bindposes = new Matrix4x4[0];
         private int[][] m_SubMeshes = { new int[0] };
         private Bounds m_Bounds;
-        internal MeshFilter m_Owner;
 
         public Mesh() { }
 
@@ -49,7 +48,7 @@ namespace UnityEngine
         public Vector2[] uv { get => Copy(m_UV); set => m_UV = Copy(value); }
         public BoneWeight[] boneWeights { get => Copy(m_BoneWeights); set => m_BoneWeights = Copy(value); }
         public Matrix4x4[] bindposes { get => Copy(m_Bindposes); set => m_Bindposes = Copy(value); }
-        public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
+        public Bounds bounds => m_Bounds;
 
         public int[] triangles
         {
@@ -121,10 +120,6 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_Normals = n;
         }
-
-        public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
 
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {

@@ -3,21 +3,16 @@ namespace UnityEngine
 {
     public struct RaycastHit
     {
-        internal Collider m_Collider;
-
-        public Collider collider => m_Collider;
-        public Transform transform => m_Collider == null ? null : m_Collider.transform;
+        public Collider collider => null;
+        public Transform transform => null;
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public int triangleIndex { get; internal set; }
         public Vector2 textureCoord { get; internal set; }
     }
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -42,15 +37,13 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
 
         public override Bounds bounds
         {
             get
             {
                 float d = radius * 2f, h = Mathf.Max(height, d);
-                Vector3 size = direction == 0 ? new Vector3(h, d, d) : direction == 1 ? new Vector3(d, h, d) : new Vector3(d, d, h);
-                return WorldBounds(new Bounds(center, size));
+                return WorldBounds(new Bounds(center, new Vector3(d, h, d)));
             }
         }
     }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple = 0,
-        Sliced = 1,
         Tiled = 2,
     }
 
@@ -170,24 +169,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-
-        public Mesh mesh
-        {
-            get
-            {
-                Mesh m = sharedMesh;
-                if (m != null && ReferenceEquals(m.m_Owner, this)) return m;
-                Mesh copy = new Mesh { m_Owner = this };
-                if (m != null) { copy.CopyFrom(m); copy.name = m.name + " Instance"; }
-                sharedMesh = copy;
-                return copy;
-            }
-            set
-            {
-                sharedMesh = value;
-                if (value != null) value.m_Owner = this;
-            }
-        }
     }
 
     public sealed class TextMesh : Component

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
@@ -16,7 +15,6 @@ namespace UnityEngine
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Depth = 1,
         Default = 7,
     }
 
@@ -111,7 +109,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
@@ -138,8 +135,6 @@ namespace UnityEngine
 
         // Stand-in image format: "STXI", kind (0 = png, 1 = jpg), width, height, quality, deflated pixel bytes.
         public byte[] EncodeToPNG() => Encode(0, 100);
-
-        public byte[] EncodeToJPG() => Encode(1, 75);
 
         public byte[] EncodeToJPG(int quality) => Encode(1, quality);
 
@@ -213,12 +208,8 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; } = true;
@@ -244,7 +235,6 @@ namespace UnityEngine
         private int m_RequestedWidth, m_RequestedHeight;
         private bool m_Started;
 
-        public WebCamTexture() : this(null, 0, 0, 0) { }
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
             m_RequestedWidth = requestedWidth > 0 ? requestedWidth : 640;
@@ -258,15 +248,12 @@ namespace UnityEngine
             new WebCamDevice { m_Name = "Camera 1", m_FrontFacing = true },
         };
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
             if (!m_Started) { m_Started = true; m_Width = m_RequestedWidth; m_Height = m_RequestedHeight; }
         }
 
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; }
+        public void Pause() { }
+        public void Stop() { }
     }
 }

@@ -1,6 +1,4 @@
 // Driver of the engine stand-in (not Unity API): a finger tapping or dragging an object and the device back key, dispatched as Unity's touch input module does (stubs/UnityEngine/UI).
-using System.Collections.Generic;
-
 namespace UnityEngine.EventSystems
 {
     public static class StubInput
@@ -42,7 +40,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(ev.pointerPress, ev, ExecuteEvents.pointerUpHandler);
                     ev.eligibleForClick = false;
                     ev.pointerPress = null;
-                    ev.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.dragHandler);
             }
@@ -66,33 +63,20 @@ namespace UnityEngine.EventSystems
             Input.StubSetMousePosition(pos);
             var ev = new PointerEventData(EventSystem.current)
             {
-                pointerId = 0,
-                button = PointerEventData.InputButton.Left,
                 position = pos,
                 pressPosition = pos,
                 delta = Vector2.zero,
                 eligibleForClick = true,
-                clickCount = 1,
-                clickTime = Time.time,
+                pointerPressRaycast = new RaycastResult { gameObject = go },
+                pointerEnter = go,
             };
-            var hit = new RaycastResult { gameObject = go, worldPosition = go.transform.position, screenPosition = pos };
-            ev.pointerCurrentRaycast = hit;
-            ev.pointerPressRaycast = hit;
-            ev.pointerEnter = go;
-            for (var t = go.transform; t != null; t = t.parent)
-            {
-                ev.hovered.Add(t.gameObject);
-                ExecuteEvents.Execute(t.gameObject, ev, ExecuteEvents.pointerEnterHandler);
-            }
 
             var es = EventSystem.current;
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, ev);
             var pressed = ExecuteEvents.ExecuteHierarchy(go, ev, ExecuteEvents.pointerDownHandler);
             if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             ev.pointerPress = pressed;
-            ev.rawPointerPress = go;
             ev.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
-            if (ev.pointerDrag != null) ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.initializePotentialDrag);
             return ev;
         }
 
@@ -104,18 +88,11 @@ namespace UnityEngine.EventSystems
             {
                 ExecuteEvents.Execute(ev.pointerPress, ev, ExecuteEvents.pointerClickHandler);
             }
-            else if (ev.pointerDrag != null && ev.dragging)
-            {
-                ExecuteEvents.ExecuteHierarchy(go, ev, ExecuteEvents.dropHandler);
-            }
             ev.eligibleForClick = false;
             ev.pointerPress = null;
-            ev.rawPointerPress = null;
             if (ev.pointerDrag != null && ev.dragging) ExecuteEvents.Execute(ev.pointerDrag, ev, ExecuteEvents.endDragHandler);
             ev.dragging = false;
             ev.pointerDrag = null;
-            foreach (var h in new List<GameObject>(ev.hovered)) ExecuteEvents.Execute(h, ev, ExecuteEvents.pointerExitHandler);
-            ev.hovered.Clear();
             ev.pointerEnter = null;
         }
     }
