@@ -71,7 +71,14 @@ public static class Program
             typeof(Game.DIY.Video.DIYVideoRecorder), typeof(Game.DIY.Request.DIYRequestReminder));
         // The DIY scene's dress places (Rough, Final) and camera points (Style .. Decoration) for each scene type it offers.
         string diyPoints = "\"_items\":[{\"_itemType\":0},{\"_itemType\":1}],\"_cameraPointsTrans\":[{\"_point\":0},{\"_point\":1},{\"_point\":2},{\"_point\":3},{\"_point\":4},{\"_point\":5},{\"_point\":6}]";
+        // The workshop's scene camera is the scene's main camera.
+        StubEngine.AddSceneData(typeof(DIYSceneManager), "{\"_targetGroup\":{\"_sceneCamera\":{\"$tag\":\"MainCamera\"}}}");
         StubEngine.AddSceneData(typeof(DIYSceneTargetGroup), "{\"_sceneSceneTargets\":[{\"_sceneType\":2," + diyPoints + "},{\"_sceneType\":3," + diyPoints + "}]}");
+        // Each DIY step's list panel stands at the right of the screen, beside the dress.
+        foreach (Type step in new[] { typeof(DIYStepStyle), typeof(DIYStepPatternOwner), typeof(DIYStepPaint), typeof(DIYStepDecoration) })
+        {
+            StubEngine.AddSceneData(step, "{\"_uiPrefabGo\":{\"$type\":\"DIYStepUIControl\",\"$position\":[6.5,1]}}");
+        }
         StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
         // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
@@ -197,12 +204,17 @@ public static class Program
                 StubEngine.Frame();
                 break;
             case "drag":
-                GameObject dragged = Find(words[1]);
-                Vector2 delta = new Vector2(float.Parse(words[2]), float.Parse(words[3]));
+                // The finger starts on the object at PATH, or at a point X,Y of the screen.
+                string[] point = words[1].Split(',');
+                GameObject dragged = point.Length == 2 ? null : Find(words[1]);
+                Vector2 position = dragged == null ? new Vector2(float.Parse(point[0]), float.Parse(point[1])) : StubInput.ScreenPositionOf(dragged);
+                // The finger goes by DX DY, or to where the object at the second path is on the screen.
+                Vector2 delta = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : StubInput.ScreenPositionOf(Find(words[2])) - position;
                 StubInput.Drag(dragged, delta);
-                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame.
-                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance).ToArray();
-                Vector2 position = RectTransformUtility.WorldToScreenPoint(null, dragged.transform.position);
+                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame,
+                // unless the finger drags a UI element, which the touch filter keeps to the UI.
+                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>()
+                    .Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance && ExecuteEvents.GetEventHandler<IDragHandler>(dragged) == null).ToArray();
                 for (int step = 0; step <= 5; step++)
                 {
                     Vector2 move = step < 5 ? delta / 5 : Vector2.zero;
@@ -231,7 +243,7 @@ public static class Program
                 StubEngine.Frame();
                 return false;
             default:
-                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH DX DY, type PATH TEXT, back, quit");
+                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH|X,Y DX DY|TOPATH, type PATH TEXT, back, quit");
                 break;
         }
         return true;

@@ -209,7 +209,7 @@ public class DIYStepTests
     }
 
     [Fact]
-    public void PaintColourIsPickedAndADragOffTheDressTurnsItWithoutAStroke()
+    public void PaintColourIsPickedAStrokeOnTheDressPaintsAndADragOffItTurnsIt()
     {
         using (var game = StartToDIYWithOrder())
         {
@@ -221,15 +221,20 @@ public class DIYStepTests
             StubEngine.Frame();
             Assert.Equal(blue.PaintData.BrushColor, painter.PaintColor);
 
-            // Ray-casts are inert, so the finger meets no dress: the drag turns it, 0.2 degrees a pixel the other way.
+            // A finger drawn across the dress paints a stroke in the picked colour on the dress's canvas.
             Transform turned = Find<DIYSceneManager>().GetTargetItemParent(DIYTargetItemType.Final);
-            var drag = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
-            drag.RaiseDrag(new Vector2(900, 500), Vector2.zero, ContinuousGesturePhase.Started);
-            drag.RaiseDrag(new Vector2(950, 500), new Vector2(50, 0), ContinuousGesturePhase.Updated);
-            drag.RaiseDrag(new Vector2(950, 500), Vector2.zero, ContinuousGesturePhase.Ended);
+            Program.Run(new[] { "drag", "DIYSceneManager/_targetGroup/_location/top_001/top_001", "100", "30" });
             StubEngine.Frame();
-            Assert.Equal(350f, turned.localEulerAngles.y, 2);
-            Assert.Empty(ticks);
+            Assert.Equal(blue.PaintData.BrushColor, Assert.Single(ticks).LineColor);
+            Assert.Equal(0, ticks[0].CanvasId);
+            Assert.True(ticks[0].Points.Count >= 2);
+            Assert.Equal(0f, turned.localEulerAngles.y, 2);
+
+            // A drag begun off the dress turns it the other way (0.2 degrees a pixel of the 50 moved after it started) and paints nothing.
+            Program.Run(new[] { "drag", "100,100", "50", "0" });
+            StubEngine.Frame();
+            Assert.InRange(turned.localEulerAngles.y, 350f, 355f);
+            Assert.Single(ticks);
             Assert.True(game.Exceptions.Length == 0, string.Join("\n", game.Exceptions));
         }
     }

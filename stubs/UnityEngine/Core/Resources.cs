@@ -94,6 +94,8 @@ namespace UnityEngine
                     if (c is SkinnedMeshRenderer smr)
                     {
                         smr.sharedMesh = BlankMesh(LastSegment(path));
+                        // Skinned to one bone, the model's own root, bound where it stands.
+                        smr.bones = new[] { go.m_Transform };
                         go.m_Placeholder = false;
                     }
                 }
@@ -117,7 +119,7 @@ namespace UnityEngine
         }
 
         // A flat unit square facing the camera (+z), 4 x 4 vertices numbered row by row from the lower left.
-        static Mesh BlankMesh(string name)
+        internal static Mesh BlankMesh(string name)
         {
             const int n = 4;
             var vertices = new Vector3[n * n];
@@ -133,7 +135,7 @@ namespace UnityEngine
                     normals[i] = Vector3.forward;
                     if (x < n - 1 && y < n - 1) triangles.AddRange(new[] { i, i + 1, i + n, i + 1, i + n + 1, i + n });
                 }
-            var mesh = new Mesh { name = name, vertices = vertices, normals = normals, uv = uv };
+            var mesh = new Mesh { name = name, vertices = vertices, normals = normals, uv = uv, boneWeights = new BoneWeight[n * n], bindposes = new[] { Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one) } };
             mesh.triangles = triangles.ToArray();
             return mesh;
         }

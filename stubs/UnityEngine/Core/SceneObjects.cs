@@ -28,7 +28,7 @@ namespace UnityEngine
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
         // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
-        // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive. A reference given a string
+        // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive; "$tag" tags it. A reference given a string
         // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
         // component's own "$children" are authored below it. "$onClick": "Method" gives the object a Button whose serialized
         // onClick calls the owner's public method of that name.
@@ -82,6 +82,7 @@ namespace UnityEngine
             if (values["$children"] is JArray children) AuthorChildren(comp, children, path);
             if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
             if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];
+            if (values["$tag"] != null) go.tag = (string)values["$tag"];
             var own = (JObject)values.DeepClone();
             own.Remove("$type");
             own.Remove("$children");
@@ -89,6 +90,7 @@ namespace UnityEngine
             own.Remove("$position");
             own.Remove("$parent");
             own.Remove("$active");
+            own.Remove("$tag");
             own.Remove("$onClick");
             Wire(comp, new HashSet<Type>(path) { type }, own);
             return comp;

@@ -259,6 +259,8 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = go;
             go.m_Components.Add(c);
+            // A canvas's rect is driven to the size of the screen it draws on.
+            if (c is Canvas) go.m_Transform.m_SizeDelta = new Vector2(Screen.width, Screen.height);
             if (messages && go.activeInHierarchy)
             {
                 c.m_Awoken = true;
@@ -788,6 +790,8 @@ namespace UnityEngine
         {
             if (!Creatable(type) || go.m_Destroyed) return null;
             Component c = AddComponent(go, type, false);
+            // A model's mesh is art: a blank one.
+            if (c is MeshFilter filter) filter.sharedMesh = Resources.BlankMesh(go.name);
             // The object's own components point at each other: a field wired to a blank child of this type now points here.
             foreach (Component o in go.m_Components.ToArray())
                 foreach (FieldInfo f in SerializedFields(o.GetType()))

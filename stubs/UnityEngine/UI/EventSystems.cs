@@ -54,7 +54,20 @@ namespace UnityEngine.EventSystems
         {
             if (go == null) return null;
             var canvas = Canvas.FindInParents(go.transform);
-            return canvas == null ? Camera.main : canvas.worldCamera;
+            return canvas == null ? CameraShowing(go) : canvas.worldCamera;
+        }
+
+        // An object of the 3D scene is seen through the camera drawn last (the highest depth) of those that render its layer and hold it in view.
+        static Camera CameraShowing(GameObject go)
+        {
+            Camera shown = null;
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                Vector3 v = cam.WorldToViewportPoint(go.transform.position);
+                if (cam.isActiveAndEnabled && cam.targetTexture == null && (cam.cullingMask & (1 << go.layer)) != 0 && v.z > cam.nearClipPlane
+                    && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f && (shown == null || cam.depth > shown.depth)) shown = cam;
+            }
+            return shown != null ? shown : Camera.main;
         }
     }
 

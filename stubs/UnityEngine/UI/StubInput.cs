@@ -53,7 +53,8 @@ namespace UnityEngine.EventSystems
             Input.StubPressKey(KeyCode.Escape);
         }
 
-        private static Vector2 ScreenPositionOf(GameObject go)
+        // Where the object is on the screen, through the camera that shows it.
+        public static Vector2 ScreenPositionOf(GameObject go)
         {
             return RectTransformUtility.WorldToScreenPoint(PointerEventData.EventCameraOf(go), go.transform.position);
         }
