@@ -85,38 +85,59 @@ public class MapTests
         }
     }
 
+    // The device clock as the game reads it (local time), moved through the device's time zone.
+    static void SetClock(string zone)
+    {
+        Environment.SetEnvironmentVariable("TZ", zone);
+        TimeZoneInfo.ClearCachedData();
+    }
+
     [Fact]
     public void DailyGiftTimerIsReachedAfterADayAcrossARestart()
     {
         using (var game = new TestGame())
+        try
         {
-            game.StartTo("Cover");
-            Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
-            Assert.True(Timers.StartTimer(GLDTimerID.DailyGift));
+            SetClock("Etc/GMT+12");
+            DateTime start = DateTime.Now;
+            game.StartToMap();
+            DateTime started = DateTime.Now;
+            Assert.True(new GLDStateModel().TimerDic[GLDTimerID.DailyGift.ToString()].IsTiming);
 
             game.Restart();
-            game.StartTo("Cover");
-            Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
-
-            // The device clock moves a day: the saved target is now a day behind it.
+            game.SaveTutorialFinished();
+            TallenorLocalNotification.Scheduled.Clear();
+            game.StartToMap();
             TallenorTimerData timer = TallenorRoot.GetInstance<GLDStateModel>().TimerDic[GLDTimerID.DailyGift.ToString()];
-            timer.TargetTicks -= TimeSpan.FromDays(1).Ticks;
-            TallenorRoot.GetInstance<GLDStateModel>().SaveState();
+            Assert.True(timer.IsTiming);
+            Assert.InRange(timer.TargetTime, start.AddDays(1), started.AddDays(1));
+            Assert.False(timer.IsTargetReached);
+            var scheduled = Assert.Single(TallenorLocalNotification.Scheduled);
+            Assert.Equal(timer.TargetTime, scheduled.Key);
+            Assert.Equal(ZenmeNia.Localization.TallenorLocalization.Get("txt_notification_daily_gift"), scheduled.Value);
 
+            // The device clock moves a day on.
+            SetClock("Etc/GMT-12");
             game.Restart();
             game.StartTo("Cover");
             Assert.True(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
             Assert.Single(StubEngine.Errors, e => e.Contains("OnTimerTargetReached: DailyGift"));
 
-            // Sent once per run until the timer starts again.
+            // Sent once per run until the timer starts again, as the next Map visit does.
             int sent = 0;
             TallenorRoot.GetInstance<GLDTimerTargetReachedSignal>().AddListener(id => sent++);
             Timers.TimerTick();
             Assert.Equal(0, sent);
             Timers.FinishTimer(GLDTimerID.DailyGift);
-            Timers.StartTimer(GLDTimerID.DailyGift);
+            TallenorMainController.EnterScene(TallenorSceneID.Map);
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
+            Assert.True(TallenorRoot.GetInstance<GLDStateModel>().TimerDic[GLDTimerID.DailyGift.ToString()].IsTiming);
             Assert.False(Timers.IsTimerTargetReached(GLDTimerID.DailyGift));
             Assert.Equal(1, Timers.GetTimerFinishCount(GLDTimerID.DailyGift));
+        }
+        finally
+        {
+            SetClock(null);
         }
     }
 
@@ -127,7 +148,6 @@ public class MapTests
         {
             Save(false, 4);
             game.StartTo("Cover");
-            Timers.StartTimer(GLDTimerID.DailyGift);
             TallenorLocalNotification.Scheduled.Clear();
             TallenorMainController.EnterScene(TallenorSceneID.Map);
             StubEngine.Frames(300);

@@ -5,8 +5,9 @@ namespace Game
 {
     /// <summary>
     /// The map's daily bonus sub-module. Its timer (GLDTimerID.DailyGift) lives in the GLD
-    /// module, and no daily bonus view exists; it binds the notification request to the GLD
-    /// notification command, which schedules the running GLD timers.
+    /// module, and no daily bonus view exists; it starts that timer when the map opens (a running
+    /// timer is kept as it is) and binds the notification request to the GLD notification
+    /// command, which schedules the running GLD timers.
     /// </summary>
     public class DailyBonusModule : TallenorModuleBase
     {
@@ -14,6 +15,12 @@ namespace Game
         {
             base.InitSignals();
             BindCommand<RequestGeneralLocalNotificationSignal, GLDNotificationCommand>();
+        }
+
+        protected override void InitObjects()
+        {
+            base.InitObjects();
+            TallenorRoot.GetInstance<GLDControl>().TimerUnit.StartTimer(GLDTimerID.DailyGift);
         }
 
         protected override void CleanSignals()
