@@ -91,11 +91,9 @@ namespace UnityEngine
                     // A model's renderer carries its material slot, blank here.
                     if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = LastSegment(path) };
                     // A model is an imported mesh: it carries its renderer and nothing the code adds, and a blank mesh.
-                    if (c is SkinnedMeshRenderer smr)
+                    if (c is SkinnedMeshRenderer)
                     {
-                        smr.sharedMesh = BlankMesh(LastSegment(path));
-                        // Skinned to one bone, the model's own root, bound where it stands.
-                        smr.bones = new[] { go.m_Transform };
+                        StubEngine.BlankArt(c);
                         go.m_Placeholder = false;
                     }
                 }

@@ -79,6 +79,7 @@ namespace UnityEngine
         static Component Author(GameObject go, Type type, JObject values, HashSet<Type> path)
         {
             Component comp = AddComponent(go, type, false);
+            BlankArt(comp);
             if (values["$children"] is JArray children) AuthorChildren(comp, children, path);
             if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
             if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];

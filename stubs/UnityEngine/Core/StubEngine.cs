@@ -261,6 +261,8 @@ namespace UnityEngine
             go.m_Components.Add(c);
             // A canvas's rect is driven to the size of the screen it draws on.
             if (c is Canvas) go.m_Transform.m_SizeDelta = new Vector2(Screen.width, Screen.height);
+            // A mesh collider takes the mesh its object renders.
+            if (c is MeshCollider collider) collider.sharedMesh = go.Find<MeshFilter>()?.sharedMesh ?? go.Find<SkinnedMeshRenderer>()?.sharedMesh;
             if (messages && go.activeInHierarchy)
             {
                 c.m_Awoken = true;
@@ -790,8 +792,7 @@ namespace UnityEngine
         {
             if (!Creatable(type) || go.m_Destroyed) return null;
             Component c = AddComponent(go, type, false);
-            // A model's mesh is art: a blank one.
-            if (c is MeshFilter filter) filter.sharedMesh = Resources.BlankMesh(go.name);
+            BlankArt(c);
             // The object's own components point at each other: a field wired to a blank child of this type now points here.
             foreach (Component o in go.m_Components.ToArray())
                 foreach (FieldInfo f in SerializedFields(o.GetType()))
@@ -804,6 +805,17 @@ namespace UnityEngine
             // As in a loaded prefab, the component and the objects wired below it wake once wired.
             if (!go.m_IsAsset && go.activeInHierarchy) Activate(go);
             return c;
+        }
+
+        // A model's mesh is art: a blank one, a skinned one bound to one bone, the model's own root.
+        internal static void BlankArt(Component c)
+        {
+            if (c is MeshFilter filter) filter.sharedMesh = Resources.BlankMesh(c.m_GameObject.name);
+            if (c is SkinnedMeshRenderer skin)
+            {
+                skin.sharedMesh = Resources.BlankMesh(c.m_GameObject.name);
+                skin.bones = new[] { c.m_GameObject.m_Transform };
+            }
         }
 
         internal static Transform NewChild(Component owner, string name)
