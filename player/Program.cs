@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Game;
 using Game.DIY;
 using UnityEngine;
@@ -23,7 +24,8 @@ public static class Program
         string line;
         while (!StubEngine.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            // Words are split at spaces; a part in double quotes holds its spaces.
+            string[] words = Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Cast<Match>().Select(m => m.Value.Replace("\"", "")).ToArray();
             if (words.Length == 0)
             {
                 continue;
@@ -161,8 +163,14 @@ public static class Program
                 }
                 break;
             case "press":
-                TallenorUINormalButton button = UnityEngine.Object.FindObjectsOfType<TallenorUINormalButton>()
-                    .FirstOrDefault(b => b.gameObject.activeInHierarchy && (b.ButtonID.ToString() == words[1] || b.ButtonKey == words[1]));
+                // The scene's buttons with this id or key, shown or hidden; the finger reaches only a shown one.
+                TallenorUINormalButton[] buttons = Roots().SelectMany(r => r.GetComponentsInChildren<TallenorUINormalButton>(true))
+                    .Where(b => b.ButtonID.ToString() == words[1] || b.ButtonKey == words[1]).ToArray();
+                TallenorUINormalButton button = buttons.FirstOrDefault(Shown);
+                if (button == null && buttons.Length > 0)
+                {
+                    throw new InvalidOperationException(words[1] + " is hidden");
+                }
                 bool placed = button == null;
                 if (placed)
                 {
@@ -242,14 +250,34 @@ public static class Program
         return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToArray();
     }
 
+    // Active and under no canvas group that lets the finger through.
+    static bool Shown(Component c)
+    {
+        for (Transform t = c.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts))
+            {
+                return false;
+            }
+        }
+        return c.gameObject.activeInHierarchy;
+    }
+
+    // PATH: the names from a root down, split at '/'; "NAME#N" is the Nth shown object of that name among its siblings.
     static GameObject Find(string path)
     {
-        string[] parts = path.Split(new[] { '/' }, 2);
-        GameObject root = Roots().FirstOrDefault(r => r.name == parts[0]);
-        Transform target = root == null ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-        if (target == null)
+        Transform[] level = Roots().Select(r => r.transform).ToArray();
+        Transform target = null;
+        foreach (string part in path.Split('/'))
         {
-            throw new ArgumentException("no object at " + path);
+            Match nth = Regex.Match(part, "^(.*)#([0-9]+)$");
+            string name = nth.Success ? nth.Groups[1].Value : part;
+            target = level.Where(t => t.gameObject.activeSelf && t.name == name).Skip(nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0).FirstOrDefault();
+            if (target == null)
+            {
+                throw new ArgumentException("no object at " + path);
+            }
+            level = target.Cast<Transform>().ToArray();
         }
         return target.gameObject;
     }
@@ -261,7 +289,7 @@ public static class Program
             return;
         }
         string components = string.Join(", ", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
-        UnityEngine.UI.Text text = t.GetComponent<UnityEngine.UI.Text>();
+        UnityEngine.UI.Text text = t.GetComponents<UnityEngine.UI.Text>().FirstOrDefault();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (components.Length > 0 ? " [" + components + "]" : "")
             + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
         foreach (Transform child in t)
