@@ -155,6 +155,8 @@ namespace UnityEngine
             GameObject go = t.m_GameObject;
             bool was = go.activeInHierarchy;
             bool wasRoot = t.m_Parent is null;
+            // An object taken out of its hierarchy stays in the scene its root belongs to.
+            Scene scene = t.root.m_GameObject.m_Scene;
             if (wasRoot) RemoveRef(s_Roots, go);
             else RemoveRef(t.m_Parent.m_Children, t);
             t.m_Parent = parent;
@@ -162,7 +164,7 @@ namespace UnityEngine
             {
                 if (!go.m_IsAsset)
                 {
-                    if (!wasRoot) go.m_Scene = s_ActiveScene;
+                    if (!wasRoot) go.m_Scene = scene;
                     s_Roots.Insert(index < 0 || index > s_Roots.Count ? s_Roots.Count : index, go);
                 }
             }
