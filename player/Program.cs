@@ -124,6 +124,9 @@ public static class Program
             + "\"m_btnNext\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnSelectPhotoNext\",\"$active\":false}}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_FilterSticker", "{\"$type\":\"ContestFilterStickerView\",\"m_btnDownload\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnDownload\"},"
             + "\"m_btnFilterNext\":{\"m_ButtonKey\":\"btnFilterNext\"},\"m_btnStickerNext\":{\"m_ButtonKey\":\"btnStickerNext\"},\"m_EndPos\":{\"$position\":[292,316]}}");
+        // The video popup prefab: its close button, and the processor that presses it at the back key.
+        StubEngine.AddPrefab("video/diy_video_popup", "{\"$type\":\"DIYVideoUIPopup\",\"_closeButton\":{\"m_ButtonID\":\"DIY_VideoPopupClose\",\"m_UseButtonID\":true},"
+            + "\"$with\":{\"$type\":\"DIYBackButtonProcessor\",\"_ownerEntity\":null}}");
         StubEngine.AddScene("DIYVideo", typeof(Game.DIY.Video.DIYVideoPlayer), typeof(CameraCutscene.CutsceneControl));
         // The video avatar's animation models and the clips each holds.
         StubEngine.AddAssets("video/anim/avatar_pose", "avatar_pose_01", "avatar_pose_02");

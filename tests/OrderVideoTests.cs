@@ -143,8 +143,8 @@ public class OrderVideoTests
             Assert.Equal(new[] { video.DislikeCount, video.LikeCount, video.ViewCount }.OrderBy(v => v),
                 UnityEngine.Object.FindObjectsOfType<DIYVideoUIStatusValue>().Select(v => v.Value).OrderBy(v => v));
 
-            TestGame.Press("DIY_VideoPost");
-            TestGame.Press("DIY_VideoPopupClose", 60);
+            // Posting closes the popup.
+            TestGame.Press("DIY_VideoPost", 60);
             Assert.Null(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
             Assert.True(DIYVideoRecordData.Instance.VideoDatas.Single().IsPosted);
 

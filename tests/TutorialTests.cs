@@ -57,10 +57,10 @@ public class TutorialTests
             Assert.True(Record.IsIntroFinished);
             Assert.Equal(1, Record.GameFlowStep);
 
-            // Step 1 becomes 2 once the request system has started and the new video's popup is closed;
-            // the dress-up guide waits on its button.
+            // Step 1 becomes 2 once the request system has started and the new video's popup is closed (by its post,
+            // as its close button shows only for a posted video); the dress-up guide waits on its button.
             StubEngine.Frames(200);
-            Press("DIY_VideoPopupClose");
+            Press("DIY_VideoPost");
             Assert.Equal(2, Record.GameFlowStep);
             Assert.True(MapGuideShown);
             TapMapGuide();

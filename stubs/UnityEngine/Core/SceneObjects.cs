@@ -31,7 +31,7 @@ namespace UnityEngine
         // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive. A reference given a string
         // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
         // component's own "$children" are authored below it. "$onClick": "Method" gives the object a Button whose serialized
-        // onClick calls the owner's public method of that name.
+        // onClick calls the owner's public method of that name. "$with" gives a further component of the same object, in the same form.
         static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
         {
             if (values["$children"] is JArray children)
@@ -90,7 +90,9 @@ namespace UnityEngine
             own.Remove("$parent");
             own.Remove("$active");
             own.Remove("$onClick");
+            own.Remove("$with");
             Wire(comp, new HashSet<Type>(path) { type }, own);
+            if (values["$with"] is JObject with) Author(go, ComponentType((string)with["$type"]), with, path);
             return comp;
         }
 
