@@ -53,7 +53,7 @@ public static class Program
         StubEngine.AddScene("Root", typeof(GameRoot));
         StubEngine.AddScene("Cover", typeof(GameCoverSceneManage));
         // The cover holds its logo and the Start button's group hidden until the age gate is passed.
-        StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"$parent\":{\"$name\":\"Start\",\"$active\":false}}}");
+        StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"m_ButtonKey\":\"btnCoverPageStart\",\"$parent\":{\"$name\":\"Start\",\"$active\":false}}}");
         // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
             new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) }, new[] { typeof(DIYSceneEnterButton), typeof(UnityEngine.UI.Image) } },

@@ -135,7 +135,7 @@ public class ContestTests
         using (var game = new TestGame())
         {
             StartFinished(game);
-            TestGame.Press("btnCoverPageStart", 300);
+            TestGame.PressStart(300);
             Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             var rankText = Object.FindObjectsOfType<Text>().Single(t => t.name == "m_rankingText");
             Assert.Equal("7/7", rankText.text);

@@ -36,7 +36,7 @@ public class OrderVideoTests
     static void ToMap(TestGame game)
     {
         game.StartTo("Cover");
-        Press("btnCoverPageStart");
+        TestGame.PressStart(1);
         FramesTo("Map");
     }
 

@@ -20,7 +20,7 @@ public class SalonTests
         {
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
         }
-        TestGame.Press("btnCoverPageStart", 120);
+        TestGame.PressStart(120);
         TestGame.Press("Hairsalon", 30);
         Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
     }

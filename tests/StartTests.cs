@@ -73,7 +73,7 @@ public class StartTests
         using (var game = new TestGame())
         {
             game.StartTo("Cover");
-            TestGame.Press("btnCoverPageStart");
+            TestGame.PressStart();
             ToScene("Map");
             StubEngine.Frames(2);
             Assert.False(TallenorMainController.Instance.TouchEnable);

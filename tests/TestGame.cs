@@ -59,7 +59,7 @@ public sealed class TestGame : IDisposable
     public void StartToMap()
     {
         StartTo("Cover");
-        Press("btnCoverPageStart");
+        PressStart();
         for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Map"; i++)
         {
             StubEngine.Frame();
@@ -71,6 +71,20 @@ public sealed class TestGame : IDisposable
     public void SaveTutorialFinished()
     {
         File.WriteAllText(Path.Combine(DataPath, "gameRecordState.json"), "{\"isIntroFinished\":true,\"isFTUEFinished\":true,\"gameFlowStep\":5}");
+    }
+
+    // The cover's Start as the player reaches it: the age gate's confirm where the gate opens, then Start once it shows.
+    public static void PressStart(int frames = 0)
+    {
+        Func<bool> gate = () => UnityEngine.Object.FindObjectOfType<ZenmeNia.TallenorAgeGatePopup>() != null;
+        Func<bool> start = () => UnityEngine.Object.FindObjectsOfType<ZenmeNia.TallenorUINormalButton>().Any(b => b.ButtonKey == "btnCoverPageStart");
+        Until(() => gate() || start());
+        if (gate())
+        {
+            Press("m_BtnAgeConfirm");
+            Until(start);
+        }
+        Press("btnCoverPageStart", frames);
     }
 
     // Frames until the condition holds, at most the frames given.

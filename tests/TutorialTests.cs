@@ -39,7 +39,7 @@ public class TutorialTests
         using (var game = new TestGame())
         {
             game.StartTo("Cover");
-            Press("btnCoverPageStart");
+            TestGame.PressStart(200);
             // Step 0: the intro plays on the Map, then its guide sends the player to the DIY top.
             TestGame.Until(() => Scene == "Map" && MapGuideShown, 3000);
             TapMapGuide();
