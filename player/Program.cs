@@ -79,14 +79,22 @@ public static class Program
         // Each DIY step's list panel stands at the right of the screen, beside the dress.
         foreach (Type step in new[] { typeof(DIYStepStyle), typeof(DIYStepPatternOwner), typeof(DIYStepPaint), typeof(DIYStepDecoration) })
         {
-            StubEngine.AddSceneData(step, "{\"_uiPrefabGo\":{\"$type\":\"DIYStepUIControl\",\"$position\":[6.5,1]}}");
+            StubEngine.AddSceneData(step, "{\"_uiPrefabGo\":{\"$type\":\"DIYStepUIControl\",\"$position\":[700,0]}}");
         }
         StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
         // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
-        // The makeup item prefabs, each with its lock below the button.
+        // The role's model: its head carries the collider a makeup stroke finds, and the face's areas the eraser touches (cheek, eye,
+        // mouth and the whole face, MakeupClearTag's order) over its upper, middle and lower parts.
+        StubEngine.AddPrefab("role/tallenor", "{\"$children\":[{\"$type\":\"Animator\",\"$name\":\"model\",\"$children\":[{\"$type\":\"SkinnedMeshRenderer\",\"$name\":\"head\","
+            + "\"$with\":{\"$type\":\"MeshCollider\"},\"$children\":[" + string.Join(",", new[] { "Cheek:0:0", "Eye:1:0.25", "Mouth:2:-0.25", "Face:3:0" }.Select(area => area.Split(':'))
+                .Select(area => "{\"$type\":\"MakeupClearColliderTag\",\"$name\":\"" + area[0] + "\",\"tag\":" + area[1] + ",\"$position\":[0," + area[2] + "],\"$with\":{\"$type\":\"BoxCollider\"}}")) + "]}]}]}");
+        // The makeup items' list stands at the right of the screen, beside the face.
+        StubEngine.AddSceneData(typeof(GameMakeupUIControl), "{\"m_ItemScroll\":{\"$position\":[3,1.2]}}");
+        // The makeup item prefabs, each with its lock below the button and the brush's tip in the image the finger drags.
+        StubEngine.AddSceneData(typeof(MakeupItemButton), "{\"m_PaintTrans\":{\"$parent\":\"m_DragTrans\"}}");
         foreach (string item in new[] { "Cheek", "Lipgloss", "Lipstick", "Painting", "EyeShadow", "EyeLine", "EyeLash", "Eyebrow", "EyeColor" })
         {
             StubEngine.AddPrefab("prefabs/Makeup_Item_" + item, "{\"$children\":[{\"$type\":\"GameButtonStateControl\",\"$name\":\"State\"}]}");

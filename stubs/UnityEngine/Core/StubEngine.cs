@@ -674,8 +674,8 @@ namespace UnityEngine
                     var asset = new GameObject(f.Name, false) { m_IsAsset = true, m_Placeholder = true };
                     f.SetValue(c, ft == typeof(GameObject) ? (object)asset : PlaceholderComponent(asset, ft));
                 }
-                else if (ft == typeof(GameObject)) f.SetValue(c, NewChild(c, f.Name).m_GameObject);
-                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, NewChild(c, f.Name));
+                else if (ft == typeof(GameObject)) f.SetValue(c, (AuthoredChild(c, f.Name) ?? NewChild(c, f.Name)).m_GameObject);
+                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, AuthoredChild(c, f.Name) ?? NewChild(c, f.Name));
                 else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Component).Assembly && !(OwnWired(c, f) is null)) f.SetValue(c, OwnWired(c, f));
                 else if (typeof(Component).IsAssignableFrom(ft) && path.Contains(ft) && !(Ancestor(c, ft) is null)) f.SetValue(c, Ancestor(c, ft));
                 else if (Creatable(ft) && !path.Contains(ft))
@@ -771,6 +771,9 @@ namespace UnityEngine
                 if (child.m_GameObject.name == f.Name && !(child.m_GameObject.Find(f.FieldType) is null)) return child.m_GameObject.Find(f.FieldType);
             return null;
         }
+
+        // A child the scene data already authored under the field's name (as the parent of another) is the one the field points at.
+        static Transform AuthoredChild(Component c, string name) => c.m_GameObject.m_Transform.m_Children.Find(t => t.m_GameObject.name == name);
 
         static bool Creatable(Type type) => typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
             && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;

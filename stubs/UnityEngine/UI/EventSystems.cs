@@ -54,7 +54,16 @@ namespace UnityEngine.EventSystems
         {
             if (go == null) return null;
             var canvas = Canvas.FindInParents(go.transform);
-            return canvas == null ? CameraShowing(go) : canvas.worldCamera;
+            return canvas != null ? canvas.worldCamera : IsUI(go) ? Canvas.UICamera : CameraShowing(go);
+        }
+
+        // An object of the UI (a graphic, or one that takes pointer events, or below one) whose canvas the scene holds unmodelled.
+        static bool IsUI(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.m_Components)
+                    if (c is UI.Graphic || c is IEventSystemHandler) return true;
+            return false;
         }
 
         // An object of the 3D scene is seen through the camera drawn last (the highest depth) of those that render its layer and hold it in view.

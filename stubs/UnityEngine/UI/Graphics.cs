@@ -8,14 +8,24 @@ namespace UnityEngine
 
     public enum HorizontalWrapMode { Wrap = 0 }
 
-    // The game's canvases render through a camera; an unset worldCamera falls back to Camera.main.
+    // The game's canvases render through a camera; an unset worldCamera falls back to the game's UI camera (tagged UICamera), else Camera.main.
     public sealed class Canvas : Behaviour
     {
         private Camera m_WorldCamera;
         public Camera worldCamera
         {
-            get { return m_WorldCamera != null ? m_WorldCamera : Camera.main; }
+            get { return m_WorldCamera != null ? m_WorldCamera : UICamera; }
             set { m_WorldCamera = value; }
+        }
+
+        internal static Camera UICamera
+        {
+            get
+            {
+                GameObject go = GameObject.FindWithTag("UICamera");
+                Camera camera = go != null ? go.Find<Camera>() : null;
+                return camera != null ? camera : Camera.main;
+            }
         }
         public int sortingOrder { get; set; }
 
