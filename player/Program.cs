@@ -97,15 +97,19 @@ public static class Program
             + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
             + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\"}");
-        // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
-            new object[] { typeof(Canvas), typeof(GoldAddStarControl) });
-        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result with its three countdown sprites, its three places (each with its three rank marks) and the fans target in its rank button.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager));
+        // The contest's step prefabs: the stage cards (free, normal, VIP, whose reward and vote labels sit on panels of their own); the vote with its
+        // five round hearts, its score labels on their panels, its pick and next buttons and its stars (the likes it gives fly to its counter from
+        // its temp gold root); the result with its stars, its three countdown sprites, its three places (each with its three rank marks) and the
+        // fans target in its rank button.
         StubEngine.AddPrefab("UIPrefabs/Prefab_SelectTheme", "{\"$children\":[{\"$type\":\"ContestStageItemView\",\"$name\":\"StageFree\",\"type\":0},"
-            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2}]}");
+            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2,"
+            + "\"txtRewardGold\":{\"$parent\":\"RewardPanel\"},\"txtVote\":{\"$parent\":\"VotePanel\"}}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Vote", "{\"$type\":\"ContestVoteView\",\"m_ProgressImages\":[{},{},{},{},{}],"
-            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"}}");
-        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"_countDown\":[null,null,null],"
+            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"},\"btnNext\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnVoteNext\"},"
+            + "\"btnLeft\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteLeft\"},\"btnRight\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteRight\"},"
+            + "\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"m_tempGoldRoot\":\"GoldAddStarControl/StarTempRoot\"}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"_countDown\":[null,null,null],"
             + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
             + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
         // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.

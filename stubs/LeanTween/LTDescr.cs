@@ -37,7 +37,8 @@ public class LTDescr
         uniqueId = id;
         this.go = go;
         this.kind = kind;
-        hasTarget = go != null;
+        // Every tween but a delayed call has an object; one whose object is gone (even before it starts) is dropped.
+        hasTarget = kind != Kind.Callback;
         this.time = time > 0f ? time : 1e-6f;
     }
 

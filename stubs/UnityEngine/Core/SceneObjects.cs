@@ -29,7 +29,8 @@ namespace UnityEngine
         // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
         // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive. A reference given a string
-        // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
+        // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored, else at
+        // the one at that path below the owner ("Child/...", one its "$children" authored). The
         // component's own "$children" are authored below it. "$onClick": "Method" gives the object a Button whose serialized
         // onClick calls the owner's public method of that name.
         static void ApplySceneData(Component c, JObject values, HashSet<Type> path, HashSet<string> none)
@@ -46,7 +47,7 @@ namespace UnityEngine
                 if (v != null && v.Type == JTokenType.Null && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) none.Add(f.Name);
                 if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || v == null) continue;
                 if (v.Type == JTokenType.String)
-                    f.SetValue(c, SceneObjectAt((string)v, ft));
+                    f.SetValue(c, SceneObjectAt(c, (string)v, ft));
                 else if (v is JObject one)
                     f.SetValue(c, Authored(c, f.Name, ft, one, path));
                 else if (v is JArray many && f.FieldType.IsArray && many.Count > 0 && many.All(e => e is JObject))
@@ -61,7 +62,7 @@ namespace UnityEngine
             if (values.Count > 0) JsonUtility.FromJsonOverwrite(values.ToString(), c);
         }
 
-        // A GameObject field is given the object itself, carrying "$type" (if any).
+        // A GameObject (or Transform) field is given the object itself (its transform), carrying "$type" (if any).
         static object Authored(Component owner, string name, Type fieldType, JObject values, HashSet<Type> path)
         {
             JObject between = values["$parent"] as JObject ?? (values["$parent"] == null ? null : new JObject { ["$name"] = values["$parent"] });
@@ -73,7 +74,7 @@ namespace UnityEngine
             Component comp = Author(go, values["$type"] != null ? ComponentType((string)values["$type"]) : fieldType == typeof(GameObject) ? typeof(Transform) : fieldType, values, path);
             if (values["$onClick"] != null)
                 ((UI.Button)AddComponent(go, typeof(UI.Button), false)).onClick.m_Persistent.Add(new KeyValuePair<Object, string>(owner, (string)values["$onClick"]));
-            return fieldType == typeof(GameObject) ? (object)go : comp;
+            return fieldType == typeof(GameObject) ? (object)go : fieldType == typeof(Transform) ? go.m_Transform : comp;
         }
 
         static Component Author(GameObject go, Type type, JObject values, HashSet<Type> path)
@@ -103,11 +104,11 @@ namespace UnityEngine
             }
         }
 
-        static object SceneObjectAt(string at, Type fieldType)
+        static object SceneObjectAt(Component owner, string at, Type fieldType)
         {
             string[] parts = at.Split(new[] { '/' }, 2);
             GameObject root = s_Roots.LastOrDefault(r => !r.m_Destroyed && r.name == parts[0]);
-            Transform t = root == null ? null : parts.Length == 1 ? root.m_Transform : root.m_Transform.Find(parts[1]);
+            Transform t = root == null ? owner.transform.Find(at) : parts.Length == 1 ? root.m_Transform : root.m_Transform.Find(parts[1]);
             object found = t == null ? null : fieldType == typeof(GameObject) ? (object)t.m_GameObject : t.m_GameObject.Find(fieldType);
             if (found == null) throw new ArgumentException("scene data points at no " + fieldType.Name + " at " + at);
             return found;
