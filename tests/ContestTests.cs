@@ -28,7 +28,7 @@ public class ContestTests
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
-    // The bonus panel's Ready (its OK) starts the catwalk and closes the panel, which gives the role back to the runway.
+    // The VIP card's tap opens the bonus panel; its Ready (its OK) starts the catwalk and closes the panel, which gives the role back to the runway.
     [Fact]
     public void BonusReadyStartsCatwalkAndClosesPanel()
     {
@@ -37,7 +37,10 @@ public class ContestTests
             StartFinished(game);
             TallenorMainController.EnterScene(TallenorSceneID.Contest);
             StubEngine.Frames(60);
-            TestGame.Press("StageFree", 30);
+            // The VIP card is on the stage select, and its tap selects its stage.
+            Assert.True(Object.FindObjectsOfType<ContestStageItemView>().Single(s => s.type == ContestStageType.VIP).gameObject.activeInHierarchy);
+            TestGame.Press("StageVIP", 30);
+            Assert.Equal(ContestStageID.DiyStudio_3, ContestData.Instance.currentSelectStageInfo.stageID);
             Assert.Equal(new Vector3(-20, 0, 0), TallenorRoot.GetInstance<TallenorRoleControl>().CurRole.transform.position);
             TestGame.Press("btnBounsReady", 60);
             Assert.Equal(ContestStep.Catwalk, ContestData.Instance.currentStep);
@@ -219,7 +222,6 @@ public class ContestTests
             // Each round but the last uses up its two photos.
             Assert.Equal(2, data.votePhotoTextureList.Count);
             Assert.Equal(wins > 0, Gld.LeaderboardUnit.MainRoleRankData.Likes > 0);
-            TestGame.Press("btnVoteNext", 2);
             Assert.Equal(ContestStep.Result, data.currentStep);
             Assert.Empty(game.Exceptions);
         }
@@ -280,11 +282,11 @@ public class ContestTests
         StubEngine.Frame();
     }
 
-    // From the start of a free contest: the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
+    // From the cover to the Map's Contest, a free contest: the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
     static ContestFilterStickerView ShootAndPick(string pick)
     {
-        TallenorMainController.EnterScene(TallenorSceneID.Contest);
-        StubEngine.Frames(60);
+        TestGame.Press("btnCoverPageStart", 300);
+        TestGame.Press("Contest", 60);
         TestGame.Press("StageFree", 30);
         TestGame.Press("btnBounsReady", 60);
         for (int i = 0; i < 3; i++) TestGame.Press("TakePhoto", 30);
@@ -295,7 +297,7 @@ public class ContestTests
     }
 
     [Fact]
-    public void FreeContestRunsThroughPhotoFilterAndStickersToResult()
+    public void FreeContestRunsThroughPhotoFilterStickersAndVotesToResultAndMap()
     {
         using (var game = new TestGame())
         {
@@ -319,21 +321,38 @@ public class ContestTests
             for (int i = 0; i < 600 && data.currentStep != ContestStep.Vote; i++) StubEngine.Frame();
             Assert.Equal(ContestStep.Vote, data.currentStep);
             Assert.Equal(10, data.votePhotoTextureList.Count);
-            TestGame.Press("btnVoteNext", 200);
-            Assert.Equal(ContestStep.Result, data.currentStep);
+            // Five picks as the cards come in; a won pick's likes fly to the counter, and after the fifth the vote goes on by itself.
+            for (int i = 0; i < 5; i++)
+            {
+                StubEngine.Frames(i == 0 ? 60 : 120);
+                TestGame.Press(i % 2 == 0 ? "btnVoteLeft" : "btnVoteRight");
+            }
+            int voteLikes = Gld.LeaderboardUnit.MainRoleRankData.Likes;
+            TestGame.Until(() => data.currentStep == ContestStep.Result, 300);
 
+            // The result's likes fly to its counter too, then the rank popup shows.
+            TestGame.Until(() => Object.FindObjectOfType<RankPopupControl>() != null, 900);
+            StubEngine.Frames(150);
             // A first contest is always second place; its likes go to the main role and the state is saved.
             var contest = Object.FindObjectOfType<ContestSceneManager>();
             Assert.Equal(GLDVotePlace.Second, contest.m_ResultData_manager.Place);
             Assert.InRange(contest.m_ResultData_manager.Likes, 54, 66);
-            Assert.Equal(contest.m_ResultData_manager.Likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+            int likes = voteLikes + contest.m_ResultData_manager.Likes;
+            Assert.Equal(likes, Gld.LeaderboardUnit.MainRoleRankData.Likes);
+            Assert.Equal(string.Format("{0:N0}", likes), Object.FindObjectOfType<ContestResultView>().transform.Find("goldControl/m_Count").GetComponent<Text>().text);
             Assert.Equal(1, Gld.StatisticsUnit.GetCount(GLDStatisticsCountType.FinishContest));
             Assert.False(new GameRecordStateModel().GetGuideEnable("guide_map_contest"));
-            Assert.Equal(contest.m_ResultData_manager.Likes, new GLDStateModel().LeaderboardStateData.RankDatas.Single(r => r.RoleId == "player").Likes);
+            Assert.Equal(likes, new GLDStateModel().LeaderboardStateData.RankDatas.Single(r => r.RoleId == "player").Likes);
             // The photo's filter and sticker are saved with the contest.
             var saved = LitJson.JsonMapper.ToObject<ContestSaveData>(new GameRecordStateModel().GetString(ContestData.KEY_CONTEST_STAGE_SAVE_INFO), false);
             Assert.Equal((int)GameInstaFilterType.IF_Hudson, saved.VIPFilterType);
             Assert.Equal("icon_000", saved.VIPStickerInfos.Single().fileName);
+
+            // The rank popup's close, then the special offer's, lead back to the Map.
+            TestGame.Press("popup_close_rank", 30);
+            Assert.Null(Object.FindObjectOfType<RankPopupControl>());
+            TestGame.Press("Popup_Close");
+            TestGame.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Map");
             Assert.Empty(game.Exceptions);
         }
     }
