@@ -114,23 +114,27 @@ public static class Program
             + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
             + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\"}");
-        // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
-            new object[] { typeof(Canvas), typeof(GoldAddStarControl) });
-        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result with its three countdown sprites, its three places (each with its three rank marks) and the fans target in its rank button.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager));
+        // The contest's step prefabs: the stage cards (free, normal, VIP, whose reward and vote labels sit on panels of their own); the vote with its
+        // five round hearts, its score labels on their panels, its pick and next buttons and its stars (the likes it gives fly to its counter from
+        // its temp gold root); the result with its stars, its three countdown sprites, its three places (each with its three rank marks) and the
+        // fans target in its rank button.
         StubEngine.AddPrefab("UIPrefabs/Prefab_SelectTheme", "{\"$children\":[{\"$type\":\"ContestStageItemView\",\"$name\":\"StageFree\",\"type\":0},"
-            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2}]}");
+            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2,"
+            + "\"txtRewardGold\":{\"$parent\":\"RewardPanel\"},\"txtVote\":{\"$parent\":\"VotePanel\"}}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Vote", "{\"$type\":\"ContestVoteView\",\"m_ProgressImages\":[{},{},{},{},{}],"
-            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"}}");
-        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"_countDown\":[null,null,null],"
+            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"},\"btnNext\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnVoteNext\"},"
+            + "\"btnLeft\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteLeft\"},\"btnRight\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteRight\"},"
+            + "\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"m_tempGoldRoot\":\"GoldAddStarControl/StarTempRoot\"}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"_countDown\":[null,null,null],"
             + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
             + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
         // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
         StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
-        // The scene's photo factory; the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
+        // The scene's photo factory and its three phone animations (a VIP catwalk's phone poses); the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
         // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
         // step's buttons and the photo's corners for the download.
-        StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"}}");
+        StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"},\"m_PhoneAnimations\":[{},{},{}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Contest", "{\"$type\":\"ContestCatwalkView\",\"CatwalkProgressImage\":{\"$parent\":\"CatwalkProgress\"},"
             + "\"takePhotoButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"TakePhoto\"},"
             + "\"m_SmallPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"ContestCatwalkPhotoItemView\",\"index\":" + i + "}")) + "],"
