@@ -210,7 +210,8 @@ public class MapTests
             Save(true, 5);
             EnterMap(game);
             StubEngine.Frames(200);
-            Press("Hairsalon");
+            TestGame.Press("DIYSceneEnterButton");
+            Press("DIY");
             Assert.NotNull(GameObject.Find("SceneLock"));
 
             var log = new System.Collections.Generic.List<string>();
@@ -224,9 +225,13 @@ public class MapTests
             {
                 StubEngine.LogSink = sink;
             }
-            Assert.Contains(log, l => l.Contains("com.lanberex.diyfashion.hairsalon") && l.Contains("not paid"));
+            Assert.Contains(log, l => l.Contains("com.lanberex.diyfashion.dressdiy") && l.Contains("not paid"));
             Assert.NotNull(GameObject.Find("SceneLock"));
-            Assert.True(TallenorRoot.GetInstance<GameGlobalData>().IsSceneLock(TallenorSceneID.Hairsalon, DIYSceneType.None));
+
+            // The back key closes the lock, which leaves the DIY dress for the Map; it stays locked.
+            StubInput.Back();
+            TestGame.Until(() => SceneManager.GetActiveScene().name == "Map", 60);
+            Assert.True(TallenorRoot.GetInstance<GameGlobalData>().IsSceneLock(TallenorSceneID.DIY, DIYSceneType.Dress));
             Assert.Empty(game.Exceptions);
         }
     }

@@ -58,9 +58,9 @@ public class SalonTests
     {
         using (var game = new TestGame())
         {
-            // Unbought, as from the start: back closes the lock and the salon stays usable behind it.
-            EnterSalon(game, false);
-            StubInput.Back();
+            // Bought by the test's own call: the salon opens without its lock.
+            EnterSalon(game);
+            Assert.Null(GameObject.Find("SceneLock"));
             HairSalonAllItemView steps = Steps();
             Assert.True(Role.gameObject.activeSelf);
             Assert.NotNull(Panel(steps, HairsalonCategory.Scissors).GetComponentInChildren<HairSalonScissorsView>());
@@ -145,8 +145,11 @@ public class SalonTests
         {
             EnterSalon(game, false);
             Assert.NotNull(GameObject.Find("SceneLock"));
+            // Closed unbought, the lock leaves the salon for the Map, and the salon stays locked.
+            TestGame.Press("Popup_Close", 30);
+            Assert.Equal("Map", SceneManager.GetActiveScene().name);
+            Assert.True(TallenorRoot.GetInstance<GameGlobalData>().IsSceneLock(TallenorSceneID.Hairsalon, Game.DIY.DIYSceneType.None));
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
-            TestGame.Press("Common_Complete", 30);
             TestGame.Press("Hairsalon", 30);
             Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.Null(GameObject.Find("SceneLock"));

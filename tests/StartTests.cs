@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Game;
 using Game.DIY;
 using Game.GLD;
@@ -58,8 +59,15 @@ public class StartTests
             Assert.Equal(Vector3.one, start.localScale);
             Assert.True(TallenorGcGpgsService.Instance.AgeGateAgeSelected);
 
+            // The main store lists the store's products, each with its buy button; the store answers unpaid.
             TestGame.Press("Map_Btn_Store", 2);
             Assert.Equal("MainStore", Object.FindObjectOfType<TallenorGenericPopupBase>().PopupKey);
+            Assert.Equal(new[] { TallenorStoreID.FullVersion, TallenorStoreID.NoAds, TallenorStoreID.AllItems, TallenorStoreID.HairSalon, TallenorStoreID.DressDIY },
+                Object.FindObjectsOfType<TallenorStoreItemButton>().Select(b => b.StoreID).ToArray());
+            TestGame.Press("BuyNoAds");
+            Assert.False(TallenorRoot.GetInstance<TallenorStoreControl>().IsPurchased(TallenorStoreID.NoAds));
+            TestGame.Press("Popup_Close", 30);
+            Assert.Null(Object.FindObjectOfType<TallenorGenericPopupBase>());
 
             TestGame.Press("btnCoverPageStart");
             ToScene("Map");

@@ -72,6 +72,8 @@ public class StyleTests
             Assert.False(Role.Dress.ItemIsDressed("top_003"));
             Assert.False(Find<TallenorDressupItemButton>("top_003").ButtonState.IsPurchased);
             Assert.NotNull(GameObject.Find("MiniStore"));
+            TestGame.Press("Popup_Close", 30);
+            Assert.Null(GameObject.Find("MiniStore"));
             Assert.False(Statistics.IsFlagCompleted(GLDStatisticsFlagType.UseRV));
 
             // During the tutorial Complete leads back to the Map.
@@ -207,19 +209,14 @@ public class StyleTests
             var sceneLock = typeof(GameGenericSceneBase).GetField("m_SceneLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             var salon = Object.FindObjectOfType<GameGenericSceneBase>();
             Assert.NotNull(GameObject.Find("SceneLock"));
-
-            // Closed unpaid: the scene stays locked.
-            StubInput.Back();
-            StubEngine.Frames(30);
-            Assert.Null(GameObject.Find("SceneLock"));
             Assert.True((bool)sceneLock.GetValue(salon));
 
-            // Bought while the main store is open: closing it lifts the lock.
-            TallenorMainController.Instance.ShowMainStorePopup(Vector3.zero);
-            StubEngine.Frames(30);
+            // Bought while the lock is open: closing it lifts the lock and the salon stays.
             TallenorRoot.GetInstance<TallenorStoreControl>().OnPurchaseSucceeded(TallenorStoreID.HairSalon);
             StubInput.Back();
             StubEngine.Frames(30);
+            Assert.Null(GameObject.Find("SceneLock"));
+            Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
             Assert.False((bool)sceneLock.GetValue(salon));
             Assert.False(TallenorRoot.GetInstance<GameGlobalData>().IsSceneLock(TallenorSceneID.Hairsalon, Game.DIY.DIYSceneType.None));
             Assert.Empty(game.Exceptions);

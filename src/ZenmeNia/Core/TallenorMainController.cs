@@ -201,12 +201,21 @@ namespace ZenmeNia
 
         public static void ShowSceneLockPopup(TallenorStoreID storeId, Action onClosed = null)
         {
-            ShowPopup<TallenorStorePopup>("SceneLock").StoreID = storeId;
+            TallenorStorePopup popup = ShowPopup<TallenorStorePopup>("SceneLock");
+            popup.StoreID = storeId;
+            // Closed unbought, the lock leaves the sold scene for the one the player came from, unless the caller says what to do.
+            popup.OnClosed = onClosed ?? (() =>
+            {
+                if (!TallenorRoot.GetInstance<TallenorStoreControl>().IsPurchased(storeId))
+                {
+                    EnterScene(FrontSceneID);
+                }
+            });
         }
 
         public void ShowMainStorePopup(Vector3 fromWorldPos, TallenorStoreID storeId = TallenorStoreID.None)
         {
-            ShowPopup<TallenorGenericPopupBase>("MainStore");
+            ShowPopup<TallenorMainStorePopup>("MainStore");
         }
 
         public void ShowMiniStorePopup(TallenorStoreID storeId, TallenorMiniStoreOpenType openType)

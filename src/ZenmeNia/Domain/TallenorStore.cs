@@ -4,6 +4,7 @@ using Game;
 using strange.extensions.signal.impl;
 using TabTale;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ZenmeNia
 {
@@ -70,6 +71,14 @@ namespace ZenmeNia
             string productId;
             return m_ProductIds.TryGetValue(id, out productId) ? productId : string.Empty;
         }
+
+        /// <summary>
+        /// The products on sale, in the order they were added.
+        /// </summary>
+        public IEnumerable<TallenorStoreID> StoreIDs
+        {
+            get { return m_ProductIds.Keys; }
+        }
     }
 
     public class TallenorStoreControl
@@ -106,7 +115,8 @@ namespace ZenmeNia
     }
 
     /// <summary>
-    /// A store popup opened for one product (the mini store, a scene lock): its buy button sells that product.
+    /// A store popup opened for one product (the mini store, a scene lock): its buy button sells that product, its
+    /// close button closes it and OnClosed then runs.
     /// </summary>
     public class TallenorStorePopup : TallenorGenericPopupBase
     {
@@ -116,6 +126,58 @@ namespace ZenmeNia
         public TallenorStoreID StoreID
         {
             set { m_BuyButton.StoreID = value; }
+        }
+
+        public Action OnClosed { get; set; }
+
+        protected override void OnButtonClickWithButtonId(TallenorUIButtonID buttonID)
+        {
+            base.OnButtonClickWithButtonId(buttonID);
+            if (buttonID == TallenorUIButtonID.Popup_Close)
+            {
+                CloseBtnClick();
+            }
+        }
+
+        protected override void ClosePopup()
+        {
+            base.ClosePopup();
+            if (OnClosed != null)
+            {
+                OnClosed();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The main store: a row for each product on sale, each with its buy button; its close button closes it.
+    /// </summary>
+    public class TallenorMainStorePopup : TallenorGenericPopupBase
+    {
+        [Inject]
+        public TallenorStoreConfigData storeConfigData { get; set; }
+
+        protected override void Init()
+        {
+            base.Init();
+            foreach (TallenorStoreID id in storeConfigData.StoreIDs)
+            {
+                GameObject row = new GameObject(id.ToString());
+                row.transform.SetParent(m_ScaleParent.transform, false);
+                row.AddComponent<Text>().text = storeConfigData.GetProductId(id);
+                TallenorStoreItemButton buyButton = new GameObject("Buy" + id).AddComponent<TallenorStoreItemButton>();
+                buyButton.transform.SetParent(row.transform, false);
+                buyButton.StoreID = id;
+            }
+        }
+
+        protected override void OnButtonClickWithButtonId(TallenorUIButtonID buttonID)
+        {
+            base.OnButtonClickWithButtonId(buttonID);
+            if (buttonID == TallenorUIButtonID.Popup_Close)
+            {
+                CloseBtnClick();
+            }
         }
     }
 
