@@ -285,7 +285,7 @@ public class ContestTests
     // From the cover to the Map's Contest, a free contest: the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
     static ContestFilterStickerView ShootAndPick(string pick)
     {
-        TestGame.Press("btnCoverPageStart", 300);
+        TestGame.PressStart(300);
         TestGame.Press("Contest", 60);
         TestGame.Press("StageFree", 30);
         TestGame.Press("btnBounsReady", 60);
