@@ -193,13 +193,17 @@ public static class Program
                 {
                     throw new InvalidOperationException(words[1] + " is hidden");
                 }
+                // While a popup is open the finger reaches only its buttons.
+                TallenorGenericPopupBase popup = UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+                if (button != null && popup != null && !button.transform.IsChildOf(popup.transform))
+                {
+                    throw new InvalidOperationException(words[1] + " is behind the popup " + popup.name);
+                }
                 bool placed = button == null;
                 if (placed)
                 {
-                    // The scene's own button with this id or key, as the scene would hold it.
+                    // The scene's own button with this id or key, as the scene would hold it: the newest popup's while one is open.
                     button = new GameObject(words[1]).AddComponent<TallenorUINormalButton>();
-                    // While a popup is open the finger reaches only its buttons, so the button is the newest popup's.
-                    TallenorGenericPopupBase popup = UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
                     if (popup != null)
                     {
                         button.transform.SetParent(popup.transform, false);
