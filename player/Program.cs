@@ -74,6 +74,9 @@ public static class Program
         // The DIY scene's dress places (Rough, Final) and camera points (Style .. Decoration) for each scene type it offers.
         string diyPoints = "\"_items\":[{\"_itemType\":0},{\"_itemType\":1}],\"_cameraPointsTrans\":[{\"_point\":0},{\"_point\":1},{\"_point\":2},{\"_point\":3},{\"_point\":4},{\"_point\":5},{\"_point\":6}]";
         StubEngine.AddSceneData(typeof(DIYSceneTargetGroup), "{\"_sceneSceneTargets\":[{\"_sceneType\":2," + diyPoints + "},{\"_sceneType\":3," + diyPoints + "}]}");
+        // The DIY's step buttons, each on its show-or-hide group: Prev, Next and Clean.
+        StubEngine.AddSceneData(typeof(DIYSceneManager), "{" + string.Join(",", new[] { "_prevButton:DIY_StepPrev", "_nextButton:DIY_StepNext", "_cleanButton:DIY_StepCleanContent" }.Select(b => b.Split(':'))
+            .Select(b => "\"" + b[0] + "\":{\"$type\":\"TallenorTweenShowOrHide\",\"$with\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonID\":\"" + b[1] + "\",\"m_UseButtonID\":true}}")) + "}");
         StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
         // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");

@@ -24,7 +24,7 @@ public class DIYStepTests
 
     static void Next()
     {
-        TestGame.Press("DIY_StepNext", 90);
+        TestGame.NextStep();
     }
 
     static T Find<T>() where T : UnityEngine.Object
@@ -54,28 +54,13 @@ public class DIYStepTests
             var ticks = new List<DIYVideoCutTickData>();
             TallenorRoot.GetInstance<DIYVideoRecordCutTickSignal>().AddListener(ticks.Add);
 
-            // The finger on the cut line's first vertex, then along it to the last, the scissor's tip off the finger as the step sets it.
+            // The finger along the cut line.
             DIYMeshCutter cutter = Find<DIYMeshCutter>();
-            Camera camera = Find<DIYSceneManager>().MainCamera;
-            Vector3[] vertices = cutter.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices;
-            Vector2 offset = (Vector2)Field(Find<DIYStepCut>(), "_cutOffsetPixel");
-            Vector2 from = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[0])) - offset;
-            Vector2 to = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[3])) - offset;
-            var drag = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
-            Find<FingerDownDetector>().RaiseFingerDown(from);
-            drag.RaiseDrag(from + (to - from) * 0.05f, (to - from) * 0.05f, ContinuousGesturePhase.Started);
-            StubEngine.Frame();
-            for (int i = 0; i < 40 && !cutter.IsCutOver; i++)
-            {
-                drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Updated);
-                StubEngine.Frame();
-            }
+            TestGame.Cut();
             Assert.True(cutter.IsCutOver);
             Assert.Single(ticks);
             Assert.True(ticks[0].IsForward);
             Assert.True(ticks[0].Length >= 0.9f * 0.9f);
-            drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Ended);
-            Find<FingerUpDetector>().RaiseFingerUp(to, 1f);
 
             // The part slides out by its offset, leaves, and the step goes on by itself.
             Transform part = cutter.transform;

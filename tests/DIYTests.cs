@@ -133,10 +133,10 @@ public class DIYTests
         return UnityEngine.Object.FindObjectOfType<DIYSceneManager>();
     }
 
-    // The step's Next button as the player presses it, then frames for the camera transition.
+    // The step's Next button as the player presses it (the cut in the Cut step), then frames for the camera transition.
     static void Next()
     {
-        TestGame.Press("DIY_StepNext", 90);
+        TestGame.NextStep();
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class OrderVideoTests
     static T Get<T>() { return TallenorRoot.GetInstance<T>(); }
 
     // The DIY from its start: the order's style is picked, each step the order asks for uses its item
-    // (as the step's putter reports it), and DIY_StepNext goes through every step back to the Map.
+    // (as the step's putter reports it), and DIY_StepNext (the cut in the Cut step) goes through every step back to the Map.
     static void DoDIY(DIYRequestContentData order)
     {
         var current = DIYStepType.Style;
@@ -57,8 +57,7 @@ public class OrderVideoTests
             {
                 Get<DIYRequestUseContentStepSignal>().Dispatch(current, string.IsNullOrEmpty(step.FuzzyId) ? step.ContentId : step.FuzzyId);
             }
-            Press("DIY_StepNext");
-            StubEngine.Frames(90);
+            TestGame.NextStep();
         }
         FramesTo("Map");
     }
@@ -107,14 +106,14 @@ public class OrderVideoTests
             board.CommitMainRoleLikes(20, true);
             Assert.False(board.ShouldShowRanking);
 
-            // A DIY from its Map button: a style, a pattern placed (as its putter records it), then Next through every step.
+            // A DIY from its Map button: a style, a pattern placed (as its putter records it), then the cut and Next through every step.
             TestGame.Press("DIY", 60);
             StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
             Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
             Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
             for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
             {
-                TestGame.Press("DIY_StepNext");
+                TestGame.NextStep(0);
                 for (int f = 0; f < 90 && SceneManager.GetActiveScene().name == "DIY"; f++) StubEngine.Frame();
             }
             TestGame.Until(() => SceneManager.GetActiveScene().name == "Map", 1800);
@@ -123,8 +122,9 @@ public class OrderVideoTests
             var video = DIYVideoRecordData.Instance.VideoDatas.Single();
             Assert.True(File.Exists(Path.Combine(game.DataPath, "diy", video.CoverAssetPath)));
             var content = DIYVideoRecordData.LoadContentData(video.ContentAssetPath);
-            Assert.Equal(new[] { DIYStepType.Pattern }, content.StepSequence);
-            Assert.Equal(new[] { DIYVideoUnitType.Avatar, DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar }, content.UnitSequence);
+            Assert.Equal(new[] { DIYStepType.Pattern, DIYStepType.Cut }, content.StepSequence);
+            Assert.Equal(new[] { DIYVideoUnitType.Avatar, DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar,
+                DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar }, content.UnitSequence);
             TestGame.Until(() => Playing, 1800);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DIYVideoUIPopup>());
             // Its likes went to the leaderboard when its status first showed.
@@ -135,7 +135,9 @@ public class OrderVideoTests
 
             TestGame.Press("DIY_VideoPlay");
             TestGame.Until(() => Playing, 1800);
-            TestGame.Press("DIY_VideoExit", 30);
+            // Exit once the player has started (its scene loads a few frames before), well before the video's end.
+            StubEngine.Frames(5);
+            TestGame.Press("DIY_VideoExit", 5);
             Assert.False(Playing);
 
             // Its counters grow to the video's totals.

@@ -22,7 +22,7 @@ public class PatternTests
         TestGame.Press("DIY", 60);
         for (int i = 0; i < 2; i++)
         {
-            TestGame.Press("DIY_StepNext", 90);
+            TestGame.NextStep();
         }
         return game;
     }

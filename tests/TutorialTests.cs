@@ -51,7 +51,7 @@ public class TutorialTests
             StubInput.Tap(Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
             for (int i = 0; i < 10 && Scene == "DIY"; i++)
             {
-                Press("DIY_StepNext", 90);
+                TestGame.NextStep();
             }
             TestGame.Until(() => Scene == "Map");
             Assert.True(Record.IsIntroFinished);
