@@ -73,16 +73,30 @@ public static class Program
             typeof(Game.DIY.Video.DIYVideoRecorder), typeof(Game.DIY.Request.DIYRequestReminder));
         // The DIY scene's dress places (Rough, Final) and camera points (Style .. Decoration) for each scene type it offers.
         string diyPoints = "\"_items\":[{\"_itemType\":0},{\"_itemType\":1}],\"_cameraPointsTrans\":[{\"_point\":0},{\"_point\":1},{\"_point\":2},{\"_point\":3},{\"_point\":4},{\"_point\":5},{\"_point\":6}]";
+        // The workshop's scene camera is the scene's main camera; its step buttons, each on its show-or-hide group: Prev, Next and Clean.
+        StubEngine.AddSceneData(typeof(DIYSceneManager), "{\"_targetGroup\":{\"_sceneCamera\":{\"$tag\":\"MainCamera\"}},"
+            + string.Join(",", new[] { "_prevButton:DIY_StepPrev", "_nextButton:DIY_StepNext", "_cleanButton:DIY_StepCleanContent" }.Select(b => b.Split(':'))
+                .Select(b => "\"" + b[0] + "\":{\"$type\":\"TallenorTweenShowOrHide\",\"$with\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonID\":\"" + b[1] + "\",\"m_UseButtonID\":true}}")) + "}");
         StubEngine.AddSceneData(typeof(DIYSceneTargetGroup), "{\"_sceneSceneTargets\":[{\"_sceneType\":2," + diyPoints + "},{\"_sceneType\":3," + diyPoints + "}]}");
-        // The DIY's step buttons, each on its show-or-hide group: Prev, Next and Clean.
-        StubEngine.AddSceneData(typeof(DIYSceneManager), "{" + string.Join(",", new[] { "_prevButton:DIY_StepPrev", "_nextButton:DIY_StepNext", "_cleanButton:DIY_StepCleanContent" }.Select(b => b.Split(':'))
-            .Select(b => "\"" + b[0] + "\":{\"$type\":\"TallenorTweenShowOrHide\",\"$with\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonID\":\"" + b[1] + "\",\"m_UseButtonID\":true}}")) + "}");
+        // Each DIY step's list panel stands at the right of the screen, beside the dress.
+        foreach (Type step in new[] { typeof(DIYStepStyle), typeof(DIYStepPatternOwner), typeof(DIYStepPaint), typeof(DIYStepDecoration) })
+        {
+            StubEngine.AddSceneData(step, "{\"_uiPrefabGo\":{\"$type\":\"DIYStepUIControl\",\"$position\":[700,0]}}");
+        }
         StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
         // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
-        // The makeup item prefabs, each with its lock below the button.
+        // The role's model: its head carries the collider a makeup stroke finds, and the face's areas the eraser touches (cheek, eye,
+        // mouth and the whole face, MakeupClearTag's order) over its upper, middle and lower parts.
+        StubEngine.AddPrefab("role/tallenor", "{\"$children\":[{\"$type\":\"Animator\",\"$name\":\"model\",\"$children\":[{\"$type\":\"SkinnedMeshRenderer\",\"$name\":\"head\","
+            + "\"$with\":{\"$type\":\"MeshCollider\"},\"$children\":[" + string.Join(",", new[] { "Cheek:0:0", "Eye:1:0.25", "Mouth:2:-0.25", "Face:3:0" }.Select(area => area.Split(':'))
+                .Select(area => "{\"$type\":\"MakeupClearColliderTag\",\"$name\":\"" + area[0] + "\",\"tag\":" + area[1] + ",\"$position\":[0," + area[2] + "],\"$with\":{\"$type\":\"BoxCollider\"}}")) + "]}]}]}");
+        // The makeup items' list stands at the right of the screen, beside the face.
+        StubEngine.AddSceneData(typeof(GameMakeupUIControl), "{\"m_ItemScroll\":{\"$position\":[3,1.2]}}");
+        // The makeup item prefabs, each with its lock below the button and the brush's tip in the image the finger drags.
+        StubEngine.AddSceneData(typeof(MakeupItemButton), "{\"m_PaintTrans\":{\"$parent\":\"m_DragTrans\"}}");
         foreach (string item in new[] { "Cheek", "Lipgloss", "Lipstick", "Painting", "EyeShadow", "EyeLine", "EyeLash", "Eyebrow", "EyeColor" })
         {
             StubEngine.AddPrefab("prefabs/Makeup_Item_" + item, "{\"$children\":[{\"$type\":\"GameButtonStateControl\",\"$name\":\"State\"}]}");
@@ -102,23 +116,27 @@ public static class Program
             + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
             + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\"}");
-        // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
-        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
-            new object[] { typeof(Canvas), typeof(GoldAddStarControl) });
-        // The contest's step prefabs: the stage cards (free, normal, VIP), the vote with its five round hearts and its score labels on their panels, the result with its three countdown sprites, its three places (each with its three rank marks) and the fans target in its rank button.
+        StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager));
+        // The contest's step prefabs: the stage cards (free, normal, VIP, whose reward and vote labels sit on panels of their own); the vote with its
+        // five round hearts, its score labels on their panels, its pick and next buttons and its stars (the likes it gives fly to its counter from
+        // its temp gold root); the result with its stars, its three countdown sprites, its three places (each with its three rank marks) and the
+        // fans target in its rank button.
         StubEngine.AddPrefab("UIPrefabs/Prefab_SelectTheme", "{\"$children\":[{\"$type\":\"ContestStageItemView\",\"$name\":\"StageFree\",\"type\":0},"
-            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2}]}");
+            + "{\"$type\":\"ContestStageItemView\",\"$name\":\"StageNormal\",\"type\":1},{\"$type\":\"ContestStageItemView\",\"$name\":\"StageVIP\",\"type\":2,"
+            + "\"txtRewardGold\":{\"$parent\":\"RewardPanel\"},\"txtVote\":{\"$parent\":\"VotePanel\"}}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Vote", "{\"$type\":\"ContestVoteView\",\"m_ProgressImages\":[{},{},{},{},{}],"
-            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"}}");
-        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"_countDown\":[null,null,null],"
+            + "\"txtLeftScore\":{\"$parent\":\"LeftScore\"},\"txtRightScore\":{\"$parent\":\"RightScore\"},\"btnNext\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"btnVoteNext\"},"
+            + "\"btnLeft\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteLeft\"},\"btnRight\":{\"$type\":\"TallenorUITweenScaleButton\",\"m_ButtonKey\":\"btnVoteRight\"},"
+            + "\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"m_tempGoldRoot\":\"GoldAddStarControl/StarTempRoot\"}");
+        StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"_countDown\":[null,null,null],"
             + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
             + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
         // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
         StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
-        // The scene's photo factory; the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
+        // The scene's photo factory and its three phone animations (a VIP catwalk's phone poses); the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
         // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
         // step's buttons and the photo's corners for the download.
-        StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"}}");
+        StubEngine.AddSceneData(typeof(ContestSceneManager), "{\"m_FactoryPhoto\":{\"$type\":\"ContestPhotoFactoryView\"},\"m_PhoneAnimations\":[{},{},{}]}");
         StubEngine.AddPrefab("UIPrefabs/Prefab_Contest", "{\"$type\":\"ContestCatwalkView\",\"CatwalkProgressImage\":{\"$parent\":\"CatwalkProgress\"},"
             + "\"takePhotoButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"TakePhoto\"},"
             + "\"m_SmallPhotos\":[" + string.Join(",", Enumerable.Range(1, 3).Select(i => "{\"$type\":\"ContestCatwalkPhotoItemView\",\"index\":" + i + "}")) + "],"
@@ -211,12 +229,17 @@ public static class Program
                 StubEngine.Frame();
                 break;
             case "drag":
-                GameObject dragged = Find(words[1]);
-                Vector2 delta = new Vector2(float.Parse(words[2]), float.Parse(words[3]));
+                // The finger starts on the object at PATH, or at a point X,Y of the screen.
+                string[] point = words[1].Split(',');
+                GameObject dragged = point.Length == 2 ? null : Find(words[1]);
+                Vector2 position = dragged == null ? new Vector2(float.Parse(point[0]), float.Parse(point[1])) : StubInput.ScreenPositionOf(dragged);
+                // The finger goes by DX DY, or to where the object at the second path is on the screen.
+                Vector2 delta = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : StubInput.ScreenPositionOf(Find(words[2])) - position;
                 StubInput.Drag(dragged, delta);
-                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame.
-                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance).ToArray();
-                Vector2 position = RectTransformUtility.WorldToScreenPoint(null, dragged.transform.position);
+                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame,
+                // unless the finger drags a UI element, which the touch filter keeps to the UI.
+                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>()
+                    .Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance && ExecuteEvents.GetEventHandler<IDragHandler>(dragged) == null).ToArray();
                 for (int step = 0; step <= 5; step++)
                 {
                     Vector2 move = step < 5 ? delta / 5 : Vector2.zero;
@@ -245,7 +268,7 @@ public static class Program
                 StubEngine.Frame();
                 return false;
             default:
-                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH DX DY, type PATH TEXT, back, quit");
+                Console.WriteLine("! commands: frames N, tree, press KEY, tap PATH, drag PATH|X,Y DX DY|TOPATH, type PATH TEXT, back, quit");
                 break;
         }
         return true;

@@ -261,6 +261,10 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = go;
             go.m_Components.Add(c);
+            // A canvas's rect is driven to the size of the screen it draws on.
+            if (c is Canvas) go.m_Transform.m_SizeDelta = new Vector2(Screen.width, Screen.height);
+            // A mesh collider takes the mesh its object renders.
+            if (c is MeshCollider collider) collider.sharedMesh = go.Find<MeshFilter>()?.sharedMesh ?? go.Find<SkinnedMeshRenderer>()?.sharedMesh;
             if (messages && go.activeInHierarchy)
             {
                 c.m_Awoken = true;
@@ -670,8 +674,8 @@ namespace UnityEngine
                     var asset = new GameObject(f.Name, false) { m_IsAsset = true, m_Placeholder = true };
                     f.SetValue(c, ft == typeof(GameObject) ? (object)asset : PlaceholderComponent(asset, ft));
                 }
-                else if (ft == typeof(GameObject)) f.SetValue(c, NewChild(c, f.Name).m_GameObject);
-                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, NewChild(c, f.Name));
+                else if (ft == typeof(GameObject)) f.SetValue(c, (AuthoredChild(c, f.Name) ?? NewChild(c, f.Name)).m_GameObject);
+                else if (typeof(Transform).IsAssignableFrom(ft)) f.SetValue(c, AuthoredChild(c, f.Name) ?? NewChild(c, f.Name));
                 else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Component).Assembly && !(OwnWired(c, f) is null)) f.SetValue(c, OwnWired(c, f));
                 else if (typeof(Component).IsAssignableFrom(ft) && path.Contains(ft) && !(Ancestor(c, ft) is null)) f.SetValue(c, Ancestor(c, ft));
                 else if (Creatable(ft) && !path.Contains(ft))
@@ -768,6 +772,9 @@ namespace UnityEngine
             return null;
         }
 
+        // A child the scene data already authored under the field's name (as the parent of another) is the one the field points at.
+        static Transform AuthoredChild(Component c, string name) => c.m_GameObject.m_Transform.m_Children.Find(t => t.m_GameObject.name == name);
+
         static bool Creatable(Type type) => typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
             && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
@@ -790,6 +797,7 @@ namespace UnityEngine
         {
             if (!Creatable(type) || go.m_Destroyed) return null;
             Component c = AddComponent(go, type, false);
+            BlankArt(c);
             // The object's own components point at each other: a field wired to a blank child of this type now points here.
             foreach (Component o in go.m_Components.ToArray())
                 foreach (FieldInfo f in SerializedFields(o.GetType()))
@@ -802,6 +810,17 @@ namespace UnityEngine
             // As in a loaded prefab, the component and the objects wired below it wake once wired.
             if (!go.m_IsAsset && go.activeInHierarchy) Activate(go);
             return c;
+        }
+
+        // A model's mesh is art: a blank one, a skinned one bound to one bone, the model's own root.
+        internal static void BlankArt(Component c)
+        {
+            if (c is MeshFilter filter) filter.sharedMesh = Resources.BlankMesh(c.m_GameObject.name);
+            if (c is SkinnedMeshRenderer skin)
+            {
+                skin.sharedMesh = Resources.BlankMesh(c.m_GameObject.name);
+                skin.bones = new[] { c.m_GameObject.m_Transform };
+            }
         }
 
         internal static Transform NewChild(Component owner, string name)
