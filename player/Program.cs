@@ -73,8 +73,10 @@ public static class Program
             typeof(Game.DIY.Video.DIYVideoRecorder), typeof(Game.DIY.Request.DIYRequestReminder));
         // The DIY scene's dress places (Rough, Final) and camera points (Style .. Decoration) for each scene type it offers.
         string diyPoints = "\"_items\":[{\"_itemType\":0},{\"_itemType\":1}],\"_cameraPointsTrans\":[{\"_point\":0},{\"_point\":1},{\"_point\":2},{\"_point\":3},{\"_point\":4},{\"_point\":5},{\"_point\":6}]";
-        // The workshop's scene camera is the scene's main camera.
-        StubEngine.AddSceneData(typeof(DIYSceneManager), "{\"_targetGroup\":{\"_sceneCamera\":{\"$tag\":\"MainCamera\"}}}");
+        // The workshop's scene camera is the scene's main camera; its step buttons, each on its show-or-hide group: Prev, Next and Clean.
+        StubEngine.AddSceneData(typeof(DIYSceneManager), "{\"_targetGroup\":{\"_sceneCamera\":{\"$tag\":\"MainCamera\"}},"
+            + string.Join(",", new[] { "_prevButton:DIY_StepPrev", "_nextButton:DIY_StepNext", "_cleanButton:DIY_StepCleanContent" }.Select(b => b.Split(':'))
+                .Select(b => "\"" + b[0] + "\":{\"$type\":\"TallenorTweenShowOrHide\",\"$with\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonID\":\"" + b[1] + "\",\"m_UseButtonID\":true}}")) + "}");
         StubEngine.AddSceneData(typeof(DIYSceneTargetGroup), "{\"_sceneSceneTargets\":[{\"_sceneType\":2," + diyPoints + "},{\"_sceneType\":3," + diyPoints + "}]}");
         // Each DIY step's list panel stands at the right of the screen, beside the dress.
         foreach (Type step in new[] { typeof(DIYStepStyle), typeof(DIYStepPatternOwner), typeof(DIYStepPaint), typeof(DIYStepDecoration) })
