@@ -89,12 +89,13 @@ public static class Program
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
         // The role's model: its head carries the collider a makeup stroke finds, and the face's areas the eraser touches (cheek, eye,
-        // mouth and the whole face, MakeupClearTag's order) over its upper, middle and lower parts.
+        // mouth and the whole face, MakeupClearTag's order) just behind its upper, middle and lower parts.
         StubEngine.AddPrefab("role/tallenor", "{\"$children\":[{\"$type\":\"Animator\",\"$name\":\"model\",\"$children\":[{\"$type\":\"SkinnedMeshRenderer\",\"$name\":\"head\","
             + "\"$with\":{\"$type\":\"MeshCollider\"},\"$children\":[" + string.Join(",", new[] { "Cheek:0:0", "Eye:1:0.25", "Mouth:2:-0.25", "Face:3:0" }.Select(area => area.Split(':'))
-                .Select(area => "{\"$type\":\"MakeupClearColliderTag\",\"$name\":\"" + area[0] + "\",\"tag\":" + area[1] + ",\"$position\":[0," + area[2] + "],\"$with\":{\"$type\":\"BoxCollider\"}}")) + "]}]}]}");
-        // The makeup items' list stands at the right of the screen, beside the face.
-        StubEngine.AddSceneData(typeof(GameMakeupUIControl), "{\"m_ItemScroll\":{\"$position\":[3,1.2]}}");
+                .Select(area => "{\"$type\":\"MakeupClearColliderTag\",\"$name\":\"" + area[0] + "\",\"tag\":" + area[1] + ",\"$position\":[0," + area[2] + ",-0.6],\"$with\":{\"$type\":\"BoxCollider\"}}")) + "]}]}]}");
+        // The makeup's lists (categories, items) are the contents of their scroll views; the items' list stands at the right of the screen, beside the face.
+        StubEngine.AddSceneData(typeof(TallenorScrollControl), "{\"m_ScrollRect\":{\"$size\":[240,1000],\"m_Content\":{\"$type\":\"GridLayoutGroup\"}},\"m_GridGroup\":\"m_ScrollRect/m_Content\"}");
+        StubEngine.AddSceneData(typeof(GameMakeupUIControl), "{\"m_ItemScroll\":{\"$position\":[700,0]}}");
         // The makeup item prefabs, each with its lock below the button and the brush's tip in the image the finger drags.
         StubEngine.AddSceneData(typeof(MakeupItemButton), "{\"m_PaintTrans\":{\"$parent\":\"m_DragTrans\"}}");
         foreach (string item in new[] { "Cheek", "Lipgloss", "Lipstick", "Painting", "EyeShadow", "EyeLine", "EyeLash", "Eyebrow", "EyeColor" })

@@ -112,31 +112,6 @@ public class StyleTests
     }
 
     [Fact]
-    public void MakeupShowsTheFaceCategoriesPaintsClearsAndCompleteMarksMakeUp()
-    {
-        using (var game = StartToMap(true))
-        {
-            OpenScene("Makeup");
-            var ui = Object.FindObjectOfType<GameMakeupUIControl>();
-            Assert.Equal(new[] { "Eyeshadow", "Eyeline", "Eyelash", "Cheek", "Lipgloss", "Lipstick", "Painting" },
-                ui.CategoryButtonList.Select(b => b.name).ToArray());
-            Tap("Painting");
-            Assert.Equal("Painting_001", ui.ButtonList[0].name);
-
-            // The item applied at once, as a click applies it.
-            var control = Object.FindObjectOfType<MakeupNewControl>();
-            TallenorRoot.GetInstance<MakeupItemClickSignal>().Dispatch(ui.ButtonList[0]);
-            Assert.True(control.IsRoleMakeuped());
-            TestGame.Press("MakeupClear");
-
-            TestGame.Press("Common_Complete", 60);
-            Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
-            Assert.True(Statistics.IsFlagCompleted(GLDStatisticsFlagType.MakeUp));
-            Assert.Empty(game.Exceptions);
-        }
-    }
-
-    [Fact]
     public void StylingScenesGoOnWithoutMarkingTheirFlagWhenNothingChanged()
     {
         using (var game = StartToMap(true))
@@ -287,40 +262,53 @@ public class StyleTests
         get { return (MakeupEffectState)typeof(MakeupEffectControl).GetField("m_CameraState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<MakeupEffectControl>()); }
     }
 
+    const string MakeupItems = "GameMakeupFaceAndEyeSceneManage/m_ItemScroll/m_ScrollRect/m_Content/";
+    const string Face = "TallenorMainRoles/tallenor_main/model/head";
+
     [Fact]
-    public void MakeupDragZoomsInAndAStrokePaintsTheFaceLayerWhichTheEraserAndClearRestore()
+    public void MakeupStrokeOfADraggedBlushPaintsTheFaceWhereTheBrushIsWhichTheEraserAndClearRestoreAndCompleteMarksMakeUp()
     {
         using (var game = StartToMap(true))
         {
             OpenScene("Makeup");
             var ui = Object.FindObjectOfType<GameMakeupUIControl>();
-            var control = Object.FindObjectOfType<MakeupNewControl>();
+            Assert.Equal(new[] { "Eyeshadow", "Eyeline", "Eyelash", "Cheek", "Lipgloss", "Lipstick", "Painting" },
+                ui.CategoryButtonList.Select(b => b.name).ToArray());
             // The art the scene's brush, the cheek's mask and the first blush would carry: an opaque brush and mask, a red blush.
             Paint("brush/brush", Color.white);
             Paint("mask/cheek_mask", Color.white);
             Paint("texture/cheek/cheek_001", Color.red);
-            Tap("Cheek");
+            Program.Run(new[] { "tap", "GameMakeupFaceAndEyeSceneManage/m_CategoryScroll/m_ScrollRect/m_Content/Cheek" });
+            StubEngine.Frames(40);
             Assert.Equal(MakeupEffectState.Far, CameraState);
 
-            // Dragging the free first blush picks it and zooms in on the face.
-            StubInput.Drag(ui.ButtonList[0].gameObject, new Vector2(200, 0));
-            StubEngine.Frames(30);
-            Assert.Equal(MakeupEffectState.Near, CameraState);
-
-            // The stroke where the brush meets the face, as the face's ray-cast hands it on: the blush lands on the head's texture there only.
+            // The free first blush dragged from the list onto the face zooms in and paints the head's texture where the brush's tip
+            // ends (the middle of the face), and nowhere it did not pass.
             Texture2D face = (Texture2D)Role.Body.GetRenderer(TallenorRoleRendererID.Head).material.mainTexture;
             Color bare = face.GetPixel(128, 128);
-            control.CurControlExecutorDic[TallenorMakeupPaintLayer.Head].Paint(new Vector2(0.5f, 0.5f));
+            Program.Run(new[] { "drag", MakeupItems + "Cheek_001", Face });
+            StubEngine.Frames(30);
+            Assert.Equal(MakeupEffectState.Near, CameraState);
             Assert.Equal(Color.red, face.GetPixel(128, 128));
-            Assert.Equal(bare, face.GetPixel(0, 0));
+            Assert.Equal(bare, face.GetPixel(0, 255));
 
-            // The eraser's signal clears the blush...
-            TallenorRoot.GetInstance<MakeupClearSignal>().Dispatch(TallenorMakeupCategory.Cheek);
+            // The eraser drawn over the face clears the blush...
+            Program.Run(new[] { "drag", MakeupItems + "makeup_item_clear", Face });
+            StubEngine.Frames(30);
             Assert.Equal(bare, face.GetPixel(128, 128));
             // ...and so does MakeupClear.
-            control.CurControlExecutorDic[TallenorMakeupPaintLayer.Head].Paint(new Vector2(0.5f, 0.5f));
+            Program.Run(new[] { "drag", MakeupItems + "Cheek_001", Face });
+            StubEngine.Frames(30);
+            Assert.Equal(Color.red, face.GetPixel(128, 128));
             TestGame.Press("MakeupClear");
             Assert.Equal(bare, face.GetPixel(128, 128));
+
+            // Painted again, Complete goes on and marks the makeup done.
+            Program.Run(new[] { "drag", MakeupItems + "Cheek_001", Face });
+            StubEngine.Frames(30);
+            TestGame.Press("Common_Complete", 60);
+            Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
+            Assert.True(Statistics.IsFlagCompleted(GLDStatisticsFlagType.MakeUp));
             Assert.Empty(game.Exceptions);
         }
     }

@@ -174,6 +174,15 @@ namespace UnityEngine.UI
             m_Dragging = false;
         }
 
+        // Let go, the content springs back inside the view (at once here).
+        void LateUpdate()
+        {
+            if (m_Dragging || m_Content == null) return;
+            Vector2 current = m_Content.anchoredPosition;
+            Vector2 position = Clamp(current);
+            if (position != current) m_Content.anchoredPosition = position;
+        }
+
         protected virtual void SetContentAnchoredPosition(Vector2 position)
         {
             Vector2 current = m_Content.anchoredPosition;
@@ -195,7 +204,8 @@ namespace UnityEngine.UI
                 float max = min + contentSize[axis];
                 float viewMax = viewMin[axis] + viewSize[axis];
                 float offset = 0f;
-                if (contentSize[axis] <= viewSize[axis]) offset = -shift[axis];
+                // Content smaller than the view stays at its pivot's side of it.
+                if (contentSize[axis] <= viewSize[axis]) offset = viewMin[axis] + (viewSize[axis] - contentSize[axis]) * m_Content.pivot[axis] - min;
                 else if (min > viewMin[axis]) offset = viewMin[axis] - min;
                 else if (max < viewMax) offset = viewMax - max;
                 position[axis] += offset;
