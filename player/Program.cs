@@ -174,6 +174,9 @@ public static class Program
         StubEngine.AddSceneData(typeof(DrawingLine), "{\"lineRenderer\":null}");
     }
 
+    // A finger's drag on the scene lasts a second.
+    const int DragFrames = 30;
+
     public static bool Run(string[] words)
     {
         switch (words[0])
@@ -241,19 +244,28 @@ public static class Program
                 // The finger goes by DX DY, or to where the object at the second path is on the screen.
                 Vector2 delta = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : StubInput.ScreenPositionOf(Find(words[2])) - position;
                 StubInput.Drag(dragged, delta);
-                // FingerGestures sees the same finger on the screen: its one-finger drag recognizers raise the drag, a step a frame,
-                // unless the finger drags a UI element, which the touch filter keeps to the UI.
-                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>()
-                    .Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance && ExecuteEvents.GetEventHandler<IDragHandler>(dragged) == null).ToArray();
-                for (int step = 0; step <= 5; step++)
+                // FingerGestures sees the same finger on the screen: the finger down, its one-finger drag recognizers raising the drag, a
+                // step a frame, and the finger up, unless the finger drags a UI element, which the touch filter keeps to the UI.
+                bool scene = ExecuteEvents.GetEventHandler<IDragHandler>(dragged) == null;
+                foreach (FingerDownDetector down in UnityEngine.Object.FindObjectsOfType<FingerDownDetector>().Where(d => scene))
                 {
-                    Vector2 move = step < 5 ? delta / 5 : Vector2.zero;
+                    down.RaiseFingerDown(position);
+                }
+                DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>()
+                    .Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance && scene).ToArray();
+                for (int step = 0; step <= DragFrames; step++)
+                {
+                    Vector2 move = step < DragFrames ? delta / DragFrames : Vector2.zero;
                     position += move;
                     foreach (DragRecognizer recognizer in recognizers)
                     {
-                        recognizer.RaiseDrag(position, move, step == 0 ? ContinuousGesturePhase.Started : step < 5 ? ContinuousGesturePhase.Updated : ContinuousGesturePhase.Ended);
+                        recognizer.RaiseDrag(position, move, step == 0 ? ContinuousGesturePhase.Started : step < DragFrames ? ContinuousGesturePhase.Updated : ContinuousGesturePhase.Ended);
                     }
                     StubEngine.Frame();
+                }
+                foreach (FingerUpDetector up in UnityEngine.Object.FindObjectsOfType<FingerUpDetector>().Where(u => scene))
+                {
+                    up.RaiseFingerUp(position, (DragFrames + 1) * Time.deltaTime);
                 }
                 break;
             case "type":

@@ -92,35 +92,23 @@ public sealed class TestGame : IDisposable
         Press("btnCoverPageStart", frames);
     }
 
-    // The DIY's Cut as the finger does it: down on the cut line's first vertex, along it to the last (the scissor's tip off the
-    // finger as the step sets it) until the cut is over, then up; the step goes on by itself once the part has left.
+    // The DIY's Cut as the player's finger does it: along each cut line, from its start dot to its end dot; the step goes on by itself
+    // once the part has left.
     public static void Cut()
     {
-        foreach (var cutter in UnityEngine.Object.FindObjectsOfType<Game.DIY.DIYMeshCutter>().Where(c => !c.IsCutOver))
+        foreach (var line in UnityEngine.Object.FindObjectsOfType<Game.DIY.DIYCanvasLine>())
         {
-            Cut(cutter);
+            Program.Run(new[] { "drag", PathOf(line.transform.Find("dot_start")), PathOf(line.transform.Find("dot_end")) });
         }
     }
 
-    static void Cut(Game.DIY.DIYMeshCutter cutter)
+    // The player's path of an object: its shown ancestors' names, "#N" for the Nth of same-named siblings.
+    public static string PathOf(Transform t)
     {
-        Camera camera = UnityEngine.Object.FindObjectOfType<Game.DIY.DIYSceneManager>().MainCamera;
-        Vector3[] vertices = cutter.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices;
-        Vector2 offset = (Vector2)typeof(Game.DIY.DIYStepCut).GetField("_cutOffsetPixel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(UnityEngine.Object.FindObjectOfType<Game.DIY.DIYStepCut>());
-        Vector2 from = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[0])) - offset;
-        Vector2 to = (Vector2)camera.WorldToScreenPoint(cutter.transform.TransformPoint(vertices[3])) - offset;
-        var drag = UnityEngine.Object.FindObjectsOfType<DragRecognizer>().First(r => r.RequiredFingerCount == 1);
-        UnityEngine.Object.FindObjectOfType<FingerDownDetector>().RaiseFingerDown(from);
-        drag.RaiseDrag(from + (to - from) * 0.05f, (to - from) * 0.05f, ContinuousGesturePhase.Started);
-        StubEngine.Frame();
-        for (int i = 0; i < 40 && !cutter.IsCutOver; i++)
-        {
-            drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Updated);
-            StubEngine.Frame();
-        }
-        drag.RaiseDrag(to, Vector2.zero, ContinuousGesturePhase.Ended);
-        UnityEngine.Object.FindObjectOfType<FingerUpDetector>().RaiseFingerUp(to, 1f);
+        Transform[] siblings = t.parent != null ? t.parent.Cast<Transform>().ToArray() : UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToArray();
+        int nth = siblings.Where(s => s.gameObject.activeSelf && s.name == t.name).ToList().IndexOf(t) + 1;
+        string name = nth > 1 ? t.name + "#" + nth : t.name;
+        return t.parent != null ? PathOf(t.parent) + "/" + name : name;
     }
 
     // The DIY's next step as the player reaches it: the cut in the Cut step (whose Next stays hidden), else Next; then the frames given.
