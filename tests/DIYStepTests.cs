@@ -89,23 +89,11 @@ public class DIYStepTests
         return UnityEngine.Object.FindObjectsOfType<DIYPatternUIItem>().First(i => i.PatternData.Id == id);
     }
 
-    // A sideways drag begun on the list item; ray-casts are inert, so where the drag meets the dress the test puts the item on the
-    // dress's first canvas as the putter does on a hit, then the finger lifts.
+    // The list item dragged by the finger onto the dress; the item the putter placed, if any.
     static DIYCanvasMeshSpriteItem DragOntoDress(DIYCanvasMeshSpritePutter putter, DIYPatternUIItem item)
     {
-        Vector2 at = new Vector2(900, 500);
-        var ev = new PointerEventData(EventSystem.current) { position = at, pressPosition = at - new Vector2(40, 0) };
-        ExecuteEvents.Execute(item.gameObject, ev, ExecuteEvents.beginDragHandler);
-        DIYCanvasMeshSpriteItem placed = putter.GetComponentsInChildren<DIYCanvasMeshSpriteItem>(true).FirstOrDefault();
-        if (placed != null)
-        {
-            DIYCanvas canvas = putter.GetComponentInChildren<DIYCanvas>();
-            placed.InCanvas = canvas;
-            canvas.PutInItem(placed.gameObject, new Vector2(0.5f, 0.5f));
-        }
-        ExecuteEvents.Execute(item.gameObject, ev, ExecuteEvents.endDragHandler);
-        StubEngine.Frame();
-        return placed;
+        TestGame.DropOnDress(item);
+        return putter.GetComponentsInChildren<DIYCanvasMeshSpriteItem>(true).FirstOrDefault();
     }
 
     [Fact]

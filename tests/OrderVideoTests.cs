@@ -42,8 +42,9 @@ public class OrderVideoTests
 
     static T Get<T>() { return TallenorRoot.GetInstance<T>(); }
 
-    // The DIY from its start: the order's style is picked, each step the order asks for uses its item
-    // (as the step's putter reports it), and DIY_StepNext (the cut in the Cut step) goes through every step back to the Map.
+    // The DIY from its start: the order's style is picked, each step the order asks for is given its item by the finger (a pattern,
+    // sticker or decoration dragged onto the dress, a paint picked and stroked across it), and Next (or the cut) goes through every
+    // step back to the Map.
     static void DoDIY(DIYRequestContentData order)
     {
         var current = DIYStepType.Style;
@@ -55,11 +56,33 @@ public class OrderVideoTests
             var step = order.GetStepData(current);
             if (step != null && current != DIYStepType.Style)
             {
-                Get<DIYRequestUseContentStepSignal>().Dispatch(current, string.IsNullOrEmpty(step.FuzzyId) ? step.ContentId : step.FuzzyId);
+                Give(current, step.ContentId);
             }
             TestGame.NextStep();
         }
         FramesTo("Map");
+    }
+
+    static void Give(DIYStepType step, string id)
+    {
+        switch (step)
+        {
+            case DIYStepType.Pattern:
+            case DIYStepType.Sticker:
+                TestGame.DropOnDress(UnityEngine.Object.FindObjectsOfType<DIYPatternUIItem>().First(i => i.PatternData.Id == id));
+                break;
+            case DIYStepType.Decoration:
+                TestGame.DropOnDress(UnityEngine.Object.FindObjectsOfType<DIYDecorationUIItem>().First(i => i.Data.Id == id));
+                break;
+            case DIYStepType.Paint:
+                StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYPaintUIItem>().First(i => i.PaintData.Id == id).gameObject);
+                Transform dress = UnityEngine.Object.FindObjectOfType<DIYSceneManager>().GetTargetItemParent(DIYTargetItemType.Final);
+                Program.Run(new[] { "drag", TestGame.PathOf(dress.GetComponentInChildren<SkinnedMeshRenderer>().transform), "100", "30" });
+                break;
+            default:
+                Assert.Fail("no finger for " + step);
+                break;
+        }
     }
 
     [Fact]
@@ -83,6 +106,9 @@ public class OrderVideoTests
 
             DoDIY(order);
             Assert.All(order.StepDatas, s => Assert.True(s.IsFinished));
+            // The dress is saved with the decoration the finger put on it.
+            Assert.EndsWith(order.GetStepData(DIYStepType.Decoration).ContentId,
+                Assert.Single(Game.DIY.Customized.DIYCustomizedData.Instance.DressDatas.Last().DecorationDatas).ItemAssetPath);
             StubEngine.Frames(10 * 30);
 
             Assert.Empty(DIYRequestData.Instance.ContentDatas);
@@ -106,13 +132,17 @@ public class OrderVideoTests
             board.CommitMainRoleLikes(20, true);
             Assert.False(board.ShouldShowRanking);
 
-            // A DIY from its Map button: a style, a pattern placed (as its putter records it), then the cut and Next through every step.
+            // A DIY from its Map button: a style, the cut, a sticker dropped on the dress, and Next through every step.
             TestGame.Press("DIY", 60);
+            var current = DIYStepType.Style;
+            Get<DIYVideoStartStepRecordSignal>().AddListener(t => current = t);
             StubInput.Tap(UnityEngine.Object.FindObjectsOfType<DIYStyleUIItem>().First().gameObject);
-            Get<DIYVideoStartStepRecordSignal>().Dispatch(DIYStepType.Pattern);
-            Get<DIYVideoRecordPatternTickSignal>().Dispatch(new DIYVideoPatternTickData { PatternId = "pattern_001" });
             for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "DIY"; i++)
             {
+                if (current == DIYStepType.Sticker)
+                {
+                    TestGame.DropOnDress(UnityEngine.Object.FindObjectsOfType<DIYPatternUIItem>().First(p => p.PatternData.Id == "sticker_001"));
+                }
                 TestGame.NextStep(0);
                 for (int f = 0; f < 90 && SceneManager.GetActiveScene().name == "DIY"; f++) StubEngine.Frame();
             }
@@ -122,7 +152,7 @@ public class OrderVideoTests
             var video = DIYVideoRecordData.Instance.VideoDatas.Single();
             Assert.True(File.Exists(Path.Combine(game.DataPath, "diy", video.CoverAssetPath)));
             var content = DIYVideoRecordData.LoadContentData(video.ContentAssetPath);
-            Assert.Equal(new[] { DIYStepType.Pattern, DIYStepType.Cut }, content.StepSequence);
+            Assert.Equal(new[] { DIYStepType.Cut, DIYStepType.Sticker }, content.StepSequence);
             Assert.Equal(new[] { DIYVideoUnitType.Avatar, DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar,
                 DIYVideoUnitType.Effect, DIYVideoUnitType.DIYStep, DIYVideoUnitType.Effect, DIYVideoUnitType.Avatar }, content.UnitSequence);
             TestGame.Until(() => Playing, 1800);

@@ -102,6 +102,13 @@ public sealed class TestGame : IDisposable
         }
     }
 
+    // An item of the DIY step's list dragged by the player's finger onto the dress.
+    public static void DropOnDress(Component item)
+    {
+        Transform dress = UnityEngine.Object.FindObjectOfType<Game.DIY.DIYSceneManager>().GetTargetItemParent(Game.DIY.DIYTargetItemType.Final);
+        Program.Run(new[] { "drag", PathOf(item.transform), PathOf(dress.GetComponentInChildren<SkinnedMeshRenderer>().transform) });
+    }
+
     // The player's path of an object: its shown ancestors' names, "#N" for the Nth of same-named siblings.
     public static string PathOf(Transform t)
     {
