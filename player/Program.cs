@@ -199,11 +199,10 @@ public static class Program
                 {
                     throw new InvalidOperationException(words[1] + " is hidden");
                 }
-                // While a popup is open the finger reaches only its buttons.
-                TallenorGenericPopupBase popup = UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
-                if (button != null && popup != null && !button.transform.IsChildOf(popup.transform))
+                TallenorGenericPopupBase popup = OpenPopup();
+                if (button != null)
                 {
-                    throw new InvalidOperationException(words[1] + " is behind the popup " + popup.name);
+                    Reach(button.gameObject, words[1]);
                 }
                 bool placed = button == null;
                 if (placed)
@@ -233,13 +232,13 @@ public static class Program
                 StubEngine.Frame();
                 break;
             case "tap":
-                StubInput.Tap(Find(words[1]));
+                StubInput.Tap(Reach(Find(words[1]), words[1]));
                 StubEngine.Frame();
                 break;
             case "drag":
                 // The finger starts on the object at PATH, or at a point X,Y of the screen.
                 string[] point = words[1].Split(',');
-                GameObject dragged = point.Length == 2 ? null : Find(words[1]);
+                GameObject dragged = point.Length == 2 ? null : Reach(Find(words[1]), words[1]);
                 Vector2 position = dragged == null ? new Vector2(float.Parse(point[0]), float.Parse(point[1])) : StubInput.ScreenPositionOf(dragged);
                 // The finger goes by DX DY, or to where the object at the second path is on the screen.
                 Vector2 delta = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : StubInput.ScreenPositionOf(Find(words[2])) - position;
@@ -270,7 +269,7 @@ public static class Program
                 break;
             case "type":
                 // A finger on the input field, the keyboard's text, then its Done.
-                GameObject field = Find(words[1]);
+                GameObject field = Reach(Find(words[1]), words[1]);
                 StubInput.Tap(field);
                 field.GetComponent<UnityEngine.UI.InputField>().text = string.Join(" ", words.Skip(2));
                 field.GetComponent<UnityEngine.UI.InputField>().DeactivateInputField();
@@ -310,6 +309,22 @@ public static class Program
     }
 
     // PATH: the names from a root down, split at '/'; "NAME#N" is the Nth shown object of that name among its siblings.
+    static TallenorGenericPopupBase OpenPopup()
+    {
+        return UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+    }
+
+    // While a popup is open the finger reaches only what it holds.
+    static GameObject Reach(GameObject target, string name)
+    {
+        TallenorGenericPopupBase popup = OpenPopup();
+        if (popup != null && !target.transform.IsChildOf(popup.transform))
+        {
+            throw new InvalidOperationException(name + " is behind the popup " + popup.name);
+        }
+        return target;
+    }
+
     static GameObject Find(string path)
     {
         Transform[] level = Roots().Select(r => r.transform).ToArray();
