@@ -94,16 +94,30 @@ public static class Program
             new object[] { typeof(HairSalonRoleControl), typeof(HairSalonAllItemView), typeof(HairSalonUIControl), typeof(HairSalonRotateControl) });
         const string salonRole = "\"HairSalonRoleControl\"", salonUI = "\"HairSalonRoleControl/HairSalonUIControl\"";
         StubEngine.AddSceneData(typeof(HairsalonSceneManager), "{\"m_HairRoleControl\":" + salonRole + "}");
+        // The role's lather patches over the hair, which the wash tools look for below the role.
+        StubEngine.AddSceneData(typeof(HairSalonRoleControl), "{\"$children\":[{\"$type\":\"HairsalonWaterControl\",\"$name\":\"WaterControl\",\"$children\":["
+            + "{\"$type\":\"HairsalonWaterItem\",\"$name\":\"Water1\",\"index\":1,\"$position\":[-60,120]},{\"$type\":\"HairsalonWaterItem\",\"$name\":\"Water2\",\"index\":2,\"$position\":[60,120]}]}]}");
         // The step machine's tool panel per step (hidden until its step), the first tool the scissors with its four cut hints.
         StubEngine.AddSceneData(typeof(HairSalonAllItemView), "{\"m_RoleControl\":" + salonRole + ",\"m_RightUIControl\":" + salonUI + ",\"$children\":["
             + string.Join(",", new[] { "Scissors", "Shampoo", "Shower", "Direr", "Curler" }.Select(step => "{\"$type\":\"HairsalonCategoryTag\",\"$name\":\"" + step
                 + "\",\"category\":\"" + step + "\",\"$active\":false,\"$children\":[{\"$type\":\"HairSalon" + step + "View\"}]}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonScissorsView), "{\"tips\":[null,null,null,null]}");
+        // The wash tools move themselves with the finger, their tip with them, over the role's patches; the curler's three lock colours.
+        foreach (Type tool in new[] { typeof(HairSalonShampooView), typeof(HairSalonShowerView), typeof(HairSalonDirerView) })
+        {
+            StubEngine.AddSceneData(tool, "{\"m_DragTrans\":\"HairSalonRoleControl/HairSalonAllItemView/" + tool.Name.Substring(9, tool.Name.Length - 13) + "/" + tool.Name
+                + "\",\"m_WaterControl\":\"HairSalonRoleControl/WaterControl\"}");
+        }
+        StubEngine.AddSceneData(typeof(HairSalonCurlerView), "{\"mats\":[{},{},{}]}");
         // The styling panel's three tabs: styles, hand dye and auto dye.
-        StubEngine.AddSceneData(typeof(HairSalonUIControl), "{\"m_RoleControl\":" + salonRole + ",\"m_RotateControl\":\"HairSalonRoleControl/HairSalonRotateControl\",\"$children\":["
+        // The scene's main camera on its rig, which the styling tabs move; the dye brush and the turning control look through it.
+        const string salonCamera = "\"HairSalonRoleControl/HairSalonUIControl/m_MainCamera/Main Camera\"";
+        StubEngine.AddSceneData(typeof(HairPaintColorControl), "{\"m_Camera\":" + salonCamera + "}");
+        StubEngine.AddSceneData(typeof(HairSalonUIControl), "{\"m_MainCamera\":{\"$position\":[0.08,1.219,-0.995],\"$children\":[{\"$type\":\"Camera\",\"$name\":\"Main Camera\",\"$tag\":\"MainCamera\",\"$position\":[0,0,-2]}]},"
+            + "\"m_RoleControl\":" + salonRole + ",\"m_RotateControl\":\"HairSalonRoleControl/HairSalonRotateControl\",\"$children\":["
             + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
-            + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\"}");
+            + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\",\"_mainCamera\":" + salonCamera + "}");
         // The contest's UI canvas holds the stars that carry the vote's and the result's likes to the counter.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Contest), typeof(ContestSceneModule), typeof(ContestSceneManager),
             new object[] { typeof(Canvas), typeof(GoldAddStarControl) });

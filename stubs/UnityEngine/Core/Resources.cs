@@ -113,6 +113,8 @@ namespace UnityEngine
             {
                 asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = LastSegment(path);
+                // A blank texture reads white, as a shader reads a texture it lacks.
+                if (asset is Texture2D blank) blank.Fill(new Color32(255, 255, 255, 255));
             }
             if (!(asset is null)) s_Assets[(path, type)] = asset;
             return asset;

@@ -26,7 +26,7 @@ namespace UnityEngine
 
         // A component or GameObject reference (or array of them) given an object in scene data is an authored object: a blank child named after
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
-        // values given, at the local "$position" [x, y]; "$children" lists its child objects, each carrying its "$type", named
+        // values given, at the local "$position" [x, y] or [x, y, z]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
         // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive; "$tag" tags it. A reference given a string
         // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored. The
@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             Component comp = AddComponent(go, type, false);
             if (values["$children"] is JArray children) AuthorChildren(comp, children, path);
-            if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], 0f);
+            if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], at.Count > 2 ? (float)at[2] : 0f);
             if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];
             if (values["$tag"] != null) go.tag = (string)values["$tag"];
             var own = (JObject)values.DeepClone();
