@@ -35,6 +35,11 @@ public sealed class TestGame : IDisposable
                 }
             }
         }
+        // ...in no scene yet...
+        foreach (string scene in new[] { "CurSceneID", "FrontSceneID" })
+        {
+            typeof(ZenmeNia.TallenorMainController).GetProperty(scene).SetValue(null, default(Game.TallenorSceneID));
+        }
         // ...and without the DIY asset pools, which cache loaded files by their names in the save folder.
         foreach (string pool in new[] { "_assetPools", "_assetPaths" })
         {

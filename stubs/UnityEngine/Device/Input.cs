@@ -62,6 +62,8 @@ namespace UnityEngine
         internal static void StubSetMousePosition(Vector2 position)
         {
             Sync();
+            // The finger is here now: what an earlier finger left queued for this frame is over.
+            s_Pointer.RemoveAll(p => p.frame <= Time.frameCount);
             s_MousePosition = position;
         }
 
