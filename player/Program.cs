@@ -109,12 +109,12 @@ public static class Program
                 + "\",\"m_WaterControl\":\"HairSalonRoleControl/WaterControl\"}");
         }
         StubEngine.AddSceneData(typeof(HairSalonCurlerView), "{\"mats\":[{},{},{}]}");
-        // The styling panel's three tabs: styles, hand dye and auto dye.
-        // The scene's main camera on its rig, which the styling tabs move; the dye brush and the turning control look through it.
+        // The dye brush and the turning control look through the scene's main camera.
         const string salonCamera = "\"HairSalonRoleControl/HairSalonUIControl/m_MainCamera/Main Camera\"";
         StubEngine.AddSceneData(typeof(HairPaintColorControl), "{\"m_Camera\":" + salonCamera + "}");
+        // The styling panel: the main camera on the rig its tabs move, its three tabs (styles, hand dye and auto dye); it hides the patches when it shows.
         StubEngine.AddSceneData(typeof(HairSalonUIControl), "{\"m_MainCamera\":{\"$position\":[0.08,1.219,-0.995],\"$children\":[{\"$type\":\"Camera\",\"$name\":\"Main Camera\",\"$tag\":\"MainCamera\",\"$position\":[0,0,-2]}]},"
-            + "\"m_RoleControl\":" + salonRole + ",\"m_RotateControl\":\"HairSalonRoleControl/HairSalonRotateControl\",\"$children\":["
+            + "\"m_RoleControl\":" + salonRole + ",\"m_RotateControl\":\"HairSalonRoleControl/HairSalonRotateControl\",\"m_waterControl\":\"HairSalonRoleControl/WaterControl\",\"$children\":["
             + string.Join(",", new[] { "HairDress", "HairColor", "HairColorAuto" }.Select(tab => "{\"$type\":\"HairSalonCategoryButton\",\"$name\":\"" + tab + "\",\"category\":\"" + tab + "\"}")) + "]}");
         StubEngine.AddSceneData(typeof(HairSalonRotateControl), "{\"m_RoleControl\":" + salonRole + ",\"m_UIControl\":" + salonUI
             + ",\"m_PaintControl\":\"HairSalonRoleControl/HairSalonUIControl/m_PaintColorControl\",\"_mainCamera\":" + salonCamera + "}");
