@@ -178,7 +178,7 @@ public class SalonTests
             StubInput.Tap(Object.FindObjectsOfType<HairSalonCategoryButton>().First(b => b.category == HairsalonCategory.HairColorAuto).gameObject);
             StubEngine.Frames(60);
             HairSalonColorAutoButton dye = Object.FindObjectsOfType<HairSalonColorAutoButton>().First(b => b.texture_index == 7);
-            StubInput.Tap(dye.gameObject);
+            Program.Run(new[] { "tap", TestGame.PathOf(dye.transform) });
             StubEngine.Frames(60);
             Texture2D dyed = (Texture2D)Role.Dress.GetDressItem("girl_hair_005").ItemRenderers[0].material.GetTexture("_MainTex");
             TestGame.Press("Common_Complete", 30);
