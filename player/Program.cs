@@ -260,9 +260,12 @@ public static class Program
                 // FingerGestures sees the same finger on the screen: the finger down, its one-finger drag recognizers raising the drag, a
                 // step a frame, and the finger up, unless the finger drags a UI element, which the touch filter keeps to the UI.
                 bool scene = ExecuteEvents.GetEventHandler<IDragHandler>(dragged) == null;
-                foreach (FingerDownDetector down in UnityEngine.Object.FindObjectsOfType<FingerDownDetector>().Where(d => scene))
+                if (scene)
                 {
-                    down.RaiseFingerDown(position);
+                    foreach (FingerDownDetector down in UnityEngine.Object.FindObjectsOfType<FingerDownDetector>())
+                    {
+                        down.RaiseFingerDown(position);
+                    }
                 }
                 DragRecognizer[] recognizers = UnityEngine.Object.FindObjectsOfType<DragRecognizer>()
                     .Where(r => r.RequiredFingerCount == 1 && delta.magnitude > r.MoveTolerance && scene).ToArray();
@@ -276,9 +279,12 @@ public static class Program
                     }
                     StubEngine.Frame();
                 }
-                foreach (FingerUpDetector up in UnityEngine.Object.FindObjectsOfType<FingerUpDetector>().Where(u => scene))
+                if (scene)
                 {
-                    up.RaiseFingerUp(position, (DragFrames + 1) * Time.deltaTime);
+                    foreach (FingerUpDetector up in UnityEngine.Object.FindObjectsOfType<FingerUpDetector>())
+                    {
+                        up.RaiseFingerUp(position, (DragFrames + 1) * Time.deltaTime);
+                    }
                 }
                 break;
             case "type":
