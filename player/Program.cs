@@ -52,8 +52,9 @@ public static class Program
         StubEngine.AddScene("Startup", typeof(GameStartup));
         StubEngine.AddScene("Root", typeof(GameRoot));
         StubEngine.AddScene("Cover", typeof(GameCoverSceneManage));
-        // The cover holds its logo and the Start button's group hidden until the age gate is passed.
-        StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"m_ButtonKey\":\"btnCoverPageStart\",\"$parent\":{\"$name\":\"Start\",\"$active\":false}}}");
+        // The cover holds its logo and the Start button's group hidden until the age gate is passed, and the button that replays the intro.
+        StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"m_ButtonKey\":\"btnCoverPageStart\",\"$parent\":{\"$name\":\"Start\",\"$active\":false}},"
+            + "\"m_IntroButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"Intro\"}}");
         // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
             new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) }, new[] { typeof(DIYSceneEnterButton), typeof(UnityEngine.UI.Image) } },
@@ -83,14 +84,25 @@ public static class Program
         {
             StubEngine.AddSceneData(step, "{\"_uiPrefabGo\":{\"$type\":\"DIYStepUIControl\",\"$position\":[700,0]}}");
         }
+        // The Custom step's own buttons, which its list shows first: the drawing board, the album and the camera.
+        StubEngine.AddSceneData(typeof(DIYStepPatternCustom), "{\"_customizedButtonPrefabs\":[" + Buttons("DIY_PatternDrawing", "DIY_PatternAlbum", "DIY_PatternShoot") + "]}");
+        // The guide's mask and hand, and the video panel's hand on its post button, hidden until a guide shows them.
+        StubEngine.AddSceneData(typeof(FTUEGuideControl), "{\"m_ftueMask\":{\"$active\":false},\"m_HandClick\":{\"$active\":false}}");
+        StubEngine.AddSceneData(typeof(Game.DIY.Video.DIYVideoUIPanel), "{\"m_HandClick_post\":{\"$active\":false}}");
+        // A follower's avatar on the order panel switches the panel to that follower's order.
+        StubEngine.AddSceneData(typeof(Game.DIY.Request.DIYRequestFollowerAvatar), "{\"m_ButtonID\":\"DIY_Request_Avatar\",\"m_UseButtonID\":true}");
         StubEngine.AddSceneData(typeof(HairPaintGuide), "{\"m_PathTrans\":[null,null,null,null]}");
         // The cut-scene rig of the DIY and DIYVideo scenes: its fade transitions, the ids the video's effects name.
         StubEngine.AddSceneData(typeof(CameraCutscene.CutsceneControl), "{\"_fadeTransitions\":[{\"_id\":\"transition_fade\",\"_duration\":1.0},{\"_id\":\"transition_sparkle\",\"_duration\":1.0}]}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.DressupDesigner), typeof(GameDressUpSceneModule), typeof(GameDressupSceneManage));
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Makeup), typeof(GameMakeupSceneFaceModule), typeof(GameMakeupFaceAndEyeSceneManage));
+        // Its main camera at the far view (the manager's own far position), facing the role.
+        StubEngine.AddSceneData(typeof(GameMakeupFaceAndEyeSceneManage), "{\"$children\":[{\"$type\":\"Camera\",\"$name\":\"Main Camera\",\"$tag\":\"MainCamera\",\"$position\":[-0.06,1.57,0.81],\"$rotation\":[0,180,0]}]}");
+        // The guide's five far-view hint targets (eyebrow, eyes, cheek, lips, painting's first).
+        StubEngine.AddSceneData(typeof(MakeupGuideControl), "{\"m_FarPos\":[null,null,null,null,null]}");
         // The role's model: its head carries the collider a makeup stroke finds, and the face's areas the eraser touches (cheek, eye,
         // mouth and the whole face, MakeupClearTag's order) just behind its upper, middle and lower parts.
-        StubEngine.AddPrefab("role/tallenor", "{\"$children\":[{\"$type\":\"Animator\",\"$name\":\"model\",\"$children\":[{\"$type\":\"SkinnedMeshRenderer\",\"$name\":\"head\","
+        StubEngine.AddPrefab("role/tallenor", "{\"$children\":[{\"$type\":\"Animator\",\"$name\":\"model\",\"$children\":[{\"$type\":\"SkinnedMeshRenderer\",\"$name\":\"head\",\"$position\":[0,1.57,0],"
             + "\"$with\":{\"$type\":\"MeshCollider\"},\"$children\":[" + string.Join(",", new[] { "Cheek:0:0", "Eye:1:0.25", "Mouth:2:-0.25", "Face:3:0" }.Select(area => area.Split(':'))
                 .Select(area => "{\"$type\":\"MakeupClearColliderTag\",\"$name\":\"" + area[0] + "\",\"tag\":" + area[1] + ",\"$position\":[0," + area[2] + ",-0.6],\"$with\":{\"$type\":\"BoxCollider\"}}")) + "]}]}]}");
         // The makeup's lists (categories, items) are the contents of their scroll views; the items' list stands at the right of the screen, beside the face.
@@ -146,8 +158,8 @@ public static class Program
         StubEngine.AddPrefab("UIPrefabs/Prefab_Result", "{\"$type\":\"ContestResultView\",\"$children\":[{\"$type\":\"GoldAddStarControl\"}],\"_countDown\":[null,null,null],"
             + "\"items\":[" + string.Join(",", Enumerable.Range(0, 3).Select(i => "{\"m_Index\":" + i + ",\"imgRanks\":[null,null,null]}")) + "],"
             + "\"rankControl\":{},\"m_FansTarget\":{\"$parent\":\"rankControl\"}}");
-        // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick.
-        StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"}}");
+        // The bonus panel's OK is the scene's Ready button, which also closes the panel through its onClick; its buttons to the styling rooms.
+        StubEngine.AddSceneData(typeof(ContestBonusPanel), "{\"btnOK\":{\"m_ButtonKey\":\"btnBounsReady\",\"$onClick\":\"OnBtnOKClick\"},\"$children\":[" + Buttons("btnBonusDU", "btnBonusMU", "btnBonusHair") + "]}");
         // The scene's photo factory and its three phone animations (a VIP catwalk's phone poses); the catwalk with its progress bar on a panel of its own, its take-photo button, the three shot
         // thumbnails (photo keys 1 to 3), the three big photos to pick from and the next button shown at the first pick; the filter and sticker
         // step's buttons and the photo's corners for the download.
@@ -167,11 +179,12 @@ public static class Program
         // The video avatar's animation models and the clips each holds.
         StubEngine.AddAssets("video/anim/avatar_pose", "avatar_pose_01", "avatar_pose_02");
         StubEngine.AddAssets("video/anim/avatar_walk", "avatar_walk_01");
-        // The rank popup prefab's rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.
-        StubEngine.AddPrefab("RankPopup", "{\"$type\":\"RankPopupControl\",\"grid\":{\"$children\":["
+        // The rank popup prefab's rename and close buttons and its rows, one a leaderboard place (the six rivals and the player), each with its video button and tip.
+        StubEngine.AddPrefab("RankPopup", "{\"$type\":\"RankPopupControl\",\"$children\":[" + Buttons("rank_set_name", "popup_close_rank") + "],\"grid\":{\"$children\":["
             + string.Join(",", Enumerable.Range(0, 7).Select(i => "{\"$type\":\"RankItemControl\",\"$name\":\"row" + i + "\",\"$children\":[{\"$type\":\"GameUINormalButton\",\"$name\":\"Video\",\"$children\":[{\"$type\":\"Transform\",\"$name\":\"tip\"}]}]}")) + "]}}");
-        // The role picker prefab's selection marks, one a preset model.
-        StubEngine.AddSceneData(typeof(RoleSelectPopupControl), "{\"selectSprites\":[null,null,null,null],\"nameSelectSprites\":[null,null,null,null]}");
+        // The role picker prefab's selection marks and buttons, one a preset model.
+        StubEngine.AddSceneData(typeof(RoleSelectPopupControl), "{\"selectSprites\":[null,null,null,null],\"nameSelectSprites\":[null,null,null,null],"
+            + "\"$children\":[" + Buttons("character1", "character2", "character3", "character4") + "]}");
         // The drawing board prefab: its picture to the right of the tools (tiled line, background colour, tiled stamp), brush sizes and
         // its Ok, Clean, Undo and Redo buttons.
         StubEngine.AddSceneData(typeof(DrawingBoard.DrawingManager), "{\"_contentArea\":{\"$position\":[400,0]},"
@@ -186,6 +199,25 @@ public static class Program
         // Its drawer and line prefabs: the board hands each drawer its content area and tool; a line finds its renderer when it starts.
         StubEngine.AddSceneData(typeof(DrawingBoard.DrawingDrawer), "{\"_contentArea\":null,\"_tool\":null,\"_toolContent\":null,\"_thicknessSize\":null}");
         StubEngine.AddSceneData(typeof(DrawingLine), "{\"lineRenderer\":null}");
+        // The other popups' prefabs hold the buttons their code answers.
+        StubEngine.AddSceneData(typeof(TallenorStorePopup), "{\"$children\":[" + Buttons("Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(TallenorMainStorePopup), "{\"$children\":[" + Buttons("Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(StoreSkipPopup), "{\"$children\":[" + Buttons("Skip", "Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(SpecialOfferControl), "{\"$children\":[" + Buttons("Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(GameRateUsPopup), "{\"$children\":[" + Buttons("Later", "RateNow", "AskMe", "Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(ProfilePopup), "{\"$children\":[" + Buttons("EnterRoleSelect", "changename", "changecountry", "Popup_Close") + "]}");
+        StubEngine.AddSceneData(typeof(RoleNameSetPopupView), "{\"$children\":[" + Buttons("Popup_Save", "popup_close_rankname") + "]}");
+        StubEngine.AddSceneData(typeof(DIYCameraPopup), "{\"m_ButtonRoot\":{\"$children\":[" + Buttons("camera_shot", "camera_switch") + "]}}");
+        // The rename popup's confirm, under its gray copy (Reach).
+        StubEngine.AddSceneData(typeof(ShapingNamePopup), "{\"conformButton\":{\"$with\":" + Buttons("Popup_Save") + "}}");
+    }
+
+    // A prefab's buttons, each named after its key, by id where the key is a TallenorUIButtonID.
+    static string Buttons(params string[] keys)
+    {
+        TallenorUIButtonID id;
+        return string.Join(",", keys.Select(key => "{\"$type\":\"TallenorUINormalButton\",\"$name\":\"" + key + "\""
+            + (Enum.TryParse(key, out id) ? ",\"m_ButtonID\":\"" + key + "\",\"m_UseButtonID\":true}" : "}")));
     }
 
     // A finger's drag on the scene lasts a second.
@@ -205,40 +237,34 @@ public static class Program
                 }
                 break;
             case "press":
-                // The scene's buttons with this id or key, shown or hidden; the finger reaches only a shown one.
-                TallenorUINormalButton[] buttons = Roots().SelectMany(r => r.GetComponentsInChildren<TallenorUINormalButton>(true))
-                    .Where(b => b.ButtonID.ToString() == words[1] || b.ButtonKey == words[1]).ToArray();
+                // The scene's buttons with this id or key, shown or hidden (the open popup's first), and those in the prefabs the scene holds,
+                // which are not on the screen; the finger reaches only a shown one.
+                TallenorGenericPopupBase popup = OpenPopup();
+                TallenorUINormalButton[] buttons = Roots().SelectMany(r => r.GetComponentsInChildren<TallenorUINormalButton>(true)).Concat(PrefabButtons())
+                    .Where(b => b.ButtonID.ToString() == words[1] || b.ButtonKey == words[1])
+                    .OrderBy(b => popup == null || !b.transform.IsChildOf(popup.transform)).ToArray();
                 TallenorUINormalButton button = buttons.FirstOrDefault(Shown);
                 if (button == null && buttons.Length > 0)
                 {
                     throw new InvalidOperationException(words[1] + " is hidden");
                 }
-                TallenorGenericPopupBase popup = OpenPopup();
-                if (button != null)
+                // A button no popup's prefab holds is the scene's, under the open popup.
+                if (button == null && popup != null)
                 {
-                    Reach(button.gameObject, words[1]);
+                    throw new InvalidOperationException(words[1] + " is behind the popup " + popup.name);
                 }
                 bool placed = button == null;
                 if (placed)
                 {
-                    // The scene's own button with this id or key, as the scene would hold it: the newest popup's while one is open.
+                    // The scene's own button with this id or key, as the scene would hold it.
                     button = new GameObject(words[1]).AddComponent<TallenorUINormalButton>();
-                    if (popup != null)
-                    {
-                        button.transform.SetParent(popup.transform, false);
-                        // A popup that hooks its buttons when it wakes would have hooked this one with its prefab's.
-                        if (popup is DIYPopupBase)
-                        {
-                            button.OnClickEvent += b => popup.SendMessage("OnButtonClick", b);
-                        }
-                    }
                     TallenorUIButtonID id;
                     if (Enum.TryParse(words[1], out id))
                     {
                         button.ButtonID = id;
                     }
                 }
-                StubInput.Tap(button.gameObject);
+                StubInput.Tap(Reach(button.gameObject, words[1]));
                 if (placed)
                 {
                     UnityEngine.Object.Destroy(button.gameObject);
@@ -334,7 +360,8 @@ public static class Program
         return UnityEngine.Object.FindObjectsOfType<TallenorGenericPopupBase>().LastOrDefault(p => p.gameObject.activeInHierarchy);
     }
 
-    // While a popup is open the finger reaches only what it holds.
+    // While a popup is open the finger reaches only what it holds; the rename popup's gray confirm, while it shows, is drawn over its
+    // confirm and takes the finger.
     static GameObject Reach(GameObject target, string name)
     {
         TallenorGenericPopupBase popup = OpenPopup();
@@ -342,7 +369,40 @@ public static class Program
         {
             throw new InvalidOperationException(name + " is behind the popup " + popup.name);
         }
+        ShapingNamePopup rename = popup as ShapingNamePopup;
+        Func<string, Component> part = field => (Component)typeof(ShapingNamePopup).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(rename);
+        if (rename != null && part("conformButton_gray").gameObject.activeInHierarchy && target.transform.IsChildOf(part("conformButton").transform))
+        {
+            throw new InvalidOperationException(name + " is covered by conformButton_gray");
+        }
         return target;
+    }
+
+    // The buttons of the prefabs the scene's objects hold (a list's items, a step's own buttons), which the screen shows only as copies.
+    static System.Collections.Generic.IEnumerable<TallenorUINormalButton> PrefabButtons()
+    {
+        foreach (MonoBehaviour owner in Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)))
+        {
+            for (Type type = owner.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    object value = field.GetValue(owner);
+                    foreach (UnityEngine.Object held in (value as Array ?? new[] { value }).OfType<UnityEngine.Object>().Where(o => o != null))
+                    {
+                        GameObject prefab = held is Component c ? c.gameObject : held as GameObject;
+                        if (prefab != null && !prefab.scene.IsValid())
+                        {
+                            foreach (TallenorUINormalButton b in prefab.GetComponentsInChildren<TallenorUINormalButton>(true))
+                            {
+                                yield return b;
+                            }
+                        }
+                    }
+                }
+            }
+        }
     }
 
     static GameObject Find(string path)

@@ -56,17 +56,17 @@ public class ContestTests
         using (var game = new TestGame())
         {
             StartFinished(game);
-            TallenorMainController.EnterScene(TallenorSceneID.Contest);
-            StubEngine.Frames(60);
             var data = ContestData.Instance;
             int vip = (int)data.contestSaveData.vipStageID;
-            var contest = Object.FindObjectOfType<ContestSceneManager>();
-            TestGame.Press("StageNormal");
+            ShootAndPick("btnSelectPhoto1", "StageNormal");
             Assert.Equal(ContestStageID.DiyStudio_2, data.currentSelectStageInfo.stageID);
-            TestGame.Press("btnVoteNext", 2);
+            TestGame.Press("btnFilterNext", 30);
+            TestGame.Press("btnStickerNext");
+            Vote(data);
             var saved = LitJson.JsonMapper.ToObject<ContestSaveData>(new GameRecordStateModel().GetString(ContestData.KEY_CONTEST_STAGE_SAVE_INFO), false);
             Assert.Equal(ContestStageType.Normal, data.getStageInfoByID(saved.normalStageID).type);
             Assert.Equal(vip, (int)saved.vipStageID);
+            Assert.Empty(game.Exceptions);
         }
     }
 
@@ -282,18 +282,32 @@ public class ContestTests
         StubEngine.Frame();
     }
 
-    // From the cover to the Map's Contest, a free contest: the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
-    static ContestFilterStickerView ShootAndPick(string pick)
+    // From the cover to the Map's Contest, a free contest (or the stage given): the bonus panel's Ready, the catwalk's three shots, the photo picked and Next; the filter step shown.
+    static ContestFilterStickerView ShootAndPick(string pick, string stage = "StageFree")
     {
         TestGame.PressStart(300);
         TestGame.Press("Contest", 60);
-        TestGame.Press("StageFree", 30);
+        TestGame.Press(stage, 30);
         TestGame.Press("btnBounsReady", 60);
         for (int i = 0; i < 3; i++) TestGame.Press("TakePhoto", 30);
         StubEngine.Frames(150);
         TestGame.Press(pick, 10);
         TestGame.Press("btnSelectPhotoNext", 60);
         return Object.FindObjectOfType<ContestFilterStickerView>();
+    }
+
+    // Upload makes the ten rival photos, then the preview closes itself and the vote follows: five picks as the cards come in (a won
+    // pick's likes fly to the counter), and after the fifth the vote goes on by itself to the result.
+    static void Vote(ContestData data)
+    {
+        TestGame.Until(() => data.currentStep == ContestStep.Vote);
+        Assert.Equal(10, data.votePhotoTextureList.Count);
+        for (int i = 0; i < 5; i++)
+        {
+            StubEngine.Frames(i == 0 ? 60 : 120);
+            TestGame.Press(i % 2 == 0 ? "btnVoteLeft" : "btnVoteRight");
+        }
+        TestGame.Until(() => data.currentStep == ContestStep.Result, 300);
     }
 
     [Fact]
@@ -316,19 +330,9 @@ public class ContestTests
             TestGame.Press("btnDownload", 5);
             Assert.True(File.Exists(Path.Combine(game.DataPath, "contest_preview.png")));
 
-            // Upload makes the ten rival photos, then the preview closes itself and the vote follows.
             TestGame.Press("btnStickerNext");
-            for (int i = 0; i < 600 && data.currentStep != ContestStep.Vote; i++) StubEngine.Frame();
-            Assert.Equal(ContestStep.Vote, data.currentStep);
-            Assert.Equal(10, data.votePhotoTextureList.Count);
-            // Five picks as the cards come in; a won pick's likes fly to the counter, and after the fifth the vote goes on by itself.
-            for (int i = 0; i < 5; i++)
-            {
-                StubEngine.Frames(i == 0 ? 60 : 120);
-                TestGame.Press(i % 2 == 0 ? "btnVoteLeft" : "btnVoteRight");
-            }
+            Vote(data);
             int voteLikes = Gld.LeaderboardUnit.MainRoleRankData.Likes;
-            TestGame.Until(() => data.currentStep == ContestStep.Result, 300);
 
             // The result's likes fly to its counter too, then the rank popup shows.
             TestGame.Until(() => Object.FindObjectOfType<RankPopupControl>() != null, 900);

@@ -127,8 +127,8 @@ public class ProfileTests
             CountryItem[] rows = popup.GetComponentsInChildren<CountryItem>();
             Assert.Equal(new[] { "UNITED STATES", "UNITED KINGDOM", "FRANCE", "JAPAN" }, rows.Select(r => r.GetComponentInChildren<Text>().text));
 
-            // A drag that starts on a row goes to the list; the click that ends it chooses nothing.
-            StubInput.Drag(rows[2].gameObject, new Vector2(0, 200));
+            // A drag that starts on a row goes to the list; the click that ends it on the row chooses nothing.
+            StubInput.Drag(rows[2].gameObject, new Vector2(0, 20));
             StubEngine.Frames(30);
             Assert.NotNull(Object.FindObjectOfType<SelectCountryPopup>());
             Assert.Null(Roles.Country);

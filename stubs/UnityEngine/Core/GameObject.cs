@@ -36,6 +36,7 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
+        public Scene scene => m_Transform.root.m_GameObject.m_Scene;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 

@@ -26,7 +26,7 @@ namespace UnityEngine
 
         // A component or GameObject reference (or array of them) given an object in scene data is an authored object: a blank child named after
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
-        // values given, at the local "$position" [x, y] or [x, y, z], its rect "$size" [w, h]; "$children" lists its child objects, each carrying its "$type", named
+        // values given, at the local "$position" [x, y] or [x, y, z], turned by the local Euler angles "$rotation" [x, y, z], its rect "$size" [w, h]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
         // blank one), or gives it as {"$name", "$active"}; "$active": false holds the object inactive; "$tag" tags it. A reference given a string
         // points at the scene's object at that path ("Root/Child/..."), an object the scene holds or one already authored, else at
@@ -83,6 +83,7 @@ namespace UnityEngine
             BlankArt(comp);
             if (values["$children"] is JArray children) AuthorChildren(comp, children, path);
             if (values["$position"] is JArray at) go.m_Transform.localPosition = new Vector3((float)at[0], (float)at[1], at.Count > 2 ? (float)at[2] : 0f);
+            if (values["$rotation"] is JArray turn) go.m_Transform.localEulerAngles = new Vector3((float)turn[0], (float)turn[1], (float)turn[2]);
             if (values["$size"] is JArray size) go.m_Transform.m_SizeDelta = new Vector2((float)size[0], (float)size[1]);
             if (values["$active"] != null) go.m_ActiveSelf = (bool)values["$active"];
             if (values["$tag"] != null) go.tag = (string)values["$tag"];
@@ -92,6 +93,7 @@ namespace UnityEngine
             own.Remove("$name");
             own.Remove("$position");
             own.Remove("$size");
+            own.Remove("$rotation");
             own.Remove("$parent");
             own.Remove("$active");
             own.Remove("$tag");
