@@ -47,7 +47,7 @@ namespace UnityEngine.EventSystems
             ev.delta = Vector2.zero;
             // A finger lifted away from the object it went down on clicks nothing.
             Release(delta == Vector2.zero || (go.transform is RectTransform rect
-                && RectTransformUtility.RectangleContainsScreenPoint(rect, pos, CameraOf(go))) ? go : null, ev);
+                && RectTransformUtility.RectangleContainsScreenPoint(rect, pos, PointerEventData.EventCameraOf(go))) ? go : null, ev);
         }
 
         public static void Back()
@@ -58,12 +58,7 @@ namespace UnityEngine.EventSystems
         // Where the object is on the screen, through the camera that shows it.
         public static Vector2 ScreenPositionOf(GameObject go)
         {
-            return RectTransformUtility.WorldToScreenPoint(CameraOf(go), go.transform.position);
-        }
-
-        public static Camera CameraOf(GameObject go)
-        {
-            return PointerEventData.EventCameraOf(go);
+            return RectTransformUtility.WorldToScreenPoint(PointerEventData.EventCameraOf(go), go.transform.position);
         }
 
         private static PointerEventData Press(GameObject go, Vector2 pos)
