@@ -57,14 +57,16 @@ public static class Program
             + "\"m_IntroButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"Intro\"}}");
         // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
-            new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) }, new[] { typeof(DIYSceneEnterButton), typeof(UnityEngine.UI.Image) } },
+            new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) } },
             typeof(Game.DIY.Request.DIYRequestSystem), typeof(Game.DIY.Request.DIYRequestBadge), typeof(GameDummyMapCameraController));
-        // Its tutorial focus and hand, hidden until a guide shows them, and its order button, where the order guide points and which it clicks.
-        StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"_sceneLockButton\":[null],\"_diySceneLockButton\":[null],"
+        // Its DIY entries, each the "DIY" button with its own scene type: the free workshop (Top) and the sold dress; its tutorial focus and
+        // hand, hidden until a guide shows them, and its order button, where the order guide points and which it clicks.
+        StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"$children\":[{\"$type\":\"DIYSceneEnterButton\",\"$name\":\"DIY\",\"_sceneId\":\"DIY\"},"
+            + "{\"$type\":\"DIYSceneEnterButton\",\"$name\":\"DIYDress\",\"m_ButtonKey\":\"DIY\",\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\",\"$children\":[{\"$type\":\"Image\"}]}],"
+            + "\"_sceneLockButton\":[null],\"_diySceneLockButton\":[\"DIYDress\"],"
             + "\"focusUIParent\":{\"$active\":false},\"handTipParent\":{\"$active\":false},"
             + "\"orderTrans\":{\"$children\":[{\"$type\":\"TallenorUINormalButton\",\"$name\":\"Map_Btn_Order\",\"m_ButtonID\":\"Map_Btn_Order\",\"m_UseButtonID\":true}]}}");
         StubEngine.AddSceneData(typeof(SceneEnterButton), "{\"_sceneId\":\"Hairsalon\"}");
-        StubEngine.AddSceneData(typeof(DIYSceneEnterButton), "{\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\"}");
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Intro), typeof(IntroSceneModule), typeof(IntroSceneManager));
         // The intro's idea bubble prefab carries its popup, which grows it in and destroys it.
         StubEngine.AddPrefab("intro_idea", "{\"$type\":\"IntroIdeaPopup\"}");

@@ -181,7 +181,7 @@ public class MapTests
             EnterMap(game);
             StubEngine.Frames(200);
             Image salon = UnityEngine.Object.FindObjectsOfType<SceneEnterButton>().First(b => !(b is DIYSceneEnterButton)).GetComponentInChildren<Image>();
-            Image dress = UnityEngine.Object.FindObjectOfType<DIYSceneEnterButton>().GetComponentInChildren<Image>();
+            Image dress = GameObject.Find("DIYDress").GetComponentInChildren<Image>();
             Assert.Equal(150f / 255f, salon.color.r, 3);
             Assert.Equal(150f / 255f, dress.color.r, 3);
 
@@ -198,7 +198,7 @@ public class MapTests
             StubInput.Back();
             TestGame.Until(() => SceneManager.GetActiveScene().name == "Map");
             StubEngine.Frames(5);
-            Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<DIYSceneEnterButton>().GetComponentInChildren<Image>().color.r, 3);
+            Assert.Equal(1f, GameObject.Find("DIYDress").GetComponentInChildren<Image>().color.r, 3);
             Assert.Empty(game.Exceptions);
         }
     }
@@ -230,8 +230,8 @@ public class MapTests
             Save(true, 5);
             EnterMap(game);
             StubEngine.Frames(200);
-            TestGame.Press("DIYSceneEnterButton");
-            Press("DIY");
+            Program.Run(new[] { "tap", "GameMapSceneManager/DIYDress" });
+            StubEngine.Frames(60);
             Assert.NotNull(GameObject.Find("SceneLock"));
 
             var log = new System.Collections.Generic.List<string>();

@@ -24,7 +24,7 @@ namespace UnityEngine
             return none;
         }
 
-        // A component or GameObject reference (or array of them) given an object in scene data is an authored object: a blank child named after
+        // A component or GameObject reference (or array or list of them) given an object in scene data is an authored object: a blank child named after
         // the field (an asset when the field names a prefab) carrying the component "$type" names (else the field's type) with the
         // values given, at the local "$position" [x, y] or [x, y, z], turned by the local Euler angles "$rotation" [x, y, z], its rect "$size" [w, h]; "$children" lists its child objects, each carrying its "$type", named
         // "$name" (else the type's name); "$parent" names an object between the owner and it (the owner's child of that name, else a
@@ -42,7 +42,7 @@ namespace UnityEngine
             }
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
-                Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : SlotType(f.FieldType) ?? f.FieldType;
                 JToken v = values[f.Name];
                 if (v != null && v.Type == JTokenType.Null && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) none.Add(f.Name);
                 if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || v == null) continue;
@@ -50,10 +50,14 @@ namespace UnityEngine
                     f.SetValue(c, SceneObjectAt(c, (string)v, ft));
                 else if (v is JObject one)
                     f.SetValue(c, Authored(c, f.Name, ft, one, path));
-                else if (v is JArray many && f.FieldType.IsArray && many.Count > 0 && many.All(e => e is JObject))
+                else if (v is JArray many && ft != f.FieldType && many.Count > 0 && many.All(e => e is JObject || e.Type == JTokenType.String))
                 {
-                    Array items = Array.CreateInstance(ft, many.Count);
-                    for (int i = 0; i < many.Count; i++) items.SetValue(Authored(c, f.Name, ft, (JObject)many[i], path), i);
+                    var items = (System.Collections.IList)(f.FieldType.IsArray ? Array.CreateInstance(ft, many.Count) : Activator.CreateInstance(f.FieldType));
+                    for (int i = 0; i < many.Count; i++)
+                    {
+                        object item = many[i] is JObject given ? Authored(c, f.Name, ft, given, path) : SceneObjectAt(c, (string)many[i], ft);
+                        if (f.FieldType.IsArray) items[i] = item; else items.Add(item);
+                    }
                     f.SetValue(c, items);
                 }
                 else continue;
