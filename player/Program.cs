@@ -55,11 +55,11 @@ public static class Program
         // The cover holds its logo and the Start button's group hidden until the age gate is passed, and the button that replays the intro.
         StubEngine.AddSceneData(typeof(GameCoverSceneManage), "{\"m_Logo\":{\"$active\":false},\"m_BtnStart\":{\"m_ButtonKey\":\"btnCoverPageStart\",\"$parent\":{\"$name\":\"Start\",\"$active\":false}},"
             + "\"m_IntroButton\":{\"$type\":\"TallenorUINormalButton\",\"m_ButtonKey\":\"Intro\"}}");
-        // The Map's entry buttons of the sold scenes (the hair salon and the DIY dress), which it greys while locked.
+        // The Map's entry button of the sold hair salon, which it greys while locked.
         StubEngine.AddScene(TallenorMainController.GetSceneName(TallenorSceneID.Map), typeof(GameMapSceneModule),
             new object[] { typeof(GameMapSceneManager), new[] { typeof(SceneEnterButton), typeof(UnityEngine.UI.Image) } },
             typeof(Game.DIY.Request.DIYRequestSystem), typeof(Game.DIY.Request.DIYRequestBadge), typeof(GameDummyMapCameraController));
-        // Its DIY entries, each the "DIY" button with its own scene type: the free workshop (Top) and the sold dress; its tutorial focus and
+        // Its DIY entries, each the "DIY" button with its own scene type: the free workshop (Top) and the sold dress, greyed while locked; its tutorial focus and
         // hand, hidden until a guide shows them, and its order button, where the order guide points and which it clicks.
         StubEngine.AddSceneData(typeof(GameMapSceneManager), "{\"$children\":[{\"$type\":\"DIYSceneEnterButton\",\"$name\":\"DIY\",\"_sceneId\":\"DIY\"},"
             + "{\"$type\":\"DIYSceneEnterButton\",\"$name\":\"DIYDress\",\"m_ButtonKey\":\"DIY\",\"_sceneId\":\"DIY\",\"_diySceneType\":\"Dress\",\"$children\":[{\"$type\":\"Image\"}]}],"
