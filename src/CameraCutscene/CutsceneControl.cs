@@ -219,6 +219,7 @@ namespace CameraCutscene
         private void OnStopCutscene(Transform cameraParent)
         {
             _currCutsceneInfo = null;
+            _waitCutsceneInfo = null;
             if (cameraParent != null)
             {
                 RunTransition(cameraParent, string.Empty);
