@@ -129,13 +129,13 @@ public class CameraDeviceControl
 
     public void SwitchCamera()
     {
-        // With one camera missing, this can set a null device name.
-        if(m_CurrentDeviceName == mForeWebCamDeviceName)
+        // With one camera missing, the current selection is kept.
+        if(m_CurrentDeviceName == mForeWebCamDeviceName && HasBackCamera)
         {
             m_CurrentDeviceName = mBackWebCamDeviceName;
             m_CameraDeviceType = CameraDeviceType.Back;
         }
-        else if(m_CurrentDeviceName == mBackWebCamDeviceName)
+        else if(m_CurrentDeviceName == mBackWebCamDeviceName && HasFrontCamera)
         {
             m_CurrentDeviceName = mForeWebCamDeviceName;
             m_CameraDeviceType = CameraDeviceType.Front;
