@@ -75,8 +75,9 @@ namespace Game
 			}			
 			m_ShotTexture = CCShot.GetScreenShotWithWidth (contestData.PHOTO_SHOOT_W);
 			if (contestData.SceneLightCamera != null) {
-				m_Photo.sprite = CCTool.TextureToSprite (m_ShotTexture);
+				contestData.SceneLightCamera.SetActive (true);
 			}
+			m_Photo.sprite = CCTool.TextureToSprite (m_ShotTexture);
 			// The first shot for an index is kept; later shots only change the displayed sprite.
 			if (!contestData.playerPhotoDict.ContainsKey (index)) {
 				contestData.playerPhotoDict.Add (index, m_ShotTexture);
