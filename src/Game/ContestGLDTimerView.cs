@@ -41,6 +41,17 @@ namespace Game
             m_TimeFrame.fillAmount = value;
         }
 
+        private void SetChildrenActive(bool active)
+        {
+            foreach (Transform child in transform)
+            {
+                if (child.gameObject.activeSelf != active)
+                {
+                    child.gameObject.SetActive(active);
+                }
+            }
+        }
+
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -96,14 +107,12 @@ namespace Game
                 {
                     gameObject.SetActive(true);
                 }
+                SetChildrenActive(true);
             }
             else
             {
                 // Once the timer is missing or reached, the badge hides itself.
-                if (gameObject.activeSelf)
-                {
-                    gameObject.SetActive(false);
-                }
+                SetChildrenActive(false);
             }
         }
     }
