@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using ZenmeNia;
 using System;
 using System.IO;
+using System.Linq;
 using Game.GLD;
 
 namespace Game
@@ -456,7 +457,7 @@ namespace Game
             }
 
             Resources.UnloadUnusedAssets();
-            contestData.contestSaveData.VIPStickerInfos = contestData.playerStickerSaveInfos;//将选中的装扮数据存储起来
+            contestData.contestSaveData.VIPStickerInfos = contestData.playerStickerSaveInfos.ToList();//将选中的装扮数据存储起来
             contestData.contestSaveData.VIPFilterType = contestData.playerFilterType;
             // Asks the photo factory for 10 random entries to vote on. Closing the uploading popup
             // then opens the preview, and closing the preview moves to Vote.
