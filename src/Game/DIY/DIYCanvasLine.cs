@@ -135,10 +135,8 @@ namespace Game.DIY
 			}
 			else
 			{
-				// Only the newest position is written. The earlier ones must already have been set
-				// by previous calls.
-				_lineRenderer.positionCount = _points.Count;
-				_lineRenderer.SetPosition(_points.Count - 1, _points[_points.Count - 1]);
+				// Every position is written from the stored points.
+				this.SetLinePoints(_points);
 			}
 			
 			UpdateDotPosition();
@@ -256,6 +254,10 @@ namespace Game.DIY
 		
 		private void UpdateDotSize()
 		{
+			if (_startDot == null || _endDot == null)
+			{
+				return;
+			}
 			// Dot diameter is the line width times the factor. For example, width 5 and factor 1
 			// give 5.
 			_startDot.transform.localScale = new Vector3(_lineWidth * _dotSizeFactor, _lineWidth * _dotSizeFactor, 1);
@@ -263,12 +265,20 @@ namespace Game.DIY
 		}
 		private void UpdateDotColor()
 		{
+			if (_startDot == null || _endDot == null)
+			{
+				return;
+			}
 			_startDot.color = _lineColor;
 			_endDot.color = _lineColor;
 		}
 
 		private void UpdateDotPosition()
 		{
+			if (_startDot == null || _endDot == null)
+			{
+				return;
+			}
 			// The end dot appears only once a second point exists, so a single tap shows just the
 			// start dot.
 			if (_points.Count > 0)
