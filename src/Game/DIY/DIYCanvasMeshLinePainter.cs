@@ -50,6 +50,7 @@ namespace Game.DIY
 			if (!canvas.PutInItem(_currLine.gameObject, Vector3.zero))
 			{
 				Destroy(_currLine.gameObject);
+				_currLine = null;
 				return;
 			}
 			_currLine.LineColor = this.PaintColor;
@@ -97,6 +98,10 @@ namespace Game.DIY
 			}
 			
 			PutInLine(hitMesh.Second, hitMesh.First);
+			if (_currLine == null)
+			{
+				return false;
+			}
 			this.PrepareBrush(screenPos);
 			this.StartVideoTick();
 			return true;
