@@ -140,7 +140,7 @@ namespace Game.DIY
 				canvas.Id = i;
 				// Canvases are spaced two canvas sizes apart on x so their contents do not
 				// overlap.
-				canvas.transform.localPosition = new Vector3(i * canvas.CanvasSize * 2, 0, 0);
+				canvas.transform.localPosition = new Vector3(i * CanvasSize * 2, 0, 0);
 				canvas.CanvasSize = CanvasSize;
 				canvas.SetBaseTexture(materials[i].mainTexture);
 				// The material now shows the canvas output; the original texture lives on as the
