@@ -15,6 +15,7 @@ namespace Game.DIY
 		private SpriteRenderer _spriteRenderer;
 		[SerializeField]
 		private Sprite _sprite;
+		private bool _spriteReferenced;
 		[SerializeField]
 		private Vector2 _screenPos;
 		[SerializeField]
@@ -97,14 +98,16 @@ namespace Game.DIY
 				if (_sprite == value) {
 					return;
 				}
-				if (_sprite != null) {
+				if (_sprite != null && _spriteReferenced) {
 					// Reference counting: the old sprite is released before the new one is held,
 					// so each assigned sprite is counted once.
 					DIYCustomizedControl.Instance.UnReferenceAsset(_sprite);
 				}
 				_sprite = value;
+				_spriteReferenced = false;
 				if (_sprite != null) {
 					DIYCustomizedControl.Instance.ReferenceAsset(_sprite);
+					_spriteReferenced = true;
 				}
 			}
 		}
