@@ -82,7 +82,7 @@ namespace Game.DIY
                 UpdateVertexOffset(vertices, normals, offsetDistance, _frontCutPoint.Index);
 
             // back_cut_point.Index -> back
-            for (int i = _backCutPoint.Index + 1; i < _points.Count; i++)
+            for (int i = _backCutPoint.Index + 2; i < _points.Count; i++)
                 UpdateVertexOffset(vertices, normals, offsetDistance, i);
 
             // The back cut runs from point Index+1 toward point Index, so the vertex it passes
