@@ -174,6 +174,7 @@ namespace Game.DIY {
 			// only ftue back is enabled
 			if (!gameRecordStateModel.IsFTUEFinished) {
 				base.OnBackButtonPress();
+				return true;
 			}
 
 			SwitchPrevStep();
