@@ -77,7 +77,7 @@ namespace Game.DIY
 				Cutters.Add(cutter);
 			}
 
-			_alignTargetRenderers = alignTargetRenderers.Count > 0 ? alignTargetRenderers.ToArray() : new Renderer[] {dummyRender};
+			_alignTargetRenderers = alignTargetRenderers.Count > 0 ? alignTargetRenderers.ToArray() : dummyRender != null ? new Renderer[] {dummyRender} : null;
 		}
 
 		protected void CleanCutters()
