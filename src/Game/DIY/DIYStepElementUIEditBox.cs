@@ -185,6 +185,7 @@ namespace Game.DIY
             this.CleanPreview();
             // Without a preview the frame starts at the given size with base scale 1.
             this.InitFrame(size, 1);
+            this.ShowFrame();
         }
 
         public void Show(Sprite previewSprite, int tileCount, float scale)
