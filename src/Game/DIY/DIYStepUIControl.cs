@@ -78,11 +78,10 @@ namespace Game.DIY
 
         public float MinPosX
         {
-            // Reads the serialized field directly, so it does not benefit from the lazy lookup in
-            // ShowOrHide.
+            // Reads through ShowOrHide, so it benefits from the lazy lookup.
             get
             {
-                RectTransform trans = _showOrHide.transform as RectTransform;
+                RectTransform trans = ShowOrHide.transform as RectTransform;
                 if (trans == null)
                 {
                     return 0;
