@@ -149,10 +149,8 @@ namespace Game.DIY.Request
 
             foreach (KeyValuePair<DIYStepType, StepContent> step in _steps)
             {
-                // This reads the Image on the step root, while filling used
-                // GetComponentInChildren; release only happens when the two are the same
-                // component.
-                Image stepImage = step.Value.StepTrans.GetComponent<Image>();
+                // This reads the Image the same way filling did, so the loaded icon is released.
+                Image stepImage = step.Value.StepTrans.GetComponentInChildren<Image>();
                 if (stepImage != null)
                 {
                     CleanStepContent(stepImage, step.Value.Data);
