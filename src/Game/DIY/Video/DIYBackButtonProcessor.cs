@@ -17,8 +17,8 @@ namespace Game.DIY.Video
             get {
                 if (_owner == null) {
                     if (_ownerEntity == null) {
-                        // With no owner set in the inspector, a GameView on this object is tried.
-                        _ownerEntity = this.GetComponent<GameView>();
+                        // With no owner set in the inspector, a back button owner on this object is tried.
+                        _ownerEntity = this.GetComponent<IDIYBackButtonOwner>() as MonoBehaviour;
                     }
                     if (_ownerEntity != null) {
                         System.Type ownerType = _ownerEntity.GetType();
