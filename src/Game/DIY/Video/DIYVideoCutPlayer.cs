@@ -59,6 +59,7 @@ namespace Game.DIY.Video
         private void InitCutters()
         {
             // With no dress or no cut data, no cutters are built.
+            _cutters = new List<DIYVideoMeshCutter>();
             if (DressGo == null || _videoCutData == null)
             {
                 return;
@@ -66,7 +67,6 @@ namespace Game.DIY.Video
 
             var cutDataDic = ItemData.CutDatas;
 
-            _cutters = new List<DIYVideoMeshCutter>();
             _alignTargetRenderers = null;
 
             var camera = Owner.SceneCamera;
@@ -123,11 +123,11 @@ namespace Game.DIY.Video
                 #endregion
             }
             
-            // Named targets are preferred. Otherwise the single fallback is used, and it is null
-            // if every renderer has cut data.
+            // Named targets are preferred. Otherwise the single fallback is used, and if every
+            // renderer has cut data the base targets are.
             _alignTargetRenderers = alignTargetRenderers.Count > 0
                 ? alignTargetRenderers.ToArray()
-                : new[]{ cloestTargetRenderer };
+                : cloestTargetRenderer != null ? new[]{ cloestTargetRenderer } : null;
         }
 
         private DIYVideoCutTickData NextTickData
