@@ -98,6 +98,7 @@ namespace Game.DIY.Video
             {
                 OnUnitPlayWillEnd();
                 OnUnitPlayEnd();
+                return;
             }
 
             Play(_unitData);
