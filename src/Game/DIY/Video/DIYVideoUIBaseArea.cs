@@ -53,6 +53,9 @@ namespace Game.DIY.Video
                 return;
             }
                 
+            Clean();
+            if (m_EmptyObj != null)
+                m_EmptyObj.SetActive(false);
             LoadCoverTexture(_useSmallCover ? VideoData.SmallCoverAssetPath : VideoData.CoverAssetPath);
             LoadTitleSprite(VideoData.TitleId);
         }
