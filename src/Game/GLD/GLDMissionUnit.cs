@@ -189,7 +189,7 @@ namespace Game.GLD
 
             DIYItemData styleItemData = null;
 
-            if (!string.IsNullOrEmpty(styleStepData.SpecifiedId))
+            if (styleStepData != null && !string.IsNullOrEmpty(styleStepData.SpecifiedId))
             {
                 styleItemData = diySceneData.GetItemData(styleStepData.SpecifiedId);
             }
