@@ -39,8 +39,11 @@ namespace Game
         /// <returns></returns>
         public virtual TallenorMakeupCategoryData GetCategoryData(TallenorMakeupCategory pCategory)
         {
-            // Reads m_CategoryList directly, so GetCategoryList must have run first; before that
-            // the list is null and this throws.
+            // Builds the category list on first use if GetCategoryList has not run yet.
+            if (m_CategoryList == null)
+            {
+                InitCategoryData();
+            }
             foreach (var cData in m_CategoryList)
             {
                 if (cData.Category == pCategory)
