@@ -90,8 +90,8 @@ namespace Game
 
 		public bool firstEnterScene(Enum pSceneId)
 		{
-			// This is a plain substring test on the ';'-joined string of entered scenes.
-			return !_data.firstEnterScenes.Contains(pSceneId.ToString());
+			// This matches a whole ';'-separated entry in the string of entered scenes.
+			return !(_data.firstEnterScenes + ";").Contains(";" + pSceneId.ToString() + ";");
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace Game
 		{
 			if (pIsFirst && !firstEnterScene(pSceneId))
 			{
-				_data.firstEnterScenes = _data.firstEnterScenes.Replace(";" + pSceneId.ToString(), string.Empty);
+				_data.firstEnterScenes = (_data.firstEnterScenes + ";").Replace(";" + pSceneId.ToString() + ";", ";").TrimEnd(';');
 				Save();
 				return;
 			}
@@ -328,7 +328,7 @@ namespace Game
 				return 0;
 
 			string ls = JsData[key].ToJson();
-			return float.Parse(ls);
+			return float.Parse(ls, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		public string GetString(string key)
 		{
