@@ -83,7 +83,8 @@ namespace Game
 
             
             m_ObbDownloader = GooglePlayObbDownloadManager.GetGooglePlayObbDownloader();
-            m_SeverState.text = m_ObbDownloader.GetDownloadState().GetOBBDownloadStateStr();
+            if (m_ObbDownloader != null)
+                m_SeverState.text = m_ObbDownloader.GetDownloadState().GetOBBDownloadStateStr();
             m_ProcressText.text = "Checking assets...";
             if (m_ObbDownloader != null)
             {
