@@ -10,8 +10,8 @@ public class HairMoveAnimationControl : GameView
     [HideInInspector]
     public Animation m_animation;
     /// <summary>
-    /// The current clip is never set in the shown code, so apart from the clear after the end clip,
-    /// each guard below compares against null.
+    /// The current clip is recorded when its coroutine starts playing and cleared after the end clip;
+    /// each guard below compares against it.
     /// </summary>
     private CCAnimationData m_CurrAnimData;
 
@@ -38,7 +38,7 @@ public class HairMoveAnimationControl : GameView
 			return;
 		}
 
-        if (m_CurrAnimData == startA)
+        if (m_CurrAnimData == startA || m_CurrAnimData == loopA)
         {
             return;
         }
@@ -101,6 +101,7 @@ public class HairMoveAnimationControl : GameView
             Debug.LogError("Animation lost : " + pAnimData.AnimName);
             yield break;
         }
+        m_CurrAnimData = pAnimData;
         // Stopping first clears any clip still running before the cross-fade to the next one.
         m_animation.Stop();
 
