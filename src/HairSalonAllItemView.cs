@@ -187,6 +187,7 @@ public class HairSalonAllItemView : GameView {
             // ShowRight has no tool panel. The panel stays lowered and the styling UI takes over.
             if (category == HairsalonCategory.ShowRight) {
                 ShowMidRect();
+                m_Mask.gameObject.SetActive(false);
             } else {
                 LeanTween.moveLocalY(gameObject, -6, exitTime)
                     .setEase(LeanTweenType.easeOutBack).onComplete = () => {

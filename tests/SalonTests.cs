@@ -152,6 +152,7 @@ public class SalonTests
             }
             Assert.Equal(3, salon.curlyAnimList.Count);
             StubEngine.Frames(200);
+            Assert.False(steps.transform.Find("m_Mask").gameObject.activeSelf);
             Assert.Equal(new[] { HairsalonCategory.Scissors, HairsalonCategory.Shampoo, HairsalonCategory.Shower, HairsalonCategory.Direr, HairsalonCategory.Curler },
                 HairSalonData.Instance.completeStepList);
             Assert.Equal(new[] { "girl_hair_000" }, Role.Dress.GetDressIdsByCategory("hair"));
