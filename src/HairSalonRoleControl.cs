@@ -173,6 +173,7 @@ public class HairSalonRoleControl : GameView {
 		m_Role.Dress.SetDressItemsActiveByCategory ("hair", true);
 		// Builds the id from the index, e.g. index 7 gives "girl_hair_007".
 		string hairId = string.Format ("girl_hair_{0:D3}", index);
+		shape_id = hairId;
 		List<string> hairIdsList = m_Role.Dress.GetDressIdsByCategory ("hair");
 		// Only the first current hair is compared; the whole list is removed only when it already
 		// equals the target id.
@@ -281,7 +282,7 @@ public class HairSalonRoleControl : GameView {
 	/// <param name="enable"></param>
 	public void SetPoseEnable(bool enable) {
 		HairSalonAnimationData animData = m_Role.Animation.SceneAnimData as HairSalonAnimationData;
-		animData.SetPoseEnable(false);
+		animData.SetPoseEnable(enable);
 	}
 
 	private void ControlPlayHairAnimation(CCAnimationData animationD, bool autoSwitch) {

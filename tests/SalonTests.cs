@@ -184,13 +184,13 @@ public class SalonTests
             Texture2D dyed = (Texture2D)Role.Dress.GetDressItem("girl_hair_005").ItemRenderers[0].material.GetTexture("_MainTex");
             TestGame.Press("Common_Complete", 30);
             Assert.True(HairFlag);
-            Assert.Equal("girl_hair_001", PlayerPrefs.GetString("hairsalon_hair_id"));
+            Assert.Equal("girl_hair_005", PlayerPrefs.GetString("hairsalon_hair_id"));
             Assert.True(File.Exists(CCShot.GetTexturePersistentDataPath("hairsalon_hair")));
             Assert.Empty(game.Exceptions);
 
-            EnterSalon(game);
+            TestGame.Press("Hairsalon", 30);
             Assert.Equal(7, TallenorRoot.GetInstance<GameGlobalData>().curRoleInfos.hairColorIndex);
-            Texture2D loaded = (Texture2D)Role.Dress.GetDressItem("girl_hair_001").ItemRenderers[0].material.GetTexture("_MainTex");
+            Texture2D loaded = (Texture2D)Role.Dress.GetDressItem("girl_hair_005").ItemRenderers[0].material.GetTexture("_MainTex");
             Assert.Equal(dyed.GetPixels(), loaded.GetPixels());
             Assert.Empty(game.Exceptions);
         }
