@@ -254,6 +254,7 @@ public class HairSalonUIControl : GameView
     private GameObject ShowItemData;
     bool UseFree;
     private bool sendShapeGold;
+    private bool m_CreatingBubble;
     List<string> UseItemIDs = new List<string>();
 
     private void RemoveCategoryList(GameObject ItemGO)
@@ -323,7 +324,9 @@ public class HairSalonUIControl : GameView
                 if (!dressed)
                 {
                     int colorIndex = sortArray[i];
+                    m_CreatingBubble = true;
                     HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1);
+                    m_CreatingBubble = false;
                     colorButton.transform.localScale = Vector3.zero;
                     colorButton.Bubble = true;
                     colorButton.bubbleAction = OnBubbleAction;
@@ -399,7 +402,9 @@ public class HairSalonUIControl : GameView
                 if (!usered)
                 {
                     int colorIndex = sortArray[i];
+                    m_CreatingBubble = true;
                     HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1);
+                    m_CreatingBubble = false;
                     colorButton.transform.localScale = Vector3.zero;
                     colorButton.Bubble = true;
                     colorButton.bubbleAction = OnBubbleAction;
@@ -452,13 +457,13 @@ public class HairSalonUIControl : GameView
                 if (button.Category == btn.category)
                 {
                     btn.Click();
-                    StartCoroutine(DoBubble(button));
+                    StartCoroutine(DoBubble(button, true));
                 }
             }
         }
         else
         {
-            StartCoroutine(DoBubble(button, true));
+            StartCoroutine(DoBubble(button));
         }
     }
 
@@ -561,7 +566,7 @@ public class HairSalonUIControl : GameView
         button.onHairColorClick = OnColorButtonClick;
         // Re-creating the list re-applies the saved colour by running the click handler, which
         // also counts as a use and may replay the paint guide.
-        if (m_PaintData != null && m_PaintData.index == color_index)
+        if (!m_CreatingBubble && m_PaintData != null && m_PaintData.index == color_index)
         {
             OnColorButtonClick(button);
         }
