@@ -83,7 +83,7 @@ public class HairsalonWaterItem : GameView
 			{
 				hasShowWater = true;
 				LeanTween.alpha(m_paoRect, 0, 1);
-				LeanTween.alpha(m_waterRect, 0, 1).setOnComplete(() => 
+				LeanTween.alpha(m_waterRect, 1, 1).setOnComplete(() => 
                 {
 					m_pao.gameObject.SetActive(false);
 					if(onComplete != null)

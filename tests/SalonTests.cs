@@ -137,6 +137,7 @@ public class SalonTests
                 Rub(HairsalonCategory.Shower, patch, () => !patch.m_pao.gameObject.activeSelf);
             }
             StubEngine.Frames(40);
+            Assert.All(patches, patch => Assert.Equal(1f, patch.m_water.color.a));
             foreach (HairsalonWaterItem patch in patches)
             {
                 Assert.True(Panel(steps, HairsalonCategory.Direr).activeSelf);
