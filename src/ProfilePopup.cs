@@ -176,7 +176,9 @@ public class ProfilePopup : DIYPopupBase
 		/// was hidden still show.
 		/// </summary>
 		private void OnEnable(){
-			ChangeName(globalData.curRoleInfos.name);
+			if (globalData != null) {
+				ChangeName(globalData.curRoleInfos.name);
+			}
 			SetHeadIcon ();
 		}
 		
