@@ -89,9 +89,9 @@ public class RankPopupControl : DIYPopupBase {
 
         cellSize = mContent.GetComponent<GridLayoutGroup>().cellSize;
 
-        // Places the content at its top; assumes a centred pivot, so half the height moves the
-        // first row to the window top.
-        mContent.transform.SetLocal_Y(-mScrollContentSize.y / 2f);
+        // Places the content at its top, the same origin the scroll targets use, so the first row
+        // sits at the window top.
+        mContent.transform.SetLocal_Y(minY);
 
         // Scrolling stays off until the automatic scroll to the player's row has finished, so
         // dragging cannot fight the tween.
