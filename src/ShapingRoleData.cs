@@ -49,7 +49,7 @@ public class ShapingRoleData
         // isBaiscInfo is passed as isCurrentRole. With basic info, skin and hair color are also
         // written to curRoleInfos and saved.
         SetSkinColor(tRoleEntity, tCurRoleDB.skincolor, isBaiscInfo);
-        SetHeadSize(tRoleEntity, tCurRoleDB.skincolor, isBaiscInfo);
+        SetHeadSize(tRoleEntity, tCurRoleDB.headsize, isBaiscInfo);
         SetHairColor(tRoleEntity, tCurRoleDB.hairColorIndex, isBaiscInfo);
 
         //这儿开始分开，如果是基本信息，就使用基本信息来设置原始数据
