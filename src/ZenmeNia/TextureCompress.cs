@@ -6,7 +6,7 @@ namespace ZenmeNia
 		public static class TextureCompress
 		{
 				/// <summary>
-				/// Re-encodes as JPG, lowering quality by 5 until the data is under limitI KB. For
+				/// Re-encodes as JPG, lowering quality by 5 until the data is under limitI KB or quality reaches 5. For
 				/// example, 350 KB at quality 100 drops to 95, 90 and so on until it is below 300
 				/// KB.
 				/// </summary>
@@ -16,9 +16,9 @@ namespace ZenmeNia
 						var quality = 100;
 						var byteData = source.EncodeToJPG (quality);
 						Debug.Log ("图原始读取的字节数 " + (byteData.Length / 1000).ToString ());
-						// No lower bound on quality is checked here, so a limit the encoder never
-						// meets keeps the loop going below zero.
-						while (byteData.Length / 1024 >= limitI) {
+						// Quality stops at 5, so a limit the encoder never meets ends the loop
+						// with the smallest encoding reached.
+						while (byteData.Length / 1024 >= limitI && quality > 5) {
 								quality -= 5;
 								byteData = source.EncodeToJPG (quality);
 
