@@ -73,7 +73,7 @@ namespace Game.DIY.Video
 
             var alignTargetRenderers = new List<Renderer>();
             var alignTargetRendererNameHS = new HashSet<string>(ItemData.CutAlignTargetNames);
-            Renderer cloestTargetRenderer = null;
+            Renderer fallbackTargetRenderer = null;
             
             var mRends = DressGo.GetComponentsInChildren<Renderer>();
             foreach (var mRend in mRends)
@@ -94,9 +94,9 @@ namespace Game.DIY.Video
                 // The first renderer without cut data becomes the alignment fallback.
                 if (!cutDataDic.ContainsKey(mRend.name))
                 {
-                    if (cloestTargetRenderer == null)
+                    if (fallbackTargetRenderer == null)
                     {
-                        cloestTargetRenderer = mRend;
+                        fallbackTargetRenderer = mRend;
                     }
                 }
                 
@@ -127,7 +127,7 @@ namespace Game.DIY.Video
             // renderer has cut data the base targets are.
             _alignTargetRenderers = alignTargetRenderers.Count > 0
                 ? alignTargetRenderers.ToArray()
-                : cloestTargetRenderer != null ? new[]{ cloestTargetRenderer } : null;
+                : fallbackTargetRenderer != null ? new[]{ fallbackTargetRenderer } : null;
         }
 
         private DIYVideoCutTickData NextTickData
