@@ -145,7 +145,7 @@ namespace Game
 				contestSceneManager.m_ResultData_manager = m_ResultData;
 			}
 			base.StartCoroutine(this.OnShowAside());
-			m_AvatarImage.texture = (UnityEngine.Texture)SnapshotRoleAvatar(roleContorl.CurRole, "photo_standby2", 0.5f, true);
+			m_AvatarImage.texture = SnapshotRoleAvatar(roleContorl.CurRole, "photo_standby2", 0.5f, true);
 			// Index 1 is the player. The items array must have no more than three entries, and the
 			// leaderboard must return at least two roles to fill indexes 0 and 2.
 			string[] othersName = new string[]
