@@ -159,7 +159,6 @@ public class HairSalonUIControl : GameView
         m_ItemScroll.ScrollRect.enabled = false;
         // Slides the grid to local y -1675 over 0.3 s and waits the same time before clearing, so
         // old buttons leave the view first; scrolling stays off until the new list is laid out.
-        RectTransform rectTrans = m_ItemScroll.GridGroup.GetComponent<RectTransform>();
         CCAction.MoveLocalY(m_ItemScroll.GridGroup.gameObject, -1675, 0.3f, LeanTweenType.linear);
         yield return new WaitForSeconds(0.3f);
         m_ItemScroll.Clear();

@@ -67,8 +67,6 @@ namespace Game
 			if (m_EffectParent != null) {
 				TallenorLoad.InstantiateOrCreate ("Effect/contest_effect_photo", m_EffectParent.transform, TallenorLoad.TransStayOption.Non);
 			}
-			var tData = roleControl.CurRole.Animation.CurrAnimData;
-			var contestAnimData = (ContestAnimationData)roleControl.CurRole.Animation.SceneAnimData;
 			// The scene light camera is switched off before the capture so it is not in the shot.
 			if (contestData.SceneLightCamera != null) {
 				contestData.SceneLightCamera.SetActive (false);

@@ -462,7 +462,6 @@ namespace Game
             // Asks the photo factory for 10 random entries to vote on. Closing the uploading popup
             // then opens the preview, and closing the preview moves to Vote.
             contestData.signalPhotoFactoryCreatePhoto.Dispatch(10, ContestPhotoFactoryType.Random, string.Empty);
-            Texture2D _tex2d = CCShot.ScaleTexture(contestData.playerPhotoDict[0], 128, 128);
         }
         private void OnChangeToVote()
         {
@@ -501,8 +500,6 @@ namespace Game
         {
             if (contestData.currentSelectStageInfo.type == ContestStageType.VIP)
             {
-                bool needRandom = false;
-                ContestStageID _oldStageID = contestData.contestSaveData.vipStageID;
                 // After a finished contest, the stage of the same type is replaced with a random
                 // one and saved.
                 ContestStageID _newStageID = contestData.getRandomStageInfo(ContestStageType.VIP).stageID;
@@ -511,7 +508,6 @@ namespace Game
             }
             else if (contestData.currentSelectStageInfo.type == ContestStageType.Normal)
             {
-                ContestStageID _oldStageID = contestData.contestSaveData.normalStageID;
                 ContestStageID _newStageID = contestData.getRandomStageInfo(ContestStageType.Normal).stageID;
                 _newStageID = contestData.getRandomStageInfo(ContestStageType.Normal).stageID;
                 contestData.contestSaveData.normalStageID = _newStageID;

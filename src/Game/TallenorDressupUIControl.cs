@@ -116,7 +116,6 @@ namespace Game
 			// button being cleared.
 			TallenorMainController.Instance.TouchEnable = false;
 			m_ItemScroll.ScrollRect.enabled = false;
-			var rectTrans = m_ItemScroll.GridGroup.GetComponent<RectTransform>();
 			// The grid slides down over 0.5 s; the wait below matches that length before the old
 			// buttons are cleared.
 			CCAction.MoveLocalY(m_ItemScroll.GridGroup.gameObject, -1536, 0.5f);
