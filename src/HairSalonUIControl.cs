@@ -476,8 +476,8 @@ public class HairSalonUIControl : GameView
                 if (button.Category == btn.category)
                 {
                     btn.Click();
-                    // Here the delay goes on the tab-switch path, unlike the hairstyle overload,
-                    // so the colour list has time to rebuild before the match.
+                    // The delay goes on the tab-switch path, as in the hairstyle overload, so the
+                    // colour list has time to rebuild before the match.
                     StartCoroutine(DoBubble(button, true));
                 }
             }
