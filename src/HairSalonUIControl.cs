@@ -253,7 +253,6 @@ public class HairSalonUIControl : GameView
     private GameObject ShowItemData;
     bool UseFree;
     private bool sendShapeGold;
-    private bool m_CreatingBubble;
     List<string> UseItemIDs = new List<string>();
 
     private void RemoveCategoryList(GameObject ItemGO)
@@ -323,9 +322,7 @@ public class HairSalonUIControl : GameView
                 if (!dressed)
                 {
                     int colorIndex = sortArray[i];
-                    m_CreatingBubble = true;
-                    HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1);
-                    m_CreatingBubble = false;
+                    HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1, false);
                     colorButton.transform.localScale = Vector3.zero;
                     colorButton.Bubble = true;
                     colorButton.bubbleAction = OnBubbleAction;
@@ -401,9 +398,7 @@ public class HairSalonUIControl : GameView
                 if (!usered)
                 {
                     int colorIndex = sortArray[i];
-                    m_CreatingBubble = true;
-                    HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1);
-                    m_CreatingBubble = false;
+                    HairSalonColorButton colorButton = CreateColorButton(colorIndex, i + 1, false);
                     colorButton.transform.localScale = Vector3.zero;
                     colorButton.Bubble = true;
                     colorButton.bubbleAction = OnBubbleAction;
@@ -557,15 +552,15 @@ public class HairSalonUIControl : GameView
         return button;
     }
 
-    private HairSalonColorButton CreateColorButton(int color_index, int sort_index)
+    private HairSalonColorButton CreateColorButton(int color_index, int sort_index, bool reapplySaved = true)
     {
         HairSalonColorButton button = HairSalonColorButton.Create(m_ItemScroll.GridGroup.transform);
         button.InitInfo(m_PaintColorControl, color_index, sort_index, HairsalonCategory.HairColor);
         button.SetUnSelected();
         button.onHairColorClick = OnColorButtonClick;
         // Re-creating the list re-applies the saved colour by running the click handler, which
-        // also counts as a use and may replay the paint guide.
-        if (!m_CreatingBubble && m_PaintData != null && m_PaintData.index == color_index)
+        // also counts as a use and may replay the paint guide; bubble candidates pass false.
+        if (reapplySaved && m_PaintData != null && m_PaintData.index == color_index)
         {
             OnColorButtonClick(button);
         }
